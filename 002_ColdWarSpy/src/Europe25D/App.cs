@@ -1,0 +1,12 @@
+namespace Europe25d
+{
+    /// <summary>
+    /// Application subclass with no startup logic of its own.
+    /// </summary>
+    public class App : System.Windows.Application
+    {
+        public App() : base()
+        {
+        }
+    }
+}

@@ -1,0 +1,17 @@
+namespace ColdWarSpy {
+	using System.Windows.Controls;
+	using System.Windows.Media;
+	using WpfGameLib;
+	using ColdWarSpyLib;
+	public class GameBoard {
+		/// <summary>
+		/// Holds the country passed in; the canvas argument is not kept.
+		/// </summary>
+		public string mCountry;
+		public GameBoard(RectCanvas aCanvas, string aCountry) {
+			FontFamily arial = new FontFamily("Consolas");
+			this.mCountry = aCountry;
+			
+		}
+	}
+}
