@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Windows.Controls;
-using System.Linq;
 using System.Text;
 using System.Drawing;
 using CommonLib;
@@ -11,8 +9,6 @@ using NLog;
 using static ColdWarSpyLib.SpyItem;
 using static ColdWarSpyLib.Utility;
 using static WpfGameLib.IdLibrary;
-using System.Windows.Controls.Primitives;
-using System.Runtime.Remoting.Messaging;
 
 namespace BattlegroupLib
 {
@@ -153,7 +149,7 @@ namespace BattlegroupLib
             string sMessage;
             foreach (var spy in Attacker.Members)
             {
-                spy.ExposeSpy(IdentificationLevel.FULL_ATTACK, aCanvas, out sMessage);
+                spy.ExposeSpy(IdentificationLevel.PARTIAL, aCanvas, out sMessage);
                 if ( sMessage != null)
                 {
                     aMessages.Add(sMessage);
@@ -163,7 +159,7 @@ namespace BattlegroupLib
 
             bool doesGainExperience = true;
             // Under rule set 3, defenders gain no experience from surviving an assassination.
-            if ( Attacker.Mission == MissionType.ASSASSINATION && Work.Variations.RuleSetValue == 3 )
+            if ( Attacker.Mission == MissionType.ASSASSINATE && Work.Variations.RuleSetValue == 3 )
             {
                 doesGainExperience = false;
             }
@@ -173,7 +169,7 @@ namespace BattlegroupLib
                 // Each defender has a 20% chance (rolls 80..99) of being exposed by the clash.
                 if (rnd.Next(100) >= 80)
                 {
-                    spy.ExposeSpy(IdentificationLevel.FULL_ATTACK, aCanvas, out sMessage);
+                    spy.ExposeSpy(IdentificationLevel.PARTIAL, aCanvas, out sMessage);
                     if (sMessage != null)
                     {
                         aMessages.Add(sMessage);
@@ -189,16 +185,16 @@ namespace BattlegroupLib
                 return;
             }
 
-            if (Attacker.Mission == MissionType.SEDUCTION)
+            if (Attacker.Mission == MissionType.SEDUCE)
             {
                 SpyItem leader;
                 var seduceResult = DoSeductionAttack(Attacker, Defender, aMessages, out leader);
-                if (seduceResult >= SpyItem.SeductionResults.CONVERT_TO_NEUTRAL )
+                if (seduceResult >= SpyItem.SeductionResults.NEUTRAL )
                 {
                     Attacker.GainExperience(true);
                 }
                 // Seduction results are recorded on Defender.Members[0] here, which
-                // SeductionChangeSides later reads. A null leader records SPY_NOT_USED.
+                // SeductionChangeSides later reads. A null leader records FAIL.
                 Defender.Members[0].SeductionResultsValue = seduceResult;
                 logger.Info($"DoBattle:2: '{leader?.NameValue}' doing seduce in '{aLoc.Name}', result={seduceResult}");
                 CarryOutSeductionResult(seduceResult, aLoc, leader, Attacker, Defender, aMessages, aSummaryMsgs, aCanvas);
@@ -207,7 +203,7 @@ namespace BattlegroupLib
             {
                 SpyItem leader;
                 var kidnapResult = DoKidnapAttack(Attacker, Defender, aMessages, out leader);
-                if (kidnapResult >= KidnapResults.KIDNAPPED)
+                if (kidnapResult >= KidnapResults.SUCCESS)
                 {
                     Attacker.GainExperience(true);
                 }
@@ -218,7 +214,7 @@ namespace BattlegroupLib
             {
                 SpyItem leader;
                 var investResult = DoInvestigationAttack(Attacker, Defender, aMessages, out leader);
-                if (investResult >= InvestigateResults.PARTIAL_INFO)
+                if (investResult >= InvestigateResults.PARTIAL)
                 {
                     Attacker.GainExperience(true);
                 }
@@ -229,7 +225,7 @@ namespace BattlegroupLib
             {
                 SpyItem leader;
                 var wreckResult = DoWreckAttack(Attacker, Defender, aMessages, out leader);
-                if (wreckResult >= WreckResults.HIGH_DAMAGE)
+                if (wreckResult >= WreckResults.SUCCESS)
                 {
                     Attacker.GainExperience(true);
                 }
@@ -256,7 +252,7 @@ namespace BattlegroupLib
             {
                 spy.DoAttack = false;
                 spy.OffReadiness = 0;
-                spy.SetMission(MissionType.LAY_LOW, "");
+                spy.SetMission(MissionType.NONE, "");
                 var team = aLoc.GetTeamBySpy(spy);
                 team?.RemoveCommenceLine(aCanvas);
             }
@@ -284,7 +280,7 @@ namespace BattlegroupLib
                 {
                     spy.DoAttack = false;
                     spy.OffReadiness = 0;
-                    spy.SetMission(MissionType.LAY_LOW, "");
+                    spy.SetMission(MissionType.NONE, "");
                 }
             }
             Defender = new CombatGroup(savDefenderTarget, Defender.Mission, savDefenderMembers, aLoc);
@@ -295,8 +291,8 @@ namespace BattlegroupLib
             List<string> aMessages = new List<string>();
             switch (si.SeductionResultsValue)
             {
-                case SeductionResults.CONVERT_TO_OWN_SIDE:
-                case SeductionResults.CONVERT_TO_NEUTRAL_GONE:
+                case SeductionResults.CONVERT:
+                case SeductionResults.CONVERT_TEMP:
                     // Victory is scored before the spy is removed or turned. Objectives are
                     // removed, not turned.
                     Work.Victory.VictoryUpdate(aLeaderSide, si, false, true, false, false, false, aSummaryMsgs);
@@ -309,7 +305,7 @@ namespace BattlegroupLib
                         ChangeSide(si, aMessages, aLeaderSide, aLoc, aSummaryMsgs, aCanvas);
                     }
                     break;
-                case SeductionResults.CONVERT_TO_NEUTRAL:
+                case SeductionResults.NEUTRAL:
                     Work.Victory.VictoryUpdate(aLeaderSide, si, false, true, false, false, false, aSummaryMsgs);
                     if (si.IsObjective())
                     {
@@ -317,12 +313,12 @@ namespace BattlegroupLib
                     }
                     else
                     {
-                        ChangeSide(si, aMessages, Side.INDEPENDENTS, aLoc, aSummaryMsgs, aCanvas);
+                        ChangeSide(si, aMessages, Side.OTHER, aLoc, aSummaryMsgs, aCanvas);
                     }
                     break;
             }
 
-            si.SeductionResultsValue = SpyItem.SeductionResults.SPY_NOT_USED;
+            si.SeductionResultsValue = SpyItem.SeductionResults.FAIL;
         }
 
         private void ChangeSide(SpyItem si, List<string> messages, Side aLeaderSide, Location aLoc, List<ResultLine> aSummaryMsgs, RectCanvas aCanvas)
@@ -333,7 +329,7 @@ namespace BattlegroupLib
             if (si.NameValue.StartsWith("Lonely "))
             {
                 si.NameValue = si.NameValue.Substring("Lonely ".Length);
-                si.IdentLevel = (aLeaderSide == Side.US) ? IdentificationLevel.FRIENDLY : IdentificationLevel.FULL_COUNTER;
+                si.IdentLevel = (aLeaderSide == Side.US) ? IdentificationLevel.FULLY : IdentificationLevel.MOSTLY;
             }
         }
 
@@ -341,7 +337,7 @@ namespace BattlegroupLib
         {
             switch (si.KidnapResultsValue)
             {
-                case KidnapResults.KIDNAPPED:
+                case KidnapResults.SUCCESS:
                     Work.Victory.VictoryUpdate(aLeaderSide, si, false, false, true, false, false, aSummaryMsgs);
                     // "Captured " and "Defector " spies are stripped of the prefix and join the US
                     // side. Any other kidnapped spy leaves the map.
@@ -349,14 +345,14 @@ namespace BattlegroupLib
                     {
                         si.NameValue = si.NameValue.Substring("Captured ".Length);
                         si.SideValue = Side.US;
-                        si.IdentLevel = IdentificationLevel.FRIENDLY;
+                        si.IdentLevel = IdentificationLevel.FULLY;
                         aLoc.SetSpyImageAccordingtoMission(si, aCanvas);
                     }
                     else if (si.NameValue.StartsWith("Defector "))
                     {
                         si.NameValue = si.NameValue.Substring("Defector ".Length);
                         si.SideValue = Side.US;
-                        si.IdentLevel = IdentificationLevel.FRIENDLY;
+                        si.IdentLevel = IdentificationLevel.FULLY;
                         aLoc.SetSpyImageAccordingtoMission(si, aCanvas);
                     }
                     else
@@ -366,35 +362,35 @@ namespace BattlegroupLib
                     break;
 
             }
-            si.KidnapResultsValue = SpyItem.KidnapResults.SPY_NOT_USED;
+            si.KidnapResultsValue = SpyItem.KidnapResults.FAIL;
         }
 
         private void WreckChanges(SpyItem si, Side aLeaderSide, Location aLoc, RectCanvas aCanvas, List<ResultLine> aSummaryMsgs)
         {
             switch (si.WreckResultsValue)
             {
-                case WreckResults.HIGH_DAMAGE:
+                case WreckResults.SUCCESS:
                     Work.Victory.VictoryUpdate(aLeaderSide, si, false, false, false, false, true, aSummaryMsgs);
                     si.RemovedKilledSpy(aCanvas, aLoc);
                     // Destroying the unit with this name cuts the UK player's budget by 300,
                     // reported as 3 replacements.
                     if (si.NameValue == "Money Masters")
                     {
-                        Work.Players.GetSide(Side.UK)?.AdjustBudget(-3 * 100);
+                        Work.Players.GetSide(Side.SOVIET)?.AdjustBudget(-3 * 100);
                         aSummaryMsgs.Add(new ResultLine($"Destruction of {si.NameValue} has dropped Soviet funding by 3 replacements.", ResultBox.CenterState.PLAYED));
                     }
                     break;
 
             }
-            si.WreckResultsValue = SpyItem.WreckResults.SPY_NOT_USED;
+            si.WreckResultsValue = SpyItem.WreckResults.FAIL;
         }
 
         private void InvestigateChanges(SpyItem si, Side aLeaderSide, Location aLoc, RectCanvas aCanvas, List<ResultLine> aSummaryMsgs)
         {
             switch (si.InvestigateResultsValue)
             {
-                case InvestigateResults.PARTIAL_INFO:
-                case InvestigateResults.FULL_INFO:
+                case InvestigateResults.PARTIAL:
+                case InvestigateResults.SUCCESS:
                     // Removing a real explosive triggers the check below. When no non-decoy
                     // explosive is left anywhere, victory is scored and all remaining decoys are
                     // cleared.
@@ -434,7 +430,7 @@ namespace BattlegroupLib
                     break;
 
             }
-            si.InvestigateResultsValue = SpyItem.InvestigateResults.SPY_NOT_USED;
+            si.InvestigateResultsValue = SpyItem.InvestigateResults.FAIL;
         }
 
         private void CarryOutSeductionResult(
@@ -452,7 +448,7 @@ namespace BattlegroupLib
             SpyItem def = defender.Members[0];
             switch (rslt)
             {
-                case SeductionResults.SPY_NOT_USED:
+                case SeductionResults.FAIL:
                     def = defender.Members[0];
                     def.History.AddItem(new SpyHistoryItem(SpyHistoryItem.ActionType.CONVERSATION, Work.mTurn,
                         "Subject of failed seduction attempt"));
@@ -460,7 +456,7 @@ namespace BattlegroupLib
                     aMessages.Insert(0, "Seduction failed!");
                     break;
 
-                case SeductionResults.FAILED_ONE_LOST:
+                case SeductionResults.SHOT:
                     aMessages.Insert(0, "Seducer was shot!");
                     // The shot attacker is picked at random, not necessarily the leader. Damage is
                     // 10..39.
@@ -477,7 +473,7 @@ namespace BattlegroupLib
 
                     break;
 
-                case SeductionResults.FAILED_ONE_WOUNDED:
+                case SeductionResults.REJECTED:
                     aMessages.Insert(0, "Rejected!");
                     def = defender.Members[0];
                     aLeader.History.AddItem(new SpyHistoryItem(SpyHistoryItem.ActionType.CONVERSATION, Work.mTurn,
@@ -487,13 +483,13 @@ namespace BattlegroupLib
                         "Rejected " + aLeader.NameValue + " advances"));
                     break;
 
-                case SeductionResults.CONVERT_TO_NEUTRAL:
+                case SeductionResults.NEUTRAL:
                     aMessages.Insert(0, "Converted to Neutral");
                     def = defender.Members[0];
                     aMessages.Add(aLeader.NameValue + " convinced " + def.NameValue + " to at least turn neutral");
                     IncrementSeductionResistance(aLeader, def, aSummaryMsgs, 1);
                     var msg3 = "";
-                    def.ExposeSpy(IdentificationLevel.FULL_ATTACK, aCanvas, out msg3);
+                    def.ExposeSpy(IdentificationLevel.PARTIAL, aCanvas, out msg3);
                     if (msg3 != null)
                     {
                         aSummaryMsgs.Add(new ResultLine(msg3, ResultBox.CenterState.PLAYED));
@@ -504,16 +500,16 @@ namespace BattlegroupLib
                         "Seduced to neutral by " + aLeader.NameValue));
                     break;
 
-                case SeductionResults.CONVERT_TO_OWN_SIDE:
-                case SeductionResults.CONVERT_TO_NEUTRAL_GONE:
+                case SeductionResults.CONVERT:
+                case SeductionResults.CONVERT_TEMP:
                     def = defender.Members[0];
-                    // This named spy defects to headquarters as a CP unit and is scored and
+                    // This named spy defects to headquarters as an OBJECTIVE unit and is scored and
                     // removed instead of changing sides.
                     if (def.NameValue == "Lonely Annjulie")
                     {
                         aMessages.Insert(0, "Happily comes to HQ.");
                         aSummaryMsgs.Add(new ResultLine(def.NameValue + " happily defected and will remain at Headquarters", Brushes.Green, ResultBox.CenterState.PLAYED));
-                        def.UnType = SpyItem.UnitType.CP;
+                        def.UnType = SpyItem.UnitType.OBJECTIVE;
                         Work.Victory.VictoryUpdate(aLeader.SideValue, def, false, true, false, false, false, aSummaryMsgs);
                         def.RemovedKilledSpy(aCanvas, aLoc);
                     }
@@ -523,7 +519,7 @@ namespace BattlegroupLib
                         IncrementSeductionResistance(aLeader, def, aSummaryMsgs, 2);
                         aMessages.Add(aLeader.NameValue + " convinced " + def.NameValue + " to join " + aLeader.SideValue + " side");
                         var msg4 = "";
-                        def.ExposeSpy(IdentificationLevel.FULL_COUNTER, aCanvas, out msg4);
+                        def.ExposeSpy(IdentificationLevel.MOSTLY, aCanvas, out msg4);
                         if (msg4 != null)
                         {
                             aSummaryMsgs.Add(new ResultLine(msg4, ResultBox.CenterState.PLAYED));
@@ -541,7 +537,7 @@ namespace BattlegroupLib
         {
             // Only US-faction seducers build resistance, and converting an objective never counts
             // toward it.
-            if ( ColdWarSpyLib.Utility.SideToFaction(aLeader.SideValue) != Faction.US || aDefender.IsObjective() )
+            if ( ColdWarSpyLib.Utility.SideToFaction(aLeader.SideValue) != Faction.DEMOCRACY || aDefender.IsObjective() )
             {
                 return;
             }
@@ -567,7 +563,7 @@ namespace BattlegroupLib
             SpyItem def = defender.Members[0];
             switch (rslt)
             {
-                case KidnapResults.SPY_NOT_USED:
+                case KidnapResults.FAIL:
                     def = defender.Members[0];
                     def.History.AddItem(new SpyHistoryItem(SpyHistoryItem.ActionType.CONVERSATION, Work.mTurn,
                         "Subject of failed kidnap attempt"));
@@ -575,7 +571,7 @@ namespace BattlegroupLib
                     aMessages.Insert(0, "Kidnap failed!");
                     break;
 
-                case KidnapResults.FAILED_ONE_LOST:
+                case KidnapResults.SHOT:
                     aMessages.Insert(0, "Kidnapper was shot!");
                     var attlost = CombatGroup.GetRandomMember(attacker.Members);
                     def = defender.Members[0];
@@ -590,7 +586,7 @@ namespace BattlegroupLib
 
                     break;
 
-                case KidnapResults.KIDNAP_RANGE:
+                case KidnapResults.GOTAWAY:
                     aMessages.Insert(0, "Got away!");
                     var att = defender.Members[0];
                     aMessages.Add(att.NameValue + " got away from " + aLeader.NameValue);
@@ -600,15 +596,15 @@ namespace BattlegroupLib
                         "Escaped kidnap attempt by " + aLeader.NameValue));
                     break;
 
-                case KidnapResults.KIDNAPPED:
+                case KidnapResults.SUCCESS:
                     def = defender.Members[0];
-                    // This named defector goes to headquarters as a CP unit and is scored and
+                    // This named defector goes to headquarters as an OBJECTIVE unit and is scored and
                     // removed. KidnapChanges still runs for it later.
                     if ( def.NameValue == "Defector Chapman")
                     {
                         aMessages.Insert(0, "Happily comes to HQ.");
                         aSummaryMsgs.Add(new ResultLine(def.NameValue + " happily defected and will remain at Headquarters", Brushes.Green, ResultBox.CenterState.PLAYED));
-                        def.UnType = SpyItem.UnitType.CP;
+                        def.UnType = SpyItem.UnitType.OBJECTIVE;
                         Work.Victory.VictoryUpdate(aLeader.SideValue, def, false, true, false, false, false, aSummaryMsgs);
                         def.RemovedKilledSpy(aCanvas, aLoc);
                     }
@@ -638,7 +634,7 @@ namespace BattlegroupLib
             SpyItem def = defender.Members[0];
             switch (rslt)
             {
-                case WreckResults.SPY_NOT_USED:
+                case WreckResults.FAIL:
                     def = defender.Members[0];
                     def.History.AddItem(new SpyHistoryItem(SpyHistoryItem.ActionType.CONVERSATION, Work.mTurn,
                         "Subject of failed wreck attempt"));
@@ -646,7 +642,7 @@ namespace BattlegroupLib
                     aMessages.Insert(0, "Wreck failed!");
                     break;
 
-                case WreckResults.FAILED_ONE_LOST:
+                case WreckResults.SHOT:
                     aMessages.Insert(0, "Wrecker was shot!");
                     var attlost = CombatGroup.GetRandomMember(attacker.Members);
                     def = defender.Members[0];
@@ -661,7 +657,7 @@ namespace BattlegroupLib
 
                     break;
 
-                case WreckResults.LOW_DAMAGE:
+                case WreckResults.GOTAWAY:
                     aMessages.Insert(0, "only damaged!");
                     var att = defender.Members[0];
                     aMessages.Add(att.NameValue + " only damaged by " + aLeader.NameValue);
@@ -671,7 +667,7 @@ namespace BattlegroupLib
                         "Escaped wreck attempt by " + aLeader.NameValue));
                     break;
 
-                case WreckResults.HIGH_DAMAGE:
+                case WreckResults.SUCCESS:
                     aMessages.Insert(0, "Wrecked by " + aLeader.NameValue);
                     aMessages.Add(aLeader.NameValue + " wrecked " + def.NameValue);
                     aLeader.History.AddItem(new SpyHistoryItem(SpyHistoryItem.ActionType.CONVERSATION, Work.mTurn,
@@ -695,7 +691,7 @@ namespace BattlegroupLib
             SpyItem def = defender.Members[0];
             switch (rslt)
             {
-                case InvestigateResults.SPY_NOT_USED:
+                case InvestigateResults.FAIL:
                     def = defender.Members[0];
                     def.History.AddItem(new SpyHistoryItem(SpyHistoryItem.ActionType.CONVERSATION, Work.mTurn,
                         "Subject of failed investigation attempt"));
@@ -703,7 +699,7 @@ namespace BattlegroupLib
                     aMessages.Insert(0, "Investigation failed!");
                     break;
 
-                case InvestigateResults.FAILED_ONE_LOST:
+                case InvestigateResults.SHOT:
                     aMessages.Insert(0, "Investigator was shot!");
                     var attlost = CombatGroup.GetRandomMember(attacker.Members);
                     def = defender.Members[0];
@@ -719,7 +715,7 @@ namespace BattlegroupLib
                     if (!def.IsObjective())
                     {
                         var msgC = "";
-                        def.ExposeSpy(IdentificationLevel.FULL_ATTACK, aCanvas, out msgC);
+                        def.ExposeSpy(IdentificationLevel.PARTIAL, aCanvas, out msgC);
                         if (msgC != null)
                         {
                             aSummaryMsgs.Add(new ResultLine(msgC, ResultBox.CenterState.PLAYED));
@@ -728,7 +724,7 @@ namespace BattlegroupLib
 
                 break;
 
-                case InvestigateResults.NO_EFFECT:
+                case InvestigateResults.NOEFFECT:
                     aMessages.Insert(0, "No effect");
                     var att = defender.Members[0];
                     aMessages.Add(aLeader.NameValue + " did not get useful information about " + att.NameValue);
@@ -738,7 +734,7 @@ namespace BattlegroupLib
                         "Foiled investigation attempt by " + aLeader.NameValue));
                     break;
 
-                case InvestigateResults.PARTIAL_INFO:
+                case InvestigateResults.PARTIAL:
                     aMessages.Insert(0, "Partially investigated by " + aLeader.NameValue);
                     aMessages.Add(aLeader.NameValue + " partially investigated " + def.NameValue);
                     if (def.NameValue.Contains("Explosive"))
@@ -750,7 +746,7 @@ namespace BattlegroupLib
                     if (!def.IsObjective())
                     {
                         var msgD = "";
-                        def.ExposeSpy(IdentificationLevel.PART_COUNTER, aCanvas, out msgD);
+                        def.ExposeSpy(IdentificationLevel.MODERATELY, aCanvas, out msgD);
                         if (msgD != null)
                         {
                             aSummaryMsgs.Add(new ResultLine(msgD, ResultBox.CenterState.PLAYED));
@@ -760,7 +756,7 @@ namespace BattlegroupLib
                         "Partially investigated by " + aLeader.NameValue));
                     break;
 
-                case InvestigateResults.FULL_INFO:
+                case InvestigateResults.SUCCESS:
                     aMessages.Insert(0, "Fully investigated by " + aLeader.NameValue);
                     aMessages.Add(aLeader.NameValue + " fully investigated " + def.NameValue);
                     if (def.NameValue.Contains("Explosive"))
@@ -770,13 +766,13 @@ namespace BattlegroupLib
                     aLeader.History.AddItem(new SpyHistoryItem(SpyHistoryItem.ActionType.CONVERSATION, Work.mTurn,
                         "Fully investigated " + def.NameValue));
                     var msg = "";
-                    // The FULL_ATTACK exposure message is discarded. Only the counter-level
+                    // The PARTIAL exposure message is discarded. Only the counter-level
                     // message is reported.
-                    def.ExposeSpy(IdentificationLevel.FULL_ATTACK, aCanvas, out msg);
+                    def.ExposeSpy(IdentificationLevel.PARTIAL, aCanvas, out msg);
                     if (!def.IsObjective())
                     {
                         var msg3 = "";
-                        def.ExposeSpy(IdentificationLevel.FULL_COUNTER, aCanvas, out msg3);
+                        def.ExposeSpy(IdentificationLevel.MOSTLY, aCanvas, out msg3);
                         if (msg3 != null)
                         {
                             aSummaryMsgs.Add(new ResultLine(msg3, ResultBox.CenterState.PLAYED));
@@ -804,8 +800,8 @@ namespace BattlegroupLib
 
         public static List<BattleGroup> SetupBattleGroups(Location aLocation, bool aIsResult, bool aIsOverview)
         {
-            // Attack missions fill the Attacker slot and others fill Defender. In result mode, the
-            // flag passed here is false.
+            // Every group fills the Attacker slot, non-attack missions too (as in the other group
+            // builders), and Defender is left null. In result mode, the flag passed here is false.
             var combatGrps = CombatGroup.BuildCombatGroups(aLocation, aIsResult == false);
             combatGrps.Sort(CombatGroup.OrderByMissionPriority);
             var battlegroups = new List<BattleGroup>();
@@ -817,7 +813,7 @@ namespace BattlegroupLib
                 }
                 else
                 {
-                    battlegroups.Add(new BattleGroup(MarkType.UNKNOWN, null, cg, new List<string>()));
+                    battlegroups.Add(new BattleGroup(MarkType.UNKNOWN, cg, null, new List<string>()));
                 }
             }
 
@@ -884,7 +880,7 @@ namespace BattlegroupLib
                 aLocation.Spies.ClearMissingTarget(spy);
 
                 // add spies that do not have assignment
-                if ((spy.MissionValue == MissionType.LAY_LOW) && spy.IsDemocratic() && ! spy.IsObjective())
+                if ((spy.MissionValue == MissionType.NONE) && spy.IsDemocratic() && ! spy.IsObjective())
                 {
                     if (cg != null)
                     {
@@ -914,7 +910,7 @@ namespace BattlegroupLib
                     // objectives are.
                     if (aIsResult || spy.IsObjective() )
                     {
-                        CombatGroup cg = new CombatGroup(spy, MissionType.LAY_LOW, new List<SpyItem>(), aLocation);
+                        CombatGroup cg = new CombatGroup(spy, MissionType.NONE, new List<SpyItem>(), aLocation);
                         bgrps.Add(new BattleGroup(MarkType.UNKNOWN, cg, null, new List<string>()));
                     }
                 }
@@ -929,7 +925,7 @@ namespace BattlegroupLib
                 // Independents are shown only when they are true neutrals and the location's
                 // objective is democratic.
                 bool trueNeutral = spy.TrueNeutral() && isObjDem;
-                if (!spy.IsDemocratic() && ( spy.SideValue != Side.INDEPENDENTS || trueNeutral ) )
+                if (!spy.IsDemocratic() && ( spy.SideValue != Side.OTHER || trueNeutral ) )
                 {
                     if (!aLocation.Spies.IsTargetByEnemy(spy))
                     {
@@ -937,7 +933,7 @@ namespace BattlegroupLib
                         // every untargeted enemy.
                         if (!aIsOverview || spy.IsObjective() )
                         {
-                            CombatGroup cg = new CombatGroup(spy, MissionType.LAY_LOW, new List<SpyItem>(), aLocation);
+                            CombatGroup cg = new CombatGroup(spy, MissionType.NONE, new List<SpyItem>(), aLocation);
                             bgrps.Add(new BattleGroup(MarkType.UNKNOWN, cg, null, new List<string>()));
                         }
                     }
@@ -988,7 +984,7 @@ namespace BattlegroupLib
             int attWound = 0;
             var def = cgDefender.Members[0];
             SpyItem attacker = cgAttacker.Members[0];
-            string mType = attacker.MissionValue == MissionType.ASSASSINATION ? "assassination" : "distract";
+            string mType = attacker.MissionValue == MissionType.ASSASSINATE ? "assassination" : "distract";
             cgAttacker.SetBusyStatus(true);
             cgDefender.SetBusyStatus(true);
             attacker.History.AddItem(new SpyHistoryItem(SpyHistoryItem.ActionType.CONVERSATION, Work.mTurn,
@@ -1006,17 +1002,17 @@ namespace BattlegroupLib
             // defender disengages after the third round.
             for (round = 0; round < 3; round++)
             {
-                var sideAtt = cgAttacker.GetLeader()?.SideValue ?? Side.NONE;
-                var sideDef = cgDefender.GetLeader()?.SideValue ?? Side.NONE;
+                var sideAtt = cgAttacker.GetLeader()?.SideValue ?? Side.UNKNOWN;
+                var sideDef = cgDefender.GetLeader()?.SideValue ?? Side.UNKNOWN;
                 int locationAdj = GetLocationAdjustment(cgAttacker.Loc, sideAtt, sideDef);
                 cgAttacker.Shoot(cgDefender, true, aMessages, ref defWound, locationAdj);
 
                 // The second clause is redundant. A defender returns fire whenever it is not
                 // travelling.
-                if (cgDefender.Mission != MissionType.TRAVEL || cgDefender.Mission == MissionType.SEDUCTION)
+                if (cgDefender.Mission != MissionType.TRAVEL || cgDefender.Mission == MissionType.SEDUCE)
                 {
-                    sideAtt = cgDefender.GetLeader()?.SideValue ?? Side.NONE;
-                    sideDef = cgAttacker.GetLeader()?.SideValue ?? Side.NONE;
+                    sideAtt = cgDefender.GetLeader()?.SideValue ?? Side.UNKNOWN;
+                    sideDef = cgAttacker.GetLeader()?.SideValue ?? Side.UNKNOWN;
                     locationAdj = GetLocationAdjustment(cgAttacker.Loc, sideAtt, sideDef);
                     cgDefender.Shoot(cgAttacker, false, aMessages, ref attWound, locationAdj);
                 }
@@ -1099,7 +1095,7 @@ namespace BattlegroupLib
             {
                 aMessages.Insert(0, "Called off (no leader)");
                 aMessages.Add("Seduction attempt on " + def.NameValue + " called off (no leader)");
-                return SeductionResults.SPY_NOT_USED;
+                return SeductionResults.FAIL;
             }
 
             List<SpyItem> offSupportL;
@@ -1138,7 +1134,7 @@ namespace BattlegroupLib
             // The penalty applies only to US-faction leaders against non-objectives, and only once
             // more than 6 seductions are counted. Each count above 6 costs 7 points. Example: a
             // count of 9 gives (9-6)*7 = 21 off the roll.
-            int seductionIncreasePenalty = seductionPenalty && faction == Faction.US ? (ColdWarSpyLib.Utility.Work.mSeductionsThisGame - 6) * 7 : 0;
+            int seductionIncreasePenalty = seductionPenalty && faction == Faction.DEMOCRACY ? (ColdWarSpyLib.Utility.Work.mSeductionsThisGame - 6) * 7 : 0;
 
             // Final roll is att plus a 0..99 roll, minus the repeat-seduction penalty. Bands: <=30
             // seducer shot, <=100 rejected, <=140 neutral, <=160 own side, above 160 neutral-gone.
@@ -1147,22 +1143,22 @@ namespace BattlegroupLib
             aAttacker.SetBusyStatus(true);
             aDefender.SetBusyStatus(true);
             aMessages.Add("Attack=" + att + ", roll=" + randomRange);
-            SeductionResults rslt = SeductionResults.SPY_NOT_USED;
+            SeductionResults rslt = SeductionResults.FAIL;
             if (result <= 30)
             {
-                rslt = SeductionResults.FAILED_ONE_LOST; // negative 
+                rslt = SeductionResults.SHOT; // negative 
             } else if (result <= 100)
             {
-                rslt = SeductionResults.FAILED_ONE_WOUNDED; // negative
+                rslt = SeductionResults.REJECTED; // negative
             } else if (result <= 140)
             {
-                rslt = SeductionResults.CONVERT_TO_NEUTRAL; // positive
+                rslt = SeductionResults.NEUTRAL; // positive
             } else if (result <= 160 )
             {
-                rslt = SeductionResults.CONVERT_TO_OWN_SIDE; // positive
+                rslt = SeductionResults.CONVERT; // positive
             } else
             {
-                rslt = SeductionResults.CONVERT_TO_NEUTRAL_GONE; // positive
+                rslt = SeductionResults.CONVERT_TEMP; // positive
             }
 
             return rslt;
@@ -1260,13 +1256,10 @@ namespace BattlegroupLib
             int offense = -1;
             foreach (SpyItem spy in aAttackers)
             {
-                if (spy.TargetIsSeducableByUs(aDefender) && (spy.OffReadiness + GetMemberBonus(spy, MissionType.SEDUCTION)) > offense)
+                if (spy.TargetIsSeducableByUs(aDefender) && (spy.OffReadiness + GetMemberBonus(spy, MissionType.SEDUCE)) > offense)
                 {
                     leader = spy;
-                    // The comparison includes the seduction bonus, but the stored best is only
-                    // OffReadiness. A later spy can win with a bonus-inclusive score that is lower
-                    // than the earlier leader's total. Leader choice is sensitive to member order.
-                    offense = spy.OffReadiness;
+                    offense = spy.OffReadiness + GetMemberBonus(spy, MissionType.SEDUCE);
                 }
             }
 
@@ -1284,7 +1277,7 @@ namespace BattlegroupLib
             {
                 aMessages.Insert(0, "Called off (no leader)");
                 aMessages.Add("Kidnap attempt on " + def.NameValue + " called off (no leader)");
-                return KidnapResults.SPY_NOT_USED;
+                return KidnapResults.FAIL;
             }
 
             List<SpyItem> offSupportL;
@@ -1315,18 +1308,18 @@ namespace BattlegroupLib
             aAttacker.SetBusyStatus(true);
             aDefender.SetBusyStatus(true);
             aMessages.Add("K Attack=" + att + ", roll=" + randomRange);
-            KidnapResults rslt = KidnapResults.SPY_NOT_USED;
+            KidnapResults rslt = KidnapResults.FAIL;
             if (result <= 30)
             {
-                rslt = KidnapResults.FAILED_ONE_LOST; // -ve
+                rslt = KidnapResults.SHOT; // -ve
             }
             else if (result <= 100)
             {
-                rslt = KidnapResults.KIDNAP_RANGE; // -ve
+                rslt = KidnapResults.GOTAWAY; // -ve
             }
             else
             {
-                rslt = KidnapResults.KIDNAPPED; // +ve
+                rslt = KidnapResults.SUCCESS; // +ve
             }
 
             // Stored on the defender so KidnapChanges can apply the side or removal effects after
@@ -1398,7 +1391,7 @@ namespace BattlegroupLib
             {
                 aMessages.Insert(0, "Called off (no leader)");
                 aMessages.Add("Wreck attempt on " + def.NameValue + " called off (no leader)");
-                return WreckResults.SPY_NOT_USED;
+                return WreckResults.FAIL;
             }
 
             List<SpyItem> offSupportL;
@@ -1419,24 +1412,24 @@ namespace BattlegroupLib
             aAttacker.SetBusyStatus(true);
             aDefender.SetBusyStatus(true);
             aMessages.Add("W Attack=" + att + ", roll=" + randomRange);
-            WreckResults rslt = WreckResults.SPY_NOT_USED;
+            WreckResults rslt = WreckResults.FAIL;
             if (result <= 30)
             {
-                rslt = WreckResults.FAILED_ONE_LOST; // -ve
+                rslt = WreckResults.SHOT; // -ve
             }
             else if (result <= 100)
             {
-                rslt = WreckResults.LOW_DAMAGE; // -ve
+                rslt = WreckResults.GOTAWAY; // -ve
                 // These two named targets can never be only lightly damaged. A mid-band roll still
                 // wrecks them.
                 if ( def.NameValue == "OPEC Expansion" || def.NameValue == "Delicate Reactor")
                 {
-                    rslt = WreckResults.HIGH_DAMAGE;
+                    rslt = WreckResults.SUCCESS;
                 }
             }
             else
             {
-                rslt = WreckResults.HIGH_DAMAGE; // +ve
+                rslt = WreckResults.SUCCESS; // +ve
             }
 
             def.WreckResultsValue = rslt;
@@ -1506,7 +1499,7 @@ namespace BattlegroupLib
             {
                 aMessages.Insert(0, "Called off (no leader)");
                 aMessages.Add("Investigation attempt on " + def.NameValue + " called off (no leader)");
-                return InvestigateResults.SPY_NOT_USED;
+                return InvestigateResults.FAIL;
             }
 
             List<SpyItem> offSupportL;
@@ -1532,24 +1525,24 @@ namespace BattlegroupLib
             aAttacker.SetBusyStatus(true);
             aDefender.SetBusyStatus(true);
             aMessages.Add("I Attack=" + att + ", roll=" + randomRange);
-            InvestigateResults rslt = InvestigateResults.SPY_NOT_USED;
+            InvestigateResults rslt = InvestigateResults.FAIL;
             // Bands: <=30 investigator shot, <=60 no effect, <=100 partial info, above 100 full
             // info.
             if (result <= 30)
             {
-                rslt = InvestigateResults.FAILED_ONE_LOST; // -ve
+                rslt = InvestigateResults.SHOT; // -ve
             }
             else if (result <= 60)
             {
-                rslt = InvestigateResults.NO_EFFECT; // -ve
+                rslt = InvestigateResults.NOEFFECT; // -ve
             }
             else if (result <= 100)
             {
-                rslt = InvestigateResults.PARTIAL_INFO; // +ve
+                rslt = InvestigateResults.PARTIAL; // +ve
             }
             else
             {
-                rslt = InvestigateResults.FULL_INFO; // +ve
+                rslt = InvestigateResults.SUCCESS; // +ve
             }
 
             def.InvestigateResultsValue = rslt;
@@ -1611,10 +1604,10 @@ namespace BattlegroupLib
         {
             // The leader's bonus counts four times and each supporter's once. Example: a leader
             // bonus of 6 and supporter bonuses of 2 and 4 give 24+2+4 = 30.
-            int sum = GetMemberBonus(leader, MissionType.SEDUCTION) * 4;
+            int sum = GetMemberBonus(leader, MissionType.SEDUCE) * 4;
             foreach (SpyItem spy in offSupportL)
             {
-                sum += GetMemberBonus(spy, MissionType.SEDUCTION);
+                sum += GetMemberBonus(spy, MissionType.SEDUCE);
             }
 
             return sum;
@@ -1657,10 +1650,10 @@ namespace BattlegroupLib
         public static int GetAssassinateSpecialLevelEquipAdj(SpyItem leader, List<SpyItem> offSupportL)
         {
             // Assassination weights the leader five times, where the other missions use four.
-            int sum = GetMemberBonus(leader, MissionType.ASSASSINATION) * 5;
+            int sum = GetMemberBonus(leader, MissionType.ASSASSINATE) * 5;
             foreach (SpyItem spy in offSupportL)
             {
-                sum += GetMemberBonus(spy, MissionType.ASSASSINATION);
+                sum += GetMemberBonus(spy, MissionType.ASSASSINATE);
             }
 
             return sum;
@@ -1694,7 +1687,7 @@ namespace BattlegroupLib
             int baseMemberBonus = (si.ExpLevel - 1) * 2;
             if ( si.Specialty == aMissionType )
             {
-                if (si.Specialty == MissionType.ASSASSINATION )
+                if (si.Specialty == MissionType.ASSASSINATE )
                 {
                     baseMemberBonus += 10;
                 }

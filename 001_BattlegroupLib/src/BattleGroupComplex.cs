@@ -1,8 +1,6 @@
 using ColdWarSpyLib;
 using NLog;
-using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Text;
 using WpfGameLib;
 using static WpfGameLib.IdLibrary;

@@ -1,7 +1,5 @@
 using NLog;
-using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Text;
 using WpfGameLib;
 using static WpfGameLib.IdLibrary;

@@ -36,7 +36,7 @@ namespace BattlegroupLib
             Target = null;
             Members = new List<SpyItem>();
             Loc = null;
-            Mission = SpyItem.MissionType.None;
+            Mission = SpyItem.MissionType.NONE;
             Priority = 0;
         }
 
@@ -249,13 +249,13 @@ namespace BattlegroupLib
                     // we learn Donovan Supports Von Hoffman even though Von Hoffman
                     // may not be in Opera anymore.
                     if (si.Target != Members[0].NameValue) continue;
-                    if (si.MissionValue != SpyItem.MissionType.Support) continue;
+                    if (si.MissionValue != SpyItem.MissionType.SUPPORT) continue;
                 }
                 else {
                     // can not support("set bomb")  yourself or
                     // can never support yourself
                     if (si.NameValue == Target.NameValue) continue;
-                    if (si.MissionValue != SpyItem.MissionType.Support) continue;
+                    if (si.MissionValue != SpyItem.MissionType.SUPPORT) continue;
                     // we've already established the leader does this mission, only add
                     // supporters the leader is ready to support.
                     if (si.OffReadiness < 1) continue;
@@ -313,7 +313,7 @@ namespace BattlegroupLib
             rslt.Add(aLeader);
             foreach (SpyItem si in aSpyL) {
                 if (si.IdValue == aLeader.IdValue) continue;
-                if (si.MissionValue != SpyItem.MissionType.Support) continue;
+                if (si.MissionValue != SpyItem.MissionType.SUPPORT) continue;
                 if (si.NameValue == aLeader.NameValue) continue;
                 // target has to be in our result group.
                 SpyItem target = rslt.Find( x=> x.NameValue == si.Target );
@@ -497,24 +497,24 @@ namespace BattlegroupLib
 
             SpyItem objective = aLoc.GetObjective();
 
-            List<SpyItem> demo = aLoc.Spies.GetFactionSpies(Utility.Faction.DM, false);
-            List<SpyItem> comm = aLoc.Spies.GetFactionSpies(Utility.Faction.COM, false);
+            List<SpyItem> demo = aLoc.Spies.GetFactionSpies(Utility.Faction.DEMOCRACY, false);
+            List<SpyItem> comm = aLoc.Spies.GetFactionSpies(Utility.Faction.COMMUNIST, false);
             if (aLoc.HasMadScientist())
             {
                 // all nations martial the same cause in a military incursion.
                 comm.AddRange(demo);
                 demo.Clear();
             }
-            List<SpyItem> nat = aLoc.Spies.GetFactionSpies(Utility.Faction.NAT, false);
+            List<SpyItem> nat = aLoc.Spies.GetFactionSpies(Utility.Faction.OTHER, false);
 
             // add objective first, so he shows up on top of team boxes in battle screen
-            if (objective != null) rslt.Add(new CombatGroup(null, SpyItem.MissionType.None, new List<SpyItem>() { objective}, aLoc));
+            if (objective != null) rslt.Add(new CombatGroup(null, SpyItem.MissionType.NONE, new List<SpyItem>() { objective}, aLoc));
 
             // This is destroy mission for combat_teams.  Revealing makes you target
             // this is delete for delete_teams try to kill nearly every body in the opera house.
-            BuildDeleteTeams(Utility.Faction.COM, rslt, comm, demo, nat, objective, aLoc);
-            BuildDeleteTeams(Utility.Faction.DM, rslt, demo, comm, nat, objective, aLoc);
-            BuildDeleteTeams(Utility.Faction.NAT, rslt, nat, comm, demo, objective, aLoc);
+            BuildDeleteTeams(Utility.Faction.COMMUNIST, rslt, comm, demo, nat, objective, aLoc);
+            BuildDeleteTeams(Utility.Faction.DEMOCRACY, rslt, demo, comm, nat, objective, aLoc);
+            BuildDeleteTeams(Utility.Faction.OTHER, rslt, nat, comm, demo, objective, aLoc);
 
             return rslt;
         }
@@ -545,7 +545,7 @@ namespace BattlegroupLib
             {
                 List<SpyItem> extractedTeam = ExtractTravelTeam(ourSpies);
                 if (extractedTeam == null) break; // done extracting teams
-                rslt.Add(new CombatGroup(null, SpyItem.MissionType.Travel, extractedTeam, aLoc));
+                rslt.Add(new CombatGroup(null, SpyItem.MissionType.TRAVEL, extractedTeam, aLoc));
             }
             return rslt;
         }
@@ -561,7 +561,7 @@ namespace BattlegroupLib
             for (int i = ourSpies.Count - 1; i >= 0; i--)
             {
                 SpyItem si = ourSpies[i];
-                if (si.MissionValue == SpyItem.MissionType.Travel)
+                if (si.MissionValue == SpyItem.MissionType.TRAVEL)
                 {
                     if (firstDest == null || si.Target == firstDest)
                     {
@@ -587,7 +587,7 @@ namespace BattlegroupLib
             {
                 List<SpyItem> extractedTeam = ExtractRemainingTeam(ourSpies);
                 if (extractedTeam == null) break; // done extracting teams
-                rslt.Add(new CombatGroup(null, SpyItem.MissionType.None, extractedTeam, aLoc));
+                rslt.Add(new CombatGroup(null, SpyItem.MissionType.NONE, extractedTeam, aLoc));
             }
             return rslt;
         }
@@ -650,7 +650,7 @@ namespace BattlegroupLib
                     {
                         // support targets should not matter much to group def/off, as long as they
                         // and their target are both aligned in the battle group.
-                        if (aPrimarySpies[kount].MissionValue == SpyItem.MissionType.Support &&
+                        if (aPrimarySpies[kount].MissionValue == SpyItem.MissionType.SUPPORT &&
                             aPrimarySpies[kount].Target == si.NameValue) 
                         {
                             team.Add(aPrimarySpies[kount]);
@@ -713,7 +713,7 @@ namespace BattlegroupLib
         {
             foreach (CombatGroup cg in grps)
             {
-                if (cg.Mission != SpyItem.MissionType.Guard) continue;
+                if (cg.Mission != SpyItem.MissionType.DEFEND) continue;
                 if (cg.Target.IdValue != target.IdValue) continue;
                 // A guard group is skipped when every living member has IsBusy of 2 or more.
                 if (cg.IsAllBusy(2)) continue;

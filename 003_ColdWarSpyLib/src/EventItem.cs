@@ -1,14 +1,10 @@
 using System;
-using System.Linq;
 using System.Text;
-using System.Diagnostics;      // StackTrace, StackFrame
-using System.Reflection;       // for MethodBase
 using System.IO;
 using System.Xml.Serialization;
 
 using NLog;
 using static WpfGameLib.IdLibrary;
-using WpfGameLib;
 
 
 namespace ColdWarSpyLib

@@ -912,6 +912,7 @@ namespace ColdWarSpyLib
                 + " allegiance!", System.Drawing.Brushes.Red, ResultBox.CenterState.NONE));
             spy.SideValue = spy.OrigSideValue;  // Return to original side
             spy.MissionValue = SpyItem.MissionType.NONE;  // Change back at home
+            spy.Target = "";
             return;
         }   // end of DoubleAgentBack
         //--------------------------------------------------------------------------------
@@ -1025,7 +1026,7 @@ namespace ColdWarSpyLib
             int ruleSetValue = Work.Variations.RuleSetValue;
             // The budget goes to the player of the spy's side as stored in the event, before rule
             // set 1 folds NATO into US and Warsaw Pact into SOVIET below.
-            Player aPlyr = Work.Players.GetSide(ei.SpyValue.SideValue);
+            PlayerItem aPlyr = Work.Players.GetSide(ei.SpyValue.SideValue);
             if (aPlyr != null)
                 aPlyr.AdjustBudget(100);
             aSummaryMsgs.Add(new ResultLine(ei.TextValue, ResultBox.CenterState.NONE));
@@ -1275,7 +1276,7 @@ namespace ColdWarSpyLib
                         return false;
                     }
                     SpyItem aNewSpy = EliminateRandomSpy(US, aCanvas);
-                    Player aPlyr = Work.Players.GetSide(US);
+                    PlayerItem aPlyr = Work.Players.GetSide(US);
                     if (aPlyr != null)
                         aPlyr.AdjustBudget(-100);
                     ei.TextValue = "Protest reduced our funding, so spy "
@@ -1284,7 +1285,7 @@ namespace ColdWarSpyLib
                 else if (spyName == "Budget Opposition Meeting")
                 {
                     SpyItem aNewSpy = EliminateRandomSpy(US, aCanvas);
-                    Player aPlyr = Work.Players.GetSide(US);
+                    PlayerItem aPlyr = Work.Players.GetSide(US);
                     if (aPlyr != null)
                         aPlyr.AdjustBudget(-100);
                     ei.TextValue = "Opposition reduced our funding, so spy "

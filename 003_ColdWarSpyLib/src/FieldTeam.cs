@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using System.Xml.Serialization;
-using static Utility;
+using static ColdWarSpyLib.Utility;
 using WpfGameLib;
 using static WpfGameLib.IdLibrary;
 

@@ -1,19 +1,14 @@
 using System;
 using System.IO;
 
-using Utility = CommonLib.Utility;
-using CommonLib;
 using System.Xml.Serialization;
 using System.Collections;
-using System.Windows.Controls;
 
 using Logger = NLog.Logger;
 using LogManager = NLog.LogManager;
-using Faction = CommonLib.Utility.Faction;
-using NLog;
+using Faction = ColdWarSpyLib.Utility.Faction;
 using RectCanvas = WpfGameLib.RectCanvas;
 using IdLibrary = WpfGameLib.IdLibrary;
-using WpfGameLib;
 
 using System.Collections.Generic;
 using System.Text;

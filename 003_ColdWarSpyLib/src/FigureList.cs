@@ -5,7 +5,7 @@ using System.IO;
 using System.Text;
 using System.Xml.Serialization;
 using NLog;
-using WpfGameLib.IdLibrary;
+using static WpfGameLib.IdLibrary;
 
 namespace ColdWarSpyLib
 {

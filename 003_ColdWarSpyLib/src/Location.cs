@@ -1,17 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using System.Xml.Serialization;
 using WpfGameLib;
-using NLog;
-using System.Windows.Forms;
 using CommonLib;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using WpfGameLib.IdLibrary;
+using static WpfGameLib.IdLibrary;
 
 namespace ColdWarSpyLib
 {
@@ -316,11 +313,11 @@ namespace ColdWarSpyLib
         }
         public  SpyList GetUnidentifiedSpies()
         {
-            // The new list holds the same agent objects, those identified below SECONDARY.
+            // The new list holds the same agent objects, those identified below PARTIAL.
             SpyList retval = new SpyList();
             foreach (var si in Spies.TheListValue)
             {
-                if (si.IdentLevel < SpyItem.IdentificationLevel.SECONDARY)
+                if (si.IdentLevel < SpyItem.IdentificationLevel.PARTIAL)
                 {
                     retval.TheListValue.Add(si);
                 }
@@ -495,7 +492,7 @@ namespace ColdWarSpyLib
         // improve readiness and offense of the spies here
         public void ImproveReadiness()
         {
-            foreach (var spy in Spies)
+            foreach (SpyItem spy in Spies)
             {
                 // && binds tighter than ||, so an agent on a SUPPORT mission gains offence even
                 // when busy, while attack missions gain only when IsBusy is below 1.
@@ -657,14 +654,14 @@ namespace ColdWarSpyLib
 			{
 				return;
 			}
-			foreach (var team in mTeams)
+			foreach (FieldTeam team in mTeams)
 			{
 				// same loc but the occupant has changed - remove unless spy here
 				team.FillExistingSprite(aCanvas, this, newteams, mTeams);
 			}
 			mTeams = newteams;
 			// new, so all moved
-			foreach (var team in mTeams)
+			foreach (FieldTeam team in mTeams)
 			{
 				team.FillNewSprite(aCanvas, this, mTeams);
 			}
@@ -901,7 +898,7 @@ namespace ColdWarSpyLib
 				commscore = (sovspies.GetCount() * 15) + (wpspies.GetCount() * 15);
 				demscore = (usspies.GetCount() * 15) + (natospies.GetCount() * 15);
 			}
-			else if (fact == Utility.Faction.DEMOCRATIC)
+			else if (fact == Utility.Faction.DEMOCRACY)
 			{
 				demscore = (sovspies.GetCount() * 15) + (wpspies.GetCount() * 15);
 				commscore = (usspies.GetCount() * 15) + (natospies.GetCount() * 15);

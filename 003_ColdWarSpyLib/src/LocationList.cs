@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Windows.Controls;
 using System.Xml.Serialization;
 
-using NLog;
 
 using CommonLib;
 using WpfGameLib;

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Windows;
 using CommonLib;
 using NLog;
-using Utility = ColdWarSpyLib.Utility;
 using Side = ColdWarSpyLib.Utility.Side;
 
 namespace ColdWarSpyLib
@@ -58,9 +56,10 @@ namespace ColdWarSpyLib
          w.Locations.MakeLocationsSpyless();
          w.Victory = new VictoryCondition();
          w.Variations = VariationList.CreateVariationsByGameNumber();
-         // This must be set before spies or events are created. VariationIdent, the rule-set
-         // checks and the name exclusions all read Utility.Work rather than w.
+         // These must be set before spies or events are created. VariationIdent, the rule-set
+         // checks and the name exclusions (event names too) all read Utility.Work rather than w.
          Utility.Work.Variations = w.Variations;
+         Utility.Work.Events = w.Events;
 
          AddStartingSpies(w.Locations, w.Victory);
          int lastTurn = AddEvents(w.Locations, w.Events);

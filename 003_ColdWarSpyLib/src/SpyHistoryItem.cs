@@ -25,7 +25,9 @@ namespace ColdWarSpyLib
         {
             CREATE,
             MOVE,
-            ACTION
+            ACTION,
+            CONVERSATION,
+            HasBeenTargeted
         };
         private ActionType mType;
         public ActionType TypeValue { get { return mType; } set { mType = value; } }
@@ -51,7 +53,7 @@ namespace ColdWarSpyLib
             Reset();
         }
 
-        public SpyHistoryItem(ActionType aType, int aTurn, string aDescription, string atbd)
+        public SpyHistoryItem(ActionType aType, int aTurn, string aDescription, string atbd = null)
         {
             Set(aType, aTurn, aDescription, atbd);
         }

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
@@ -213,12 +212,10 @@ namespace ColdWarSpyLib
 		{
             int setId = aItem.IdValue;
 
-            // HitPoints and Resistance are passed in the max slots, so the clone's maximum is the
-            // source's current value. For example, a source at 60/100 HP becomes 60/60 here, and
-            // GetHpCategoryString then reports it as Healthy.
             SetCommon(setId, aItem.NameValue, aItem.PublicNameValue, aItem.History, aItem.Vulnerables, aItem.GenderValue, aItem.Specialty, aItem.ExpLevel, aItem.ExpPoints, aItem.UnType, aItem.FigureName, aItem.PublicFigureName,
                 aItem.SideValue, aItem.OrigSideValue, aItem.MissionValue, aItem.Target, aPt, aItem.HitPoints, aItem.Resistance, aItem.IdentLevel, aItem.OffReadiness, aItem.DefReadiness, 
                 aItem.SeductionResultsValue, aItem.KidnapResultsValue, aItem.WreckResultsValue, aItem.InvestigateResultsValue);
+            MaxHitPoints = aItem.MaxHitPoints; MaxResistance = aItem.MaxResistance;
 
             bool basicPic = false;
 			bool hpOnly = false;
@@ -1129,9 +1126,9 @@ namespace ColdWarSpyLib
 
         public bool IsMissionLeader()
         {
-            // SUPPORT, ASSASSINATE, TRAVEL and ORDER are not leading missions.
+            // SUPPORT, TRAVEL and ORDER are not leading missions.
             return ((mMission == MissionType.NONE) || (mMission == MissionType.DEFEND) || (mMission == MissionType.KIDNAP) || (mMission == SpyItem.MissionType.SEDUCE) ||
-                (mMission == MissionType.DISTRACT) || (mMission == MissionType.INVESTIGATE) || (mMission == MissionType.WRECK));
+                (mMission == MissionType.ASSASSINATE) || (mMission == MissionType.DISTRACT) || (mMission == MissionType.INVESTIGATE) || (mMission == MissionType.WRECK));
         }
 
         private bool IsNeutralOrEnemy(SpyItem aTarget)

@@ -863,10 +863,10 @@ namespace ColdWarSpyLib
             SpyList sl = new SpyList();
             foreach (SpyItem si in mTheList)
             {
-                if (si.UnType == SpyItem.UnitType.NORM)
+                if (si.UnType == SpyItem.UnitType.AGENT)
                 {
                     // Ordered allies are skipped before the side test, so aIncludeOrdered only
-                    // matters for spies of type NORM.
+                    // matters for spies of type AGENT.
                     if (!aIncludeOrdered && si.OrderedAlly)
                     {
                         continue;
@@ -894,7 +894,7 @@ namespace ColdWarSpyLib
             foreach (SpyItem si in mTheList)
             {
                 // Skip normal spies.
-                if (si.UnType == SpyItem.UnitType.NORM)
+                if (si.UnType == SpyItem.UnitType.AGENT)
                 {
                     continue;
                 }
@@ -902,14 +902,14 @@ namespace ColdWarSpyLib
                 // Filter relative to requested faction.
                 if (aFaction == null)
                 {
-                    // A null faction returns every non-NORM spy, regardless of alignment.
+                    // A null faction returns every non-AGENT spy, regardless of alignment.
                     sl.mTheList.Add(si);
                 }
                 else
                 {
                     switch (aFaction)
                     {
-                        case Utility.Faction.DEMOCRATIC:
+                        case Utility.Faction.DEMOCRACY:
                             if (si.IsDemocratic())
                             {
                                 sl.mTheList.Add(si);
@@ -923,9 +923,9 @@ namespace ColdWarSpyLib
                             }
                             break;
 
-                        // Any faction value other than the two named ones is treated like NONE.
+                        // Any faction value other than the two named ones is treated like OTHER.
                         default:
-                        case Utility.Faction.NONE:
+                        case Utility.Faction.OTHER:
                             // None-aligned objectives: not democratic nor communist.
                             if (!si.IsCommunist() && !si.IsDemocratic())
                             {
@@ -1012,22 +1012,22 @@ namespace ColdWarSpyLib
             {
                 switch (aFaction)
                 {
-                    case Utility.Faction.DEMOCRATIC:
-                        if (si.IsDemocratic() && (si.UnType == SpyItem.UnitType.NORM))
+                    case Utility.Faction.DEMOCRACY:
+                        if (si.IsDemocratic() && (si.UnType == SpyItem.UnitType.AGENT))
                         {
                             sl.mTheList.Add(si);
                         }
                         break;
 
                     case Utility.Faction.COMMUNIST:
-                        if (si.IsCommunist() && (si.UnType == SpyItem.UnitType.NORM))
+                        if (si.IsCommunist() && (si.UnType == SpyItem.UnitType.AGENT))
                         {
                             sl.mTheList.Add(si);
                         }
                         break;
 
                     default:
-                    case Utility.Faction.NONE:
+                    case Utility.Faction.OTHER:
                         // None-aligned spies are neither democratic nor communist.
                         if (!si.IsCommunist() && !si.IsDemocratic())
                         {
@@ -1272,11 +1272,11 @@ namespace ColdWarSpyLib
                         wp++;
                         break;
 
-                    // FRIENDLY, PRG and any side not named above are all counted under "Other", so
+                    // OTHER, UNKNOWN and any side not named above are all counted under "Other", so
                     // every spy is counted once.
                     default:
-                    case Utility.Side.FRIENDLY:
-                    case Utility.Side.PRG:
+                    case Utility.Side.OTHER:
+                    case Utility.Side.UNKNOWN:
                         ukos++;
                         break;
                 }

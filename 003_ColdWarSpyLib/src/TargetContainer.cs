@@ -1,16 +1,3 @@
-using CommonLib.Events;
-using CommonLib.Commands;
-using CommonLib.Combat;
-using CommonLib.Environment;
-using CommonLib.Entity;
-using CommonLib;
-using System.Xml.Serialization;
-using System.Security.Principal;
-using CommonLib.Commands.CommandTypes;
-using ColdWarSpyLib.Game;
-using ColdWarSpyLib.EntityLib;
-using ColdWarSpyLib.EntityLib.People;
-
 namespace ColdWarSpyLib
 {
     /// <summary>

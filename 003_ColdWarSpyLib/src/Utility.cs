@@ -1,20 +1,14 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Text;
-using System.Collections;
 using System.Windows.Shapes;
 using System.Windows;
-using System.Windows.Controls;
 
 using WpfGameLib;
 using System.Windows.Media;
 
 using NLog;
 using CommonLib;
-using System.Security;
 using System.Security.Cryptography;
-using System.Windows.Media.Animation;
 
 namespace ColdWarSpyLib
 	{

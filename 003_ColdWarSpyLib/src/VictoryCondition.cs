@@ -1,14 +1,10 @@
 using CommonLib;
-using NLog;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Xml.Serialization;
-using WpfGameLib;
-using static WpfGameLib.FlowControl;
 using static ColdWarSpyLib.SpyItem;
 using static ColdWarSpyLib.Utility;
-using static CommonLib.ResultBox;
 
 namespace ColdWarSpyLib
 {
@@ -75,7 +71,7 @@ namespace ColdWarSpyLib
         {
             switch(aSpy.UnType)
             {
-                case UnitType.UNIT:
+                case UnitType.AGENT:
                     // Flags are checked in priority order: seduced, then kidnapped, then
                     // investigated, then wrecked. With no flag set the unit counts as
                     // assassinated.
@@ -268,7 +264,7 @@ namespace ColdWarSpyLib
             SpyItem colObj = RandomGame.AddObjectiveEvent(locations, aEvents, mColKey, Side.SOVIET, "objective04", Gender.FEMALE,
                                 MissionType.NONE, 1, aTurn + 1, "Athens",
                                 "Kidnap", "Our Greek Actress is confirmed to be a KGB Collaborator. Bring her in!", IdentificationLevel.PARTIAL);
-            RandomGame.AddSpyEvent(locations, aEvents, aTurn + 2, "Bellomir", RandomGame.GetRandomMaleName(locations), "man02", "genericmale", Gender.MALE,
+            RandomGame.AddSpyEvent(locations, aEvents, aTurn + 2, "Bellomir", RandomGame.GetRandomMaleName(locations, null), "man02", "genericmale", Gender.MALE,
                                     Side.SOVIET, Side.SOVIET, 1, MissionType.NONE, RandomGame.VariationIdent(IdentificationLevel.PARTIAL), "Athens",
                                     "Our collaborator now has a bodyguard.", mColKey);
             EventItem ev = new EventItem(EventItem.EType.REMOVE_OBJECTIVE,
@@ -310,7 +306,7 @@ namespace ColdWarSpyLib
         {
             aMessages.Add(new ResultLine("Budget went my way. Now I can pay everybody and replace losses.", System.Drawing.Brushes.Green));
 
-            SpyPlayer us = Work.Players.GetSide(Side.US);
+            PlayerItem us = Work.Players.GetSide(Side.US);
             // With no US player, only the message is added.
             if(us != null) { us.CreateBudget(Work.Locations); }
         }

@@ -1,5 +1,4 @@
 using System;
-using WpfGameLib;
 
 namespace ColdWarSpyLib {
     /// <summary>
@@ -13,7 +12,7 @@ namespace ColdWarSpyLib {
         /// <summary>
         /// Constructor
         /// </summary>
-        public WaitStateWithArg(Utility.WaitState aCurrentState, object aArg) {
+        public WaitStateWithArg(Utility.WaitState aCurrentState, object aArg = null) {
             CurrentState = aCurrentState;
             // NextState always starts as END_CHECKS, and callers change it when more steps follow.
             NextState = Utility.WaitState.END_CHECKS;

@@ -1,9 +1,8 @@
-using CommonLib.Collections;
 using NLog;
 using System;
 using System.IO;
 using System.Xml.Serialization;
-using WpfGameLib.IdLibrary;
+using static WpfGameLib.IdLibrary;
 
 namespace ColdWarSpyLib {
     /// <summary>
