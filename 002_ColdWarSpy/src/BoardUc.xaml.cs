@@ -1,12 +1,11 @@
+#nullable enable
 using ColdWarSpyLib;
 using BattlegroupLib;
 using NLog;
 using System;
 using System.Collections.Generic;
-using System.Security.Policy;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
@@ -146,7 +145,7 @@ namespace ColdWarSpy
             {
                 // Own side or orderable allied spies open the mission dialog unless they are
                 // objectives. Every other spy, objectives included, shows its card instead.
-                if (spy.SideValue == ColdWarSpyLib.Utility.Side.Democratic || spy.IsOrderableAlly())
+                if (spy.SideValue == ColdWarSpyLib.Utility.Side.US || spy.IsOrderableAlly())
                 {
                     if (!spy.IsObjective())
                      {
@@ -176,9 +175,9 @@ namespace ColdWarSpy
 
         private void MissionUpdate(RectCanvas gc, Location loc)
         {
-            loc.ResetInvalidSpies();
-            List<BattleGroup> grps = BattleGroup.SetupBattleGroups(loc);
-            MissionSetupWindow dlg = new MissionSetupWindow(loc, grps);
+            loc.ResetInvalidSpies(false, false);
+            List<BattleGroup> grps = BattleGroup.SetupBattleGroups(loc, false, false);
+            MissionSetupWindow dlg = new MissionSetupWindow(loc, grps, false, false);
             dlg.CenterInScreen();
             // Scrolling is paused while the modal dialog runs, so the map stays put under the
             // dialog. It is turned back on only after the sprites have been rebuilt.
@@ -211,12 +210,12 @@ namespace ColdWarSpy
                 return;
             }
 
-            loc.ResetInvalidSpies();
-            List<BattleGroup> grps = BattleGroup.SetupBattleGroups(loc);
+            loc.ResetInvalidSpies(false, false);
+            List<BattleGroup> grps = BattleGroup.SetupBattleGroups(loc, false, false);
             // Opening from a field team limits the mission to battle groups led by that team's
             // leader.
             ReduceBgToThisTeam(grps, aFt);
-            MissionSetupWindow dlg = new MissionSetupWindow(loc, grps);
+            MissionSetupWindow dlg = new MissionSetupWindow(loc, grps, false, false);
             dlg.CenterInScreen();
             EnableScroll = false;
 
@@ -486,7 +485,7 @@ namespace ColdWarSpy
         public void TeleportSpy(Location aFromLoc , Location aToLoc, SpyItem aSpy)
         {
             aSpy.RemovedKilledSpy(gc, aFromLoc);
-            aSpy.MissionValue = MissionType.Resting;
+            aSpy.MissionValue = MissionType.NONE;
             aSpy.OffReadiness = 0;
             aToLoc.AddExistingSpy(gc, aSpy, true);
             // If no shape with the spy's tagged name is on the canvas after the move, its

@@ -1,5 +1,4 @@
 namespace ColdWarSpy {
-	using System.Windows;
 	using System.Windows.Controls;
 	using System.Windows.Media;
 	using System.Windows.Shapes;
@@ -22,7 +21,7 @@ namespace ColdWarSpy {
         /// </summary>
         public void Set (SpyItem aSpy) {
             string identFigure = aSpy.GetIdentFigure();
-            string identSide = aSpy.GetIdentSide();
+            Utility.Side identSide = aSpy.GetIdentSide();
             Grid pGrid = SpyItem.CreateSpyStatGrid(aSpy, false, true, false, false);
 
             string sid = "spy_" + aSpy.IdValue;
@@ -40,19 +39,19 @@ namespace ColdWarSpy {
             // Colour runs from dark red for a rumour to green once confirmed; any other level
             // falls to plain red.
             switch (aSpy.IdentLevel) {
-                case SpyItem.IdentificationLevel.RUMOR:
+                case SpyItem.IdentificationLevel.PARTIAL:
                 identLabel.Foreground = Brushes.DarkRed;
                 break;
 
-                case SpyItem.IdentificationLevel.SUGGESTED:
+                case SpyItem.IdentificationLevel.MODERATELY:
                 identLabel.Foreground = Brushes.Brown;
                 break;
 
-                case SpyItem.IdentificationLevel.STRONG:
+                case SpyItem.IdentificationLevel.MOSTLY:
                 identLabel.Foreground = Brushes.DarkGoldenrod;
                 break;
 
-                case SpyItem.IdentificationLevel.CONFIRMED:
+                case SpyItem.IdentificationLevel.FULLY:
                 identLabel.Foreground = Brushes.Green;
                 break;
 

@@ -1,7 +1,5 @@
 namespace ColdWarSpy {
 	using System.Windows;
-	using System.Windows.Controls;
-	using System.Windows.Controls.Primitives;
     using ColdWarSpyLib;
 
     public partial class CardWindow : Window {

@@ -1,5 +1,4 @@
 namespace ColdWarSpy {
-	using System;
 	using System.Collections.Generic;
 	using System.Linq;
 	using System.Windows;
@@ -66,7 +65,7 @@ namespace ColdWarSpy {
 			TargetContainer tc = GetCurrentTarget();
 			// Ally is ordered only once per game: the global flag removes Ally from every spy's
 			// mission list, and the spy flag gives a non-democratic spy the full mission list.
-			if (mt == SpyItem.MissionType.Ally) {
+			if (mt == SpyItem.MissionType.ORDER) {
 				Utility.Work.mOrderedAlly = true;
 				si.OrderedAlly = true;
 			}
@@ -85,7 +84,7 @@ namespace ColdWarSpy {
 			IgnoreEvents = false;
 			// After Ally the window stays open so the spy, now with the full mission list, can
 			// also be given a mission.
-			if (mt != SpyItem.MissionType.Ally) {
+			if (mt != SpyItem.MissionType.ORDER) {
 				this.Close();
 			}
 		}
@@ -120,16 +119,16 @@ namespace ColdWarSpy {
 		}
 
 		/// <summary>
-		/// Shows Orders only when a spy is selected, a target exists unless the mission is Special
-		/// or Ally, the choice differs from the spy's current orders and the spy accepts it as
+		/// Shows Orders only when a spy is selected, a target exists unless the mission is NONE
+		/// or ORDER, the choice differs from the spy's current orders and the spy accepts it as
 		/// valid.
 		/// </summary>
 		private void SetOrdersVisibility(SpyItem spy,
 						 SpyItem.MissionType mt,
 						 TargetContainer tc) {
 			if (spy == null ||
-				(tc == null && mt != SpyItem.MissionType.Special
-					&& mt != SpyItem.MissionType.Ally)) {
+				(tc == null && mt != SpyItem.MissionType.NONE
+					&& mt != SpyItem.MissionType.ORDER)) {
 				ordersBtn.Visibility = Visibility.Hidden;
 				return;
 			}
@@ -170,12 +169,12 @@ namespace ColdWarSpy {
 		}
 
 		/// <summary>
-		/// Returns the mission type if valid, otherwise MissionType.Special.
+		/// Returns the mission type if valid, otherwise MissionType.NONE.
 		/// </summary>
 		public SpyItem.MissionType GetCurrentMission() {
 			int i = MissionsLb.SelectedIndex;
 			if (i < 0 || i >= mMissions.Count) {
-				return SpyItem.MissionType.Special;
+				return SpyItem.MissionType.NONE;
 			}
 			return mMissions[i];
 		}
@@ -218,7 +217,7 @@ namespace ColdWarSpy {
 		/// Creates and returns a listboxitem for spy listbox. Uses SpyItem as tag.
 		/// </summary>
 		private ListBoxItem CreateSpyLbi(SpyItem si) {
-			SolidColorBrush back = Utility.GetSideBrush(si.SideValue);
+			Brush back = Utility.GetSideBrush(si.SideValue);
 			return new ListBoxItem() {
 				Content = new CardControl(si),
 				VerticalContentAlignment = VerticalAlignment.Stretch,
@@ -239,54 +238,54 @@ namespace ColdWarSpy {
 			if (aSpy == null) {
 				return;
 			}
-			// Objectives can only carry the Special mission.
+			// Objectives can only carry the NONE mission.
 			if (aSpy.IsObjective()) {
-				MissionsLb.Items.Add(SpyItem.MissionType.Special.ToString());
-				mMissions.Add(SpyItem.MissionType.Special);
+				MissionsLb.Items.Add(SpyItem.MissionType.NONE.ToString());
+				mMissions.Add(SpyItem.MissionType.NONE);
 				MissionsLb.SelectedIndex = 0;
 				return;
 			}
 
-			// Non-democratic spies keep their current mission; a neutral may also be offered Ally
+			// Non-US spies keep their current mission; a NATO spy may also be offered ORDER
 			// while no Ally has been ordered this game.
-			if (aSpy.SideValue != Utility.Side.Democratic && !aSpy.OrderedAlly) {
+			if (aSpy.SideValue != Utility.Side.US && !aSpy.OrderedAlly) {
 				MissionsLb.Items.Add(aSpy.MissionValue.ToString());
 				mMissions.Add(aSpy.MissionValue);
-				if (aSpy.SideValue == Utility.Side.Neutral && !Utility.Work.mOrderedAlly) {
-					MissionsLb.Items.Add(SpyItem.MissionType.Ally.ToString());
-					mMissions.Add(SpyItem.MissionType.Ally);
+				if (aSpy.SideValue == Utility.Side.NATO && !Utility.Work.mOrderedAlly) {
+					MissionsLb.Items.Add(SpyItem.MissionType.ORDER.ToString());
+					mMissions.Add(SpyItem.MissionType.ORDER);
 				}
 				MissionsLb.SelectedIndex = 0;
 				return;
 			}
 
-			// Democratic spies choose from all mission types, less those barred by game number or
-			// rule set; Hide is never offered here.
+			// US spies choose from all mission types, less those barred by game number or
+			// rule set; DEFEND is never offered here.
 			List<SpyItem.MissionType> allMissions = Utility.GetValues<SpyItem.MissionType>().ToList();
 			int gameNumber = Utility.Work.Variations.GameNumberValue;
 			int ruleSet = Utility.Work.Variations.RuleSetValue;
 			for (int i = 0; i < allMissions.Count; i++) {
 				SpyItem.MissionType mt = allMissions[i];
-				if (gameNumber == 2 && mt == SpyItem.MissionType.FreeSpy) {
+				if (gameNumber == 2 && mt == SpyItem.MissionType.INVESTIGATE) {
 					continue;
 				}
-				if (ruleSet == 1 && (mt == SpyItem.MissionType.Mole ||
-					mt == SpyItem.MissionType.Replicate || mt == SpyItem.MissionType.FreeSpy ||
-					mt == SpyItem.MissionType.Cooperate)) {
+				if (ruleSet == 1 && (mt == SpyItem.MissionType.KIDNAP ||
+					mt == SpyItem.MissionType.DISTRACT || mt == SpyItem.MissionType.INVESTIGATE ||
+					mt == SpyItem.MissionType.WRECK)) {
 					continue;
-				} else if (ruleSet == 2 && mt == SpyItem.MissionType.Cooperate) {
-					continue;
-				}
-				if (ruleSet == 3 && mt == SpyItem.MissionType.Cooperate) {
+				} else if (ruleSet == 2 && mt == SpyItem.MissionType.WRECK) {
 					continue;
 				}
-				if (mt == SpyItem.MissionType.Hide) {
+				if (ruleSet == 3 && mt == SpyItem.MissionType.WRECK) {
 					continue;
 				}
-				if (mt == SpyItem.MissionType.Ally && Utility.Work.mOrderedAlly) {
+				if (mt == SpyItem.MissionType.DEFEND) {
 					continue;
 				}
-				if (mt == SpyItem.MissionType.Ally && aSpy.SideValue != Utility.Side.Neutral) {
+				if (mt == SpyItem.MissionType.ORDER && Utility.Work.mOrderedAlly) {
+					continue;
+				}
+				if (mt == SpyItem.MissionType.ORDER && aSpy.SideValue != Utility.Side.NATO) {
 					continue;
 				}
 				MissionsLb.Items.Add(mt.ToString());
@@ -317,11 +316,11 @@ namespace ColdWarSpy {
 		private void LoadTargetListBox(SpyItem aSpy, SpyItem.MissionType aMType) {
 			TargetLb.Items.Clear();
 			mTargets = new List<TargetContainer>();
-			// Ally takes no target and Travel targets cities instead of spies.
-			if (aSpy == null || aMType == SpyItem.MissionType.Ally) {
+			// ORDER takes no target and TRAVEL targets cities instead of spies.
+			if (aSpy == null || aMType == SpyItem.MissionType.ORDER) {
 				return;
 			}
-			if (aMType == SpyItem.MissionType.Travel) {
+			if (aMType == SpyItem.MissionType.TRAVEL) {
 				LoadTravelChoices(aSpy);
 				return;
 			}
@@ -344,10 +343,10 @@ namespace ColdWarSpy {
 		/// <param name="spy">The target, or potential target.</param>
 		private void LoadTargetChoice(SpyItem aSpy, SpyItem.MissionType aMType, SpyItem spy) {
 			string spyIdName = spy.GetIdentName();
-			// A spy may target itself only for Hide or Special.
+			// A spy may target itself only for DEFEND or NONE.
 			if (spy.NameValue == aSpy.NameValue
-				&& aMType != SpyItem.MissionType.Hide
-				&& aMType != SpyItem.MissionType.Special) { // Spy can't target self
+				&& aMType != SpyItem.MissionType.DEFEND
+				&& aMType != SpyItem.MissionType.NONE) { // Spy can't target self
 				return;
 			}
 			// Non-democratic spies are offered only their current target.
@@ -360,9 +359,9 @@ namespace ColdWarSpy {
 			if (!aSpy.IsMissionValid(aMType, tc, hasMadScientist)) {
 				return;
 			}
-			// Influence lists the target's current mission so the player sees what is being
+			// SUPPORT lists the target's current mission so the player sees what is being
 			// changed.
-			if (aMType == SpyItem.MissionType.Influence) {
+			if (aMType == SpyItem.MissionType.SUPPORT) {
 				TargetLb.Items.Add(spy.NameValue + "  ---  Mission " + spy.GetMissionString());
 			} else {
 				TargetLb.Items.Add(spyIdName);

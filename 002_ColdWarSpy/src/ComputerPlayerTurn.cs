@@ -1,7 +1,6 @@
 using System;
 using ColdWarSpyLib;
 using NLog;
-using WpfGameLib;
 using static ColdWarSpyLib.Utility;
 
 namespace ColdWarSpy
@@ -38,8 +37,8 @@ namespace ColdWarSpy
             // This fills the three lists for this city and side. The objective passed in is the
             // one found above.
             LoadAgentList(aLoc, aSide, out friendlyL, out alliedL, out enemyL, objective, isMadSci);
-            Utility.Faction ourF = aSide.SideToFaction();
-            Utility.Side alliedSide = aSide.SideToAlliedSide();
+            Utility.Faction ourF = SideToFaction(aSide);
+            Utility.Side alliedSide = SideToAlliedSide(aSide);
             // With no agents of our own in this city, there is nobody to give orders to.
             if (friendlyL.GetCount() < 1) return;
 
@@ -95,7 +94,7 @@ namespace ColdWarSpy
             // mission assignment.
             foreach (SpyItem item in friendlyL)
             {
-                if (item.MissionValue == SpyItem.MissionType.NOMISSION
+                if (item.MissionValue == SpyItem.MissionType.NONE
                     && spareCount > 0)
                 {
                     this.TravelOtherCity(aLoc, item);
@@ -240,7 +239,8 @@ namespace ColdWarSpy
                             // mission lets MoveOffExcess send them away later this round.
                             if (spy.NameValue.Contains("Explosive"))
                             {
-                                spy.MissionValue = SpyItem.MissionType.NOMISSION;
+                                spy.MissionValue = SpyItem.MissionType.NONE;
+                                spy.Target = "";
                                 // we'll let move off excess move him
                             }
                             else
@@ -307,7 +307,7 @@ namespace ColdWarSpy
                 }
                 if (vul.Count < 2)
                 {
-                    return SpyItem.MissionType.ATTACK;
+                    return SpyItem.MissionType.ASSASSINATE;
                 }
                 else
                 {
@@ -346,9 +346,9 @@ namespace ColdWarSpy
             var mtypeL = new System.Collections.Generic.List<VulItem>();
             foreach (SpyItem.Vulnerability v in aTarget.Vulnerables)
             {
-                if (v == SpyItem.Vulnerability.INEXPERIENCED
-                    || v == SpyItem.Vulnerability.ALCOHOLIC
-                    || v == SpyItem.Vulnerability.KEENLOVE)
+                if (v == SpyItem.Vulnerability.SEDUCTION_BY_MALE
+                    || v == SpyItem.Vulnerability.SEDUCTION_BY_FEMALE
+                    || v == SpyItem.Vulnerability.SEDUCTION_BY_BOTH)
                 {
                     if (mtypeL.Find(x => x.MType == SpyItem.MissionType.SEDUCE) == null)
                     {
@@ -357,25 +357,25 @@ namespace ColdWarSpy
                     }
                     continue;
                 }
-                if (v == SpyItem.Vulnerability.OVERCONFIDENT)
+                if (v == SpyItem.Vulnerability.ASSASSINATION)
                 {
-                    mtypeL.Add(new VulItem() { MType = SpyItem.MissionType.ATTACK,
+                    mtypeL.Add(new VulItem() { MType = SpyItem.MissionType.ASSASSINATE,
                         Score = Utility.rnd.Next(100) });
                     continue;
                 }
-                if (v == SpyItem.Vulnerability.AVARICIOUS)
+                if (v == SpyItem.Vulnerability.KIDNAPPING)
                 {
                     mtypeL.Add(new VulItem() { MType = SpyItem.MissionType.KIDNAP,
                         Score = Utility.rnd.Next(50) });
                     continue;
                 }
-                if (v == SpyItem.Vulnerability.ACCIDENTPRONE)
+                if (v == SpyItem.Vulnerability.WRECKING)
                 {
                     mtypeL.Add(new VulItem() { MType = SpyItem.MissionType.WRECK,
                         Score = Utility.rnd.Next(50) });
                     continue;
                 }
-                if (v == SpyItem.Vulnerability.BRITTLE)
+                if (v == SpyItem.Vulnerability.INVESTIGATION)
                 {
                     mtypeL.Add(new VulItem() { MType = SpyItem.MissionType.INVESTIGATE,
                         Score = Utility.rnd.Next(20) });
@@ -435,7 +435,7 @@ namespace ColdWarSpy
             // Field teams are sorted smallest first, so the weakest teams get support before the
             // free agents run out.
             var ftL = FieldTeam.BuildFieldTeams(aLoc);
-            ftL.ReduceToFactionAttack(aSide.SideToFaction(), aIsMadSci);
+            ftL.ReduceToFactionAttack(SideToFaction(aSide), aIsMadSci);
 
             ftL.SortByAscendingCount();
             // A team can have up to three members when there is an objective, and two otherwise.
@@ -467,7 +467,7 @@ namespace ColdWarSpy
 
         private void TravelOtherCity(Location aLoc, SpyItem aSpy)
         {
-			aSpy.SideValue.SideToFaction();
+			SideToFaction(aSpy.SideValue);
             var sortCityL = new System.Collections.Generic.List<Location>();
             foreach (Location dest in Work.Locations.Items)
             {
@@ -532,7 +532,7 @@ namespace ColdWarSpy
         {
             foreach (SpyItem item in friendlyL)
             {
-                if (item.MissionValue == SpyItem.MissionType.NOMISSION)
+                if (item.MissionValue == SpyItem.MissionType.NONE)
                 {
                     item.MissionValue = SpyItem.MissionType.TRAVEL;
                     item.Target = aDestination.Name;
@@ -545,7 +545,7 @@ namespace ColdWarSpy
             foreach (SpyItem item in friendlyL)
             {
                 //Only one agent can be called in...
-                if (item.MissionValue == SpyItem.MissionType.NOMISSION)
+                if (item.MissionValue == SpyItem.MissionType.NONE)
                 {
                     item.MissionValue = SpyItem.MissionType.DISTRACT;
                     item.Target = enemy.NameValue;
@@ -563,13 +563,13 @@ namespace ColdWarSpy
             foreach (SpyItem item in friendlyL)
             {
                 //Assign one agent to do most powerful attack...
-                if (item.MissionValue == SpyItem.MissionType.NOMISSION
+                if (item.MissionValue == SpyItem.MissionType.NONE
                     && !item.TrueNeutral())
                 {
                     if (temp == null)
                     {
                         temp = item;
-                        item.MissionValue = SpyItem.MissionType.ATTACK;
+                        item.MissionValue = SpyItem.MissionType.ASSASSINATE;
                         item.Target = enemy.NameValue;
                     }
                     else
@@ -587,7 +587,7 @@ namespace ColdWarSpy
             foreach (SpyItem item in friendlyL)
             {
                 //Assign one agent to do most powerful attack...
-                if (item.MissionValue == SpyItem.MissionType.NOMISSION)
+                if (item.MissionValue == SpyItem.MissionType.NONE)
                 {
                     if (temp == null)
                     {
@@ -610,7 +610,7 @@ namespace ColdWarSpy
             foreach (SpyItem item in friendlyL)
             {
                 //Assign one agent to do most powerful attack...
-                if (item.MissionValue == SpyItem.MissionType.NOMISSION)
+                if (item.MissionValue == SpyItem.MissionType.NONE)
                 {
                     if (temp == null)
                     {
@@ -633,7 +633,7 @@ namespace ColdWarSpy
             foreach (SpyItem item in friendlyL)
             {
                 //Assign one agent to do most powerful attack...
-                if (item.MissionValue == SpyItem.MissionType.NOMISSION)
+                if (item.MissionValue == SpyItem.MissionType.NONE)
                 {
                     if (temp == null)
                     {
@@ -657,7 +657,7 @@ namespace ColdWarSpy
             {
                 //Assign one agent to do attack...
                 if (item.TargetIsSeducableByUs(enemy)
-                    && item.MissionValue == SpyItem.MissionType.NOMISSION)
+                    && item.MissionValue == SpyItem.MissionType.NONE)
                 {
                     if (temp == null)
                     {
@@ -677,18 +677,18 @@ namespace ColdWarSpy
         private void LoadAgentList(Location aLoc, Utility.Side aSide, 
             out SpyList friendlyL, out SpyList alliedL, out SpyList enemyL, SpyItem objective, bool aIsMadSci)
         {
-            friendlyL = aLoc.Spies.GetSpiesBySide(aSide);
-            // The third party has no allies. When a West German side faces the Mad Scientist, West
-            // and East agents are treated as allies too.
+            friendlyL = aLoc.Spies.GetSpiesBySide(aSide, false);
+            // The third party has no allies. When the US side faces the Mad Scientist, Warsaw
+            // Pact and Soviet agents are treated as allies too.
             if (aSide != Utility.Side.OTHER)
             {
-                alliedL = aLoc.Spies.GetSpiesBySide(aSide.SideToAlliedSide());
-                if (aIsMadSci && aSide == Utility.Side.WEST_GERMAN)
+                alliedL = aLoc.Spies.GetSpiesBySide(SideToAlliedSide(aSide), true);
+                if (aIsMadSci && aSide == Utility.Side.US)
                 {
                     alliedL.TheListValue.AddRange(
-                        aLoc.Spies.GetSpiesBySide(Utility.Side.WEST).TheListValue);
+                        aLoc.Spies.GetSpiesBySide(Utility.Side.WARSAWPACT, true).TheListValue);
                     alliedL.TheListValue.AddRange(
-                        aLoc.Spies.GetSpiesBySide(Utility.Side.EAST).TheListValue);
+                        aLoc.Spies.GetSpiesBySide(Utility.Side.SOVIET, true).TheListValue);
                 }
             }
             else
@@ -696,42 +696,42 @@ namespace ColdWarSpy
                 alliedL = new SpyList();
             }
 
-            SpyList objectiveL = aLoc.Spies.GetObjectivesByFaction();
+            SpyList objectiveL = aLoc.Spies.GetObjectivesByFaction(null);
             bool targetIsThatcher = objectiveL.GetCount() > 0 && objectiveL[0].NameValue == "PM Thatcher";
             bool targetIsCommissar = objectiveL.GetCount() > 0 && objectiveL[0].NameValue == "Commissar";
             bool targetIsMadSci = objectiveL.GetCount() > 0 && objectiveL[0].NameValue == "Mad Scientist";
 
             switch (aSide)
             {
-                case Utility.Side.EAST:
+                case Utility.Side.SOVIET:
                     // Against the Mad Scientist, the usual enemy faction is not hostile. Only
                     // hostile third-party agents count as enemies then.
                     if (!targetIsMadSci)
                     {
-                        enemyL = aLoc.Spies.GetSpiesByFaction(Faction.WEST);
+                        enemyL = aLoc.Spies.GetSpiesByFaction(Faction.DEMOCRACY);
                     }
                     else
                     {
                         enemyL = new SpyList();
                     }
-                    // The East treats third-party agents as enemies only around PM Thatcher or the
+                    // The Soviets treat third-party agents as enemies only around PM Thatcher or the
                     // Mad Scientist.
                     if (targetIsThatcher || targetIsMadSci)
                     {
                         this.AddHostileOther(enemyL, aLoc);
                     }
                     break;
-                case Utility.Side.WEST_GERMAN:
-                case Utility.Side.FREE_GERMAN:
+                case Utility.Side.US:
+                case Utility.Side.NATO:
                     if (!targetIsMadSci)
                     {
-                        enemyL = aLoc.Spies.GetSpiesByFaction(Faction.EAST);
+                        enemyL = aLoc.Spies.GetSpiesByFaction(Faction.COMMUNIST);
                     }
                     else
                     {
                         enemyL = new SpyList();
                     }
-                    // The German sides treat third-party agents as enemies only around the
+                    // US and NATO treat third-party agents as enemies only around the
                     // Commissar or the Mad Scientist.
                     if (targetIsCommissar || targetIsMadSci)
                     {

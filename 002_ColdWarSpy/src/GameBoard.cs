@@ -1,8 +1,6 @@
 namespace ColdWarSpy {
-	using System.Windows.Controls;
 	using System.Windows.Media;
 	using WpfGameLib;
-	using ColdWarSpyLib;
 	public class GameBoard {
 		/// <summary>
 		/// Holds the country passed in; the canvas argument is not kept.

@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using ColdWarSpyLib;
-using ColdWarSpyLib.Utility;
+using static ColdWarSpyLib.Utility;
 using System.Windows.Controls;
 using System.Windows.Shapes;
 using System.Windows;
@@ -103,15 +102,15 @@ namespace ColdWarSpy
         private void FillGrids()
         {
             List<SpyItem> priSpies = Work.Locations.GetAllSpiesOfSide(PriSide);
-            if(PriSide!=Side.NONE)
+            if(PriSide!=Side.UNKNOWN)
                 RemoveUnidentified(priSpies);
             OrderSpies(priSpies);
             FillGrid(priSpies, priGrid, mPriStartRow, Direction.LEFT);
 
             List<SpyItem> secSpies = Work.Locations.GetAllSpiesOfSide(SecSide);
             // Filtering of the second side is gated on PriSide, so both lists show everyone only
-            // when the primary side is NONE.
-            if(PriSide!=Side.NONE)
+            // when the primary side is UNKNOWN.
+            if(PriSide!=Side.UNKNOWN)
                 RemoveUnidentified(secSpies);
             OrderSpies(secSpies);
             FillGrid(secSpies, secGrid, mSecStartRow, Direction.LEFT);
@@ -124,7 +123,7 @@ namespace ColdWarSpy
             for (int i = spies.Count - 1; i >= 0; i--)
             {
                 SpyItem si = spies[i];
-                if (si.IdentLevel < SpyItem.IdentityLevel.GENERAL)
+                if (si.IdentLevel < SpyItem.IdentificationLevel.PARTIAL)
                 {
                     spies.RemoveAt(i);
                 }
@@ -244,10 +243,10 @@ namespace ColdWarSpy
                     VerticalAlignment = VerticalAlignment.Center
                 };
                 Set(rect, spies[i]);
-                // Spaces are swapped for underscores so the name is a valid element Name; the
-                // click handler reverses it to look the spy up.
-                string name = spies[i].NameValue.Replace(' ', '_');
-                Button btn = new Button { Content = rect, Name = name };
+                // Spaces and hyphens become underscores so the name is a valid element Name; the
+                // spy's own name goes in Tag for the click handler.
+                string name = ColdWarSpyLib.Utility.SpaceToUnderscore(spies[i].NameValue);
+                Button btn = new Button { Content = rect, Name = name, Tag = spies[i].NameValue };
                 btn.PreviewMouseLeftButtonUp += Btn_PreviewMouseLeftButtonUp;
                 aGrid.Children.Add(btn);
                 Grid.SetRow(btn, row);
@@ -284,9 +283,9 @@ namespace ColdWarSpy
             Button btn = sender as Button;
             if (btn == null)
                 return;
-            // ChosenSpy is set even when the caller later refuses to exit, so it may hold a spy
-            // while the window stays open.
-            ChosenSpy = Work.Locations.GetSpyByName(btn.Name.Replace('_',' '), out Location loc);
+            // ChosenSpy is cleared again when the caller refuses the spy, so closing the window
+            // afterwards reports no choice.
+            ChosenSpy = Work.Locations.GetSpyByName((string)btn.Tag, out Location loc);
             if (loc == null)
                 return;
 
@@ -301,6 +300,8 @@ namespace ColdWarSpy
                 mMap1.AdjustToPosition(px, py);
                 Close();
             }
+            else
+                ChosenSpy = null;
         }
 
         /// <summary>

@@ -1,12 +1,7 @@
-using ColdWarSpyLib;
 using WpfGameLib;
 using System;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
-using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Documents;
-using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using BattlegroupLib;
 
@@ -173,7 +168,7 @@ namespace ColdWarSpy
                     continue;
                 }
                 // own group, show the mini image of its mission
-                BitmapImage bmp = ColdWarSpyLib.FieldTeam.GetHotMiniImage(cg.Mission, cg.Members[0].OffReadiness, ref hotName);
+                BitmapImage bmp = ColdWarSpyLib.FieldTeam.GetHotMiniImage(cg.Mission, cg.Members[0].OffReadiness, out hotName);
                 // Without a mini image idx is not advanced, so the next entry takes this field and
                 // later ones shift left.
                 if (bmp != null)
@@ -258,7 +253,7 @@ namespace ColdWarSpy
                 {
                     if (s1.IsObjective())
                         continue;
-                    if (s1.SideValue == ColdWarSpyLib.Utility.Side.NEUTRAL)
+                    if (s1.SideValue == ColdWarSpyLib.Utility.Side.OTHER)
                         return cg;
                 }
             }
@@ -275,11 +270,11 @@ namespace ColdWarSpy
             // gets the neutral crown.
             switch (aSide)
             {
-                case ColdWarSpyLib.Utility.Side.DEMOCRATIC:
-                case ColdWarSpyLib.Utility.Side.DEMOCRATIC_ALLY:
+                case ColdWarSpyLib.Utility.Side.US:
+                case ColdWarSpyLib.Utility.Side.NATO:
                     return prefix + "/democrown.png";
-                case ColdWarSpyLib.Utility.Side.COMMUNIST:
-                case ColdWarSpyLib.Utility.Side.COMMUNIST_ALLY:
+                case ColdWarSpyLib.Utility.Side.SOVIET:
+                case ColdWarSpyLib.Utility.Side.WARSAWPACT:
                     return prefix + "/commcrown.png";
                 default:
                     return prefix + "/neucrown.png";
@@ -298,7 +293,7 @@ namespace ColdWarSpy
                     return GetSpyIconPath(s1.SideValue);
             }
             // Otherwise the group shows with the neutral-side icon.
-            return GetSpyIconPath(ColdWarSpyLib.Utility.Side.NEUTRAL);
+            return GetSpyIconPath(ColdWarSpyLib.Utility.Side.OTHER);
         }
 
         // path of the spy icon for the given side
@@ -307,11 +302,11 @@ namespace ColdWarSpy
             string prefix = "pack://application:,,,/images/Hotspots";
             switch (aSide)
             {
-                case ColdWarSpyLib.Utility.Side.DEMOCRATIC:
-                case ColdWarSpyLib.Utility.Side.DEMOCRATIC_ALLY:
+                case ColdWarSpyLib.Utility.Side.US:
+                case ColdWarSpyLib.Utility.Side.NATO:
                     return prefix + "/gspy1.png";
-                case ColdWarSpyLib.Utility.Side.COMMUNIST:
-                case ColdWarSpyLib.Utility.Side.COMMUNIST_ALLY:
+                case ColdWarSpyLib.Utility.Side.SOVIET:
+                case ColdWarSpyLib.Utility.Side.WARSAWPACT:
                     return prefix + "/bspy1.png";
                 default:
                     return prefix + "/gspy1.png";

@@ -6,24 +6,16 @@ using BattlegroupLib;
 using ColdWarSpyLib;
 using NLog;
 using System.Windows;
-using System.Windows.Controls;
 using System.IO;
 using System.Windows.Threading;
 using System.Diagnostics;
-using System.Windows.Media;
 using Rectangle = System.Windows.Shapes.Rectangle;
-using Color = System.Windows.Media.Color;
 using System.Windows.Shapes;
-using System.Windows.Forms;
 using Brushes = System.Drawing.Brushes;
 using Font = System.Drawing.Font;
-using FontStyle = System.Drawing.FontStyle;
-using Application = System.Windows.Application;
 using Utility = ColdWarSpyLib.Utility;
 using Side = ColdWarSpyLib.Utility.Side;
 using Image = System.Windows.Controls.Image;
-using Panel = System.Windows.Controls.Panel;
-using Point = System.Windows.Point;
 
 namespace ColdWarSpy
 {
@@ -43,43 +35,43 @@ namespace ColdWarSpy
         {
             WaitStateWithArgList lArg = aArg as WaitStateWithArgList;
             if (lArg == null) { ResultBox.ShowError("HandleWaitState: invalid arg"); return; }
-            // An empty list falls back to NextAction. Every chain therefore ends in the idle
+            // An empty list falls back to END_CHECKS. Every chain therefore ends in the idle
             // state, even when its last handler returns false and nothing else is queued.
-            WaitStateWithArg lNext = (lArg.GetCount() < 1) ? new WaitStateWithArg(Utility.WaitState.NextAction) : lArg.GetFirstItem() ;
+            WaitStateWithArg lNext = (lArg.GetCount() < 1) ? new WaitStateWithArg(Utility.WaitState.END_CHECKS) : lArg.GetFirstItem() ;
             // The state is recorded before dispatch. SetupMainPanel reads it to refuse a new game
             // while a chain is still running.
             Utility.mState = lNext.CurrentState;
             logger.Info("HandleWaitState: mState=" + Utility.mState);
             switch (lNext.CurrentState)
             {
-                case Utility.WaitState.Test:
+                case Utility.WaitState.TELEPORTSPYLIST:
                     TeleportSpyList();
                     break;
-                case Utility.WaitState.PreGame:
+                case Utility.WaitState.PREGAME:
                     WaitPopper(PreGame, lArg);
                     break;
-                case Utility.WaitState.Game:
+                case Utility.WaitState.STARTGAME:
                     WaitPopper(StartGame, lArg);
                     break;
-                // NoGame and Test are not passed to WaitPopper, so the current list is not
-                // advanced. Each starts a fresh list of its own.
-                case Utility.WaitState.NoGame:
+                // ENDGAMELIST and TELEPORTSPYLIST are not passed to WaitPopper, so the current list
+                // is not advanced. Each starts a fresh list of its own.
+                case Utility.WaitState.ENDGAMELIST:
                     EndGameList();
                     break;
-                case Utility.WaitState.Teleport:
+                case Utility.WaitState.TELEPORT_SPIES:
                     WaitPopper(TeleportSpies, lArg);
                     break;
-                case Utility.WaitState.EndTurn:
+                case Utility.WaitState.END_TURN:
                     WaitPopper(EndTurnState, lArg);
                     break;
-                case Utility.WaitState.Stopping:
+                case Utility.WaitState.ENDGAME:
                     WaitPopper(EndGame, lArg);
                     break;
-                case Utility.WaitState.Stopped:
+                case Utility.WaitState.RESET_MAIN_SCREEN:
                     WaitPopper(ResetMainScreen, lArg);
                     break;
-                case Utility.WaitState.Inactive:
-                case Utility.WaitState.NextAction:
+                case Utility.WaitState.UNKNOWN:
+                case Utility.WaitState.END_CHECKS:
                     break;
                 default:
                     ResultBox.ShowError("Unidentified Wait state " + lNext.CurrentState);
@@ -108,15 +100,15 @@ namespace ColdWarSpy
         }
 
         /// <summary>
-        /// Builds the Teleport, EndTurn, NextAction chain that normally follows the spy movement
-        /// step.
+        /// Builds the TELEPORT_SPIES, END_TURN, END_CHECKS chain that normally follows the spy
+        /// movement step.
         /// </summary>
         private void TeleportSpyList()
         {
             logger.Info("TeleportSpyList:1:");
             // fake out what needs to occur after teleporting spies
-            WaitStateWithArgList lWaitList = new WaitStateWithArgList(new WaitStateWithArg(Utility.WaitState.Teleport), 
-                new WaitStateWithArg(Utility.WaitState.EndTurn), new WaitStateWithArg(Utility.WaitState.NextAction));
+            WaitStateWithArgList lWaitList = new WaitStateWithArgList(new WaitStateWithArg(Utility.WaitState.TELEPORT_SPIES), 
+                new WaitStateWithArg(Utility.WaitState.END_TURN), new WaitStateWithArg(Utility.WaitState.END_CHECKS));
             HandleWaitState(lWaitList);
         }
 
@@ -161,8 +153,8 @@ namespace ColdWarSpy
                 lVic.CenterInScreen();
                 lVic.ShowDialog();
                 EndGameList();
-                // True, because EndGameList has already run its own Stopping chain. Continuing the
-                // old list would run EndTurn steps on a stopped game.
+                // True, because EndGameList has already run its own ENDGAME chain. Continuing the
+                // old list would run END_TURN steps on a stopped game.
                 return true;
             }
             logger.Info("endTurnState:2: ");
@@ -188,8 +180,8 @@ namespace ColdWarSpy
                 ResultBox.Show("You died!!!", false, ResultBox.CenterState.CenterScreen, -1, -1,
                                     new Font("Arial", 24, System.Drawing.FontStyle.Bold), null, item);
                 // Death skips all end-of-turn messages and the map refresh, and goes straight to
-                // the NoGame chain.
-                HandleWaitState(new WaitStateWithArgList(new WaitStateWithArg(Utility.WaitState.NoGame)));
+                // the ENDGAMELIST chain.
+                HandleWaitState(new WaitStateWithArgList(new WaitStateWithArg(Utility.WaitState.ENDGAMELIST)));
                 return true;
             }
             // Lines with empty text are removed before display. This includes the blank spacer
@@ -210,21 +202,21 @@ namespace ColdWarSpy
             {
                 ResultBox.ShowError("loadGame_Click: Fill locations failed");
             }
-            // Need state NextAction only
+            // Need state END_CHECKS only
             mHotSpotButtons.SetupHotSpotButtons();
             Utility.Work.Locations.RemoveUnusedFromCanvas(map1.gc);
 
-            Utility.mState = Utility.WaitState.NextAction;
-            // False lets the remaining NextAction item of the chain run.
+            Utility.mState = Utility.WaitState.END_CHECKS;
+            // False lets the remaining END_CHECKS item of the chain run.
             return false;
         }
 
         private void EndGameList()
         {
-            // Stopping clears the screen, PreGame puts the intro back, and NextAction leaves the
+            // ENDGAME clears the screen, PREGAME puts the intro back, and END_CHECKS leaves the
             // window idle so a new game can be started.
-            WaitStateWithArgList lWaitList = new WaitStateWithArgList(new WaitStateWithArg(Utility.WaitState.Stopping),
-                new WaitStateWithArg(Utility.WaitState.PreGame), new WaitStateWithArg(Utility.WaitState.NextAction));
+            WaitStateWithArgList lWaitList = new WaitStateWithArgList(new WaitStateWithArg(Utility.WaitState.ENDGAME),
+                new WaitStateWithArg(Utility.WaitState.PREGAME), new WaitStateWithArg(Utility.WaitState.END_CHECKS));
             HandleWaitState(lWaitList);
         }
 
@@ -269,9 +261,9 @@ namespace ColdWarSpy
             IntroMessage.Height = double.NaN;
             WinGameMessage.Width = double.NaN;
             WinGameMessage.Height = double.NaN;
-            // The list holds only PreGame. Once PreGame returns false, the empty list falls back
-            // to NextAction.
-            HandleWaitState(new WaitStateWithArgList(new WaitStateWithArg(Utility.WaitState.PreGame)));
+            // The list holds only PREGAME. Once PreGame returns false, the empty list falls back
+            // to END_CHECKS.
+            HandleWaitState(new WaitStateWithArgList(new WaitStateWithArg(Utility.WaitState.PREGAME)));
         }
 
         private void SetMenuEnable(bool aEnable)
@@ -299,7 +291,7 @@ namespace ColdWarSpy
         private void fame_Click(object sender, RoutedEventArgs e)
         {
             HallOfFameWindow lHof = new HallOfFameWindow();
-            lHof.Init(Side.Friendly, Side.Ally, map1, IsFameOkToExit, new List<ResultLine>(), null);
+            lHof.Init(Side.US, Side.NATO, map1, IsFameOkToExit, new List<ResultLine>(), null);
             lHof.CenterInScreen();
             lHof.ShowDialog();
         }
@@ -307,7 +299,7 @@ namespace ColdWarSpy
         private void shame_Click(object sender, RoutedEventArgs e)
         {
             HallOfFameWindow lHos = new HallOfFameWindow();
-            lHos.Init(Side.Enemy1, Side.Enemy2, map1, IsFameOkToExit, new List<ResultLine>(), null);
+            lHos.Init(Side.SOVIET, Side.WARSAWPACT, map1, IsFameOkToExit, new List<ResultLine>(), null);
             lHos.CenterInScreen();
             lHos.ShowDialog();
         }
@@ -326,14 +318,14 @@ namespace ColdWarSpy
 
         private void MenuGameAction(object arg1)
         {
-            // SetupMainPanel returns true on failure. In that case a NoGame chain has already been
-            // started there.
+            // SetupMainPanel returns true on failure. In that case an ENDGAMELIST chain has already
+            // been started there.
             if (SetupMainPanel(true)) return; // fail
 
-            // Stopped runs first as a no-op reset. Game then calls StartNewGame, which needs the
-            // MainGrid that SetupMainPanel just restored.
-            HandleWaitState(new WaitStateWithArgList(new WaitStateWithArg(Utility.WaitState.Stopped),
-                new WaitStateWithArg(Utility.WaitState.Game)));
+            // RESET_MAIN_SCREEN runs first as a no-op reset. STARTGAME then calls StartNewGame,
+            // which needs the MainGrid that SetupMainPanel just restored.
+            HandleWaitState(new WaitStateWithArgList(new WaitStateWithArg(Utility.WaitState.RESET_MAIN_SCREEN),
+                new WaitStateWithArg(Utility.WaitState.STARTGAME)));
         }
 
         private void loadGame_Click(object sender, RoutedEventArgs e)
@@ -444,7 +436,7 @@ namespace ColdWarSpy
             {
                 // Computer sides act in this fixed order, and the friendly side goes last. Each
                 // DoRound sees the orders of the sides before it.
-                List<Side> lSides = new List<Side>() { Side.Enemy1, Side.Ally, Side.Enemy2, Side.Friendly };
+                List<Side> lSides = new List<Side>() { Side.SOVIET, Side.NATO, Side.WARSAWPACT, Side.US };
                 foreach (Side lSide in lSides)
                 {
                     logger.Info("endTurnBtn_Click:2: side=" + lSide);
@@ -454,7 +446,7 @@ namespace ColdWarSpy
             }
             // Diamond lives off the map. She is placed at a target's location only for this turn's
             // battles and is taken out again after the dead are cleaned up.
-            SpyItem lDiamond = Utility.Work.Offmap.GetSpyByName(Utility.Work.Enemy1Villain);
+            SpyItem lDiamond = Utility.Work.Offmap.GetSpyByName("Diamond");
             if (lDiamond != null) AssignDiamondTarget(lDiamond);
             List<BattleGroup> lCombatGroupList = new List<BattleGroup>();
             List<ResultLine> lPostMsg = new List<ResultLine>();
@@ -499,10 +491,10 @@ namespace ColdWarSpy
             if (!Utility.Work.Locations.MoveSpies(map1.gc, mEndOfTurnMessages))
             {
                 logger.Info("endTurnBtn_Click:8: no anim");
-                // False means no spy needs animating, so teleport and the EndTurn chain run now.
-                // With animation, this method ends without running EndTurn.
+                // False means no spy needs animating, so teleport and the END_TURN chain run now.
+                // With animation, this method ends without running END_TURN.
                 TeleportSpies(null, null);
-                HandleWaitState(new WaitStateWithArgList(new WaitStateWithArg(Utility.WaitState.EndTurn)));
+                HandleWaitState(new WaitStateWithArgList(new WaitStateWithArg(Utility.WaitState.END_TURN)));
             }
             logger.Info("endTurnBtn_Click:9:");
         }
@@ -539,12 +531,12 @@ namespace ColdWarSpy
             Location lLoc = Utility.Work.Locations.GetSpyLocation(lTargetSpy.NameValue);
             if (lLoc == null) return;
 
-            aDiamond.MissionValue = SpyItem.MissionType.Attack;
+            aDiamond.MissionValue = SpyItem.MissionType.SEDUCE;
             aDiamond.Target = lTargetSpy.NameValue;
             aDiamond.OffReadiness = 80;
             aDiamond.DoAttack = true;
             aDiamond.FillSprite("spy");
-            lLoc.AddExistingSpy(map1.gc, aDiamond);
+            lLoc.AddExistingSpy(map1.gc, aDiamond, false);
         }
 
         private List<SpyItem> GetTargetSeducables(SpyItem aSpy)
@@ -627,11 +619,11 @@ namespace ColdWarSpy
         /// <returns>true if the setup failed</returns>
         private bool SetupMainPanel(bool aIsNewGame)
         {
-            // A new game can start only from the idle NextAction state. Otherwise the window falls
-            // back to the intro through NoGame.
-            if (aIsNewGame && Utility.mState != Utility.WaitState.NextAction)
+            // A new game can start only from the idle END_CHECKS state. Otherwise the window falls
+            // back to the intro through ENDGAMELIST.
+            if (aIsNewGame && Utility.mState != Utility.WaitState.END_CHECKS)
             {
-                HandleWaitState(new WaitStateWithArgList(new WaitStateWithArg(Utility.WaitState.NoGame)));
+                HandleWaitState(new WaitStateWithArgList(new WaitStateWithArg(Utility.WaitState.ENDGAMELIST)));
                 return true; // fail 
             }
             // PreGame and EndGame replace MainPanel's children, so MainGrid must be put back
@@ -704,10 +696,10 @@ namespace ColdWarSpy
                 if (Utility.Work.mTurn != ei.TurnValue) continue;
                 switch (ei.ETypeValue)
                 {
-                    case EventItem.EType.LearnStrength:
-                        // LearnStrength is offered only to the friendly side. Other sides' copies
+                    case EventItem.EType.DIAMOND:
+                        // DIAMOND is offered only to the friendly side. Other sides' copies
                         // are skipped without being marked completed.
-                        if (ei.ESideValue != Side.Friendly) continue;
+                        if (ei.ESideValue != Side.US) continue;
                         DiamondWindow diamondWindow = new DiamondWindow();
                         diamondWindow.CenterInScreen();
                         if (diamondWindow.ShowDialog() != true)
@@ -723,7 +715,7 @@ namespace ColdWarSpy
         private void ChooseTrainSpy(RectCanvas aCanvas, EventItem ei, List<ResultLine> aSummaryMsgs)
         {
             HallOfFameWindow hof = new HallOfFameWindow();
-            hof.Init(Side.Friendly, Side.Ally, map1, IsTrainOkToExit, aSummaryMsgs, "Click on a character to re-train");
+            hof.Init(Side.US, Side.NATO, map1, IsTrainOkToExit, aSummaryMsgs, "Click on a character to re-train");
             hof.CenterInScreen();
             hof.ShowDialog();
             SpyItem si = hof.ChosenSpy;
@@ -764,19 +756,19 @@ namespace ColdWarSpy
             List<SpyItem> lFriendlyOfType, lEnemyOfType;
             // Friendly and Enemy1 events promote within that pair, and all other sides promote
             // within Ally and Enemy2. Only a Friendly event shows the specialty dialog.
-            if (ei.ESideValue == Side.Friendly || ei.ESideValue == Side.Enemy1)
+            if (ei.ESideValue == Side.US || ei.ESideValue == Side.SOVIET)
             {
-                lFriendlyOfType = GetPromotionCandidates(Utility.Work.Locations.GetAllSpiesOfSide(Side.Friendly));
-                lEnemyOfType = GetPromotionCandidates(Utility.Work.Locations.GetAllSpiesOfSide(Side.Enemy1));
+                lFriendlyOfType = GetPromotionCandidates(Utility.Work.Locations.GetAllSpiesOfSide(Side.US));
+                lEnemyOfType = GetPromotionCandidates(Utility.Work.Locations.GetAllSpiesOfSide(Side.SOVIET));
             }
             else
             {
-                lFriendlyOfType = GetPromotionCandidates(Utility.Work.Locations.GetAllSpiesOfSide(Side.Ally));
-                lEnemyOfType = GetPromotionCandidates(Utility.Work.Locations.GetAllSpiesOfSide(Side.Enemy2));
+                lFriendlyOfType = GetPromotionCandidates(Utility.Work.Locations.GetAllSpiesOfSide(Side.NATO));
+                lEnemyOfType = GetPromotionCandidates(Utility.Work.Locations.GetAllSpiesOfSide(Side.WARSAWPACT));
             }
             if (lFriendlyOfType.Count > 0)
             {
-                SelectCandidate(lFriendlyOfType, ei.ESideValue == Side.Friendly, true, aSummaryMsgs);
+                SelectCandidate(lFriendlyOfType, ei.ESideValue == Side.US, true, aSummaryMsgs);
             }
             if (lEnemyOfType.Count > 0)
             {
@@ -850,7 +842,7 @@ namespace ColdWarSpy
         private void ChoosePromoteSpy(RectCanvas aCanvas, EventItem ei, List<ResultLine> aSummaryMsgs)
         {
             HallOfFameWindow hof = new HallOfFameWindow();
-            hof.Init(Side.Friendly, Side.Ally, map1, IsPromoOkToExit, aSummaryMsgs, "Click on a character to promote");
+            hof.Init(Side.US, Side.NATO, map1, IsPromoOkToExit, aSummaryMsgs, "Click on a character to promote");
             hof.CenterInScreen();
             hof.ShowDialog();
             SpyItem lSpy = hof.ChosenSpy;

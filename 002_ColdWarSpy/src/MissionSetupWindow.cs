@@ -1,16 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Documents;
 using ColdWarSpyLib;
-using CommonLib;
-using ColdWarSpyLib.Utility;
-using ColdWarSpyLib.Utility.UserSettings;
+using static ColdWarSpyLib.Utility;
 using BattlegroupLib;
-using CommonLib.Input;
-using CommonLib.Xaml.Control;
 
 namespace ColdWarSpy
 {
@@ -185,7 +179,7 @@ namespace ColdWarSpy
                 CombatGroup y = CopyGroup( bgx.Defender, mdic.gc, lc );
                 // mGroups is rebuilt on every page change and holds only the copies shown on the
                 // current page.
-                BattleGroup bg2 = new BattleGroup( BattleGroup.MarkType.NoMark, x, y, bgx.Messages );
+                BattleGroup bg2 = new BattleGroup( BattleGroup.MarkType.UNKNOWN, x, y, bgx.Messages );
                 mGroups.Add( bg2 );
                 mdic.Visibility = Visibility.Visible;
                 // Messages are passed only for results, so setup panels show none.
@@ -253,6 +247,8 @@ namespace ColdWarSpy
 
         private void Window_ContentRendered( object sender, EventArgs e )
         {
+            if ( mIsResult )
+                PlayBattleGroupResults( mInitialGroups );
         }
 
         private void Window_SizeChanged( object sender, SizeChangedEventArgs e )
@@ -314,8 +310,8 @@ namespace ColdWarSpy
             else
                 commenceLbl.Content = "Mission Setup in " + mLocation.Name;
 
-            // The owner suffix is added only when the OwnerNames variation is absent.
-            if ( Work.GetVType( VariationItem.VType.OwnerNames ) == null )
+            // The owner suffix is added only when the NO_LOCATION_OWNER variation is absent.
+            if ( Work.GetVType( VariationItem.VType.NO_LOCATION_OWNER ) == null )
                 commenceLbl.Content += " (Owned by " + mLocation.Owner + ")";
 
         }

@@ -1,5 +1,4 @@
 using WpfGameLib;
-using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;

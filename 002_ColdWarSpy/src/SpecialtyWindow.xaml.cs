@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using CommonLib;
 using ColdWarSpyLib;
 using System.Windows;
-using System.Windows.Controls;
 
 namespace ColdWarSpy
 {
@@ -86,39 +85,39 @@ namespace ColdWarSpy
         {
             switch (aSpecialty)
             {
-                case SpyItem.MissionType.Assassinate:
+                case SpyItem.MissionType.ASSASSINATE:
                     return 0;
-                case SpyItem.MissionType.Seduce:
+                case SpyItem.MissionType.SEDUCE:
                     return 1;
-                case SpyItem.MissionType.Kidnap:
+                case SpyItem.MissionType.KIDNAP:
                     return 2;
-                case SpyItem.MissionType.Demolition:
+                case SpyItem.MissionType.WRECK:
                     return 3;
-                case SpyItem.MissionType.Investigate:
+                case SpyItem.MissionType.INVESTIGATE:
                     return 4;
                 default:
                     return -1;
             }
         }
         /// <summary>
-        /// Any index outside 0 to 4, including -1 for no selection, yields Uninitialized.
+        /// Any index outside 0 to 4, including -1 for no selection, yields NONE.
         /// </summary>
         SpyItem.MissionType IndexToSpecialty(int aIdx)
         {
             switch (aIdx)
             {
                 case 0:
-                    return SpyItem.MissionType.Assassinate;
+                    return SpyItem.MissionType.ASSASSINATE;
                 case 1:
-                    return SpyItem.MissionType.Seduce;
+                    return SpyItem.MissionType.SEDUCE;
                 case 2:
-                    return SpyItem.MissionType.Kidnap;
+                    return SpyItem.MissionType.KIDNAP;
                 case 3:
-                    return SpyItem.MissionType.Demolition;
+                    return SpyItem.MissionType.WRECK;
                 case 4:
-                    return SpyItem.MissionType.Investigate;
+                    return SpyItem.MissionType.INVESTIGATE;
                 default:
-                    return SpyItem.MissionType.Uninitialized;
+                    return SpyItem.MissionType.NONE;
             }
         }
 

@@ -8,7 +8,6 @@ namespace ColdWarSpy
     using CommonLib;
     using ColdWarSpyLib;
     using System;
-    using System.Windows.Shapes;
     using WpfGameLib;
 
     /// <summary>
@@ -154,8 +153,6 @@ namespace ColdWarSpy
             }
 
             this.SetLbLocation();
-            // mAttacker is dereferenced here without a null check, so a null attacker throws at
-            // this point even though the lines above tolerate it.
             this.SetCommenceButton(si, this.mAttacker.IsAttackReady());
             this.SetMissionLabel(si);
 
@@ -414,7 +411,7 @@ namespace ColdWarSpy
             }
 
             // Can't issue orders to enemy. You can see their cards if desired
-            if (touchedSpy.SideValue != Utility.Side.AMBIGUOUS && !touchedSpy.IsOrderableAlly())
+            if (touchedSpy.SideValue != Utility.Side.US && !touchedSpy.IsOrderableAlly())
             {
                 CardWindow.CreateDialog(touchedSpy);
             }
@@ -503,7 +500,7 @@ namespace ColdWarSpy
             bool isDemocratic = aSpy.IsDemocratic();
 
             this.missionBtn.Content = aSpy.MissionValue;
-            if (aSpy.MissionValue == SpyItem.MissionType.Surveillance)
+            if (aSpy.MissionValue == SpyItem.MissionType.TRAVEL)
             {
                 this.missionBtn.Content += " " + aSpy.Target;
             }
@@ -541,38 +538,38 @@ namespace ColdWarSpy
                 return ls;          // empty
             }
 
-            // Non-ambiguous spies that are not ordered allies keep their current mission. A
-            // communist leader may also be offered the ally mission while no ally has yet been
+            // Non-US spies that are not ordered allies keep their current mission. A
+            // NATO leader may also be offered the ally mission while no ally has yet been
             // ordered.
-            if( si.SideValue != Utility.Side.AMBIGUOUS && !si.OrderedAlly)
+            if( si.SideValue != Utility.Side.US && !si.OrderedAlly)
             {
                 ls.Add(si.MissionValue);
 
                 // Ally
-                if (si.SideValue == Utility.Side.COMMUNIST && !Utility.Work.mOrderedAlly) { ls.Add(SpyItem.MissionType.AllyCommunist); }
+                if (si.SideValue == Utility.Side.NATO && !Utility.Work.mOrderedAlly) { ls.Add(SpyItem.MissionType.ORDER); }
                 return ls;          // enemy has one mission only
             }
 
-            List<SpyItem.MissionType> candMissions = new List<SpyItem.MissionType> { SpyItem.MissionType.Counterintel, SpyItem.MissionType.Kidnap, SpyItem.MissionType.Acquisition, SpyItem.MissionType.Seduction, SpyItem.MissionType.Assassination, SpyItem.MissionType.Investigate };
+            List<SpyItem.MissionType> candMissions = new List<SpyItem.MissionType> { SpyItem.MissionType.DISTRACT, SpyItem.MissionType.KIDNAP, SpyItem.MissionType.WRECK, SpyItem.MissionType.SEDUCE, SpyItem.MissionType.ASSASSINATE, SpyItem.MissionType.INVESTIGATE };
 
             foreach (SpyItem.MissionType m in candMissions)
             {
                 switch (m)
                 {
-                    case SpyItem.MissionType.Seduction:
+                    case SpyItem.MissionType.SEDUCE:
                         if (si.TargetIsSeducableByUs(this.mAttacker.Target)) { ls.Add(m); }
                         break;
-                    case SpyItem.MissionType.Kidnap:
+                    case SpyItem.MissionType.KIDNAP:
                         if (si.TargetIsKidnapableByUs(this.mAttacker.Target)) { ls.Add(m); }
                         break;
-                    case SpyItem.MissionType.Assassination:
+                    case SpyItem.MissionType.ASSASSINATE:
                         // Assassination uses the kidnap eligibility test.
                         if (si.TargetIsKidnapableByUs(this.mAttacker.Target)) { ls.Add(m); }
                         break;
-                    case SpyItem.MissionType.Investigate:
+                    case SpyItem.MissionType.INVESTIGATE:
                         if (si.TargetIsInvestigatableByUs(this.mAttacker.Target)) { ls.Add(m); }
                         break;
-                    // Counterintel and Acquisition are always offered.
+                    // Distract and Wreck are always offered.
                     default:
                         ls.Add(m);
                         break;

@@ -1,8 +1,6 @@
 namespace ColdWarSpy
 {
     using ColdWarSpyLib;
-    using CommonLib;
-    using System.Windows.Controls;
 
     /// <summary>
     /// Interaction logic for VictoryWindow.xaml
@@ -62,11 +60,11 @@ namespace ColdWarSpy
                     this.actobjLb.Items.Add(uc);
                 }
             }
-            else if( aFaction == Utility.Faction.ENEMY)
+            else if( aFaction == Utility.Faction.COMMUNIST)
             {
                 this.enemySpyLb.Items.Add(uc);
             }
-            else if(aFaction == Utility.Faction.US)
+            else if(aFaction == Utility.Faction.DEMOCRACY)
             {
                 this.friendlySpyLb.Items.Add(uc);
             }
