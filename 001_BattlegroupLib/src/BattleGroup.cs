@@ -807,14 +807,7 @@ namespace BattlegroupLib
             var battlegroups = new List<BattleGroup>();
             foreach (var cg in combatGrps)
             {
-                if ( cg.IsAttackMission())
-                {
-                    battlegroups.Add(new BattleGroup(MarkType.UNKNOWN, cg, null, new List<string>()));
-                }
-                else
-                {
-                    battlegroups.Add(new BattleGroup(MarkType.UNKNOWN, cg, null, new List<string>()));
-                }
+                battlegroups.Add(new BattleGroup(MarkType.UNKNOWN, cg, null, new List<string>()));
             }
 
             // don't show Friendly unassigned for results
