@@ -20,7 +20,8 @@ namespace WpfGameLib
 
 		/// <summary>
 		/// Puts aSprite on aCanvas under aName at aMapLocation (map coordinates), which starts its
-		/// animation. aError is null on success, else the reason it could not be added.
+		/// animation; the canvas keeps it through RemoveUnusedChildren. aError is null on success,
+		/// else the reason it could not be added.
 		/// </summary>
 		public bool AddPointSasi( RectCanvas aCanvas, Point aMapLocation, SpriteAnimatedSequenceImage aSprite, string aName, out string aError )
 			{
@@ -31,6 +32,7 @@ namespace WpfGameLib
 				aError = result;
 				return false;
 				}
+			aCanvas.Anchor( aSprite );
 			mItems.Add( new PointSasi { MapLocation = aMapLocation, Sprite = aSprite } );
 			aError = null;
 			return true;

@@ -19,6 +19,8 @@ namespace WpfGameLib
 	public class RectCanvas : Canvas
 		{
 		private static Logger logger = LogManager.GetCurrentClassLogger();
+		// Shapes of the animations a PointSasiList anchors to map points (craters, waves).
+		private List<UIElement> mAnchored = new List<UIElement>();
 
 		#region Creating shapes
 
@@ -214,6 +216,7 @@ namespace WpfGameLib
 			if( aSprite == null )
 				return;
 			Shape shape = aSprite.GetShape( false );
+			mAnchored.Remove( shape );
 			if( shape != null && Children.Contains( shape ) )
 				RemoveChild( shape );
 			}
@@ -242,21 +245,28 @@ namespace WpfGameLib
 			}
 
 		/// <summary>
-		/// Removes every child whose name is not in aKeepNames.
+		/// Removes every child whose name is not in aKeepNames, except the anchored animations,
+		/// which their PointSasiList removes.
 		/// </summary>
 		public void RemoveUnusedChildren( List<string> aKeepNames )
 			{
 			for( int i = Children.Count - 1; i >= 0; i-- )
 				{
 				FrameworkElement child = Children[i] as FrameworkElement;
-				if( child == null || !aKeepNames.Contains( child.Name ) )
+				if( ( child == null || !aKeepNames.Contains( child.Name ) ) && !mAnchored.Contains( Children[i] ) )
 					RemoveChild( Children[i] );
 				}
+			}
+
+		internal void Anchor( SpriteAnimatedSequenceImage aSprite )
+			{
+			mAnchored.Add( aSprite.GetShape( true ) );
 			}
 
 		private void RemoveChild( UIElement aChild )
 			{
 			Children.Remove( aChild );
+			mAnchored.Remove( aChild );
 			if( aChild is Shape )
 				aChild.BeginAnimation( Shape.FillProperty, null );
 			}
