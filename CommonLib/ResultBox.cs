@@ -53,7 +53,7 @@ namespace CommonLib
 			}
 
 		/// <summary>
-		/// A width or height below 1 sizes the box to its content.
+		/// A width or height below 1 sizes the box to its content; neither exceeds the screen.
 		/// </summary>
 		public static void ShowFormatted( string aTitle, bool aTopMost, int aWidth, int aHeight, Font aFont, object aOwner, List<ResultLine> aLines )
 			{
@@ -116,8 +116,8 @@ namespace CommonLib
 
 				Size content = MeasureLines( aLines, font, list.ItemHeight );
 				Rectangle screen = Screen.PrimaryScreen.WorkingArea;
-				int width = aWidth > 0 ? aWidth : Math.Min( Math.Max( content.Width + 40, 300 ), screen.Width );
-				int height = aHeight > 0 ? aHeight : Math.Min( content.Height + ok.Height + 60, screen.Height );
+				int width = Math.Min( aWidth > 0 ? aWidth : Math.Max( content.Width + 40, 300 ), screen.Width );
+				int height = Math.Min( aHeight > 0 ? aHeight : content.Height + ok.Height + 60, screen.Height );
 				form.Size = new Size( width, height );
 
 				IWin32Window owner = aOwner as IWin32Window;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -208,17 +209,17 @@ namespace WpfGameLib
 			}
 
 		/// <summary>
-		/// Takes the sprite's shape off this canvas and stops its frame animation. A null sprite,
-		/// or one not on this canvas, is ignored.
+		/// Takes the sprite's shape off this canvas and stops its frame animation, also when the
+		/// shape was already taken off. A null sprite is ignored.
 		/// </summary>
 		public void RemoveSasi( SpriteAnimatedSequenceImage aSprite )
 			{
 			if( aSprite == null )
 				return;
 			Shape shape = aSprite.GetShape( false );
-			mAnchored.Remove( shape );
-			if( shape != null && Children.Contains( shape ) )
-				RemoveChild( shape );
+			if( shape == null )
+				return;
+			RemoveChild( shape );
 			}
 
 		public void RemoveShape( Shape aShape )
@@ -276,13 +277,14 @@ namespace WpfGameLib
 		#region Names
 
 		/// <summary>
-		/// aName made a valid element name, unchanged if no child has it yet, else with the first
-		/// free suffix _2, _3...
+		/// aName made a valid element name. A name that already ends in _number (spy_5, bull_3)
+		/// stays as it is while no child has it; any other name is numbered (flag_1). A name that is
+		/// taken gets the first free suffix _2, _3...
 		/// </summary>
 		internal string MakeUniqueName( string aName )
 			{
 			string baseName = ToElementName( aName );
-			string name = baseName;
+			string name = Regex.IsMatch( baseName, @"_\d+$" ) ? baseName : baseName + "_1";
 			for( int i = 2; Children.OfType<FrameworkElement>().Any( x => x.Name == name ); i++ )
 				name = baseName + "_" + i;
 			return name;

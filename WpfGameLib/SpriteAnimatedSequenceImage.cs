@@ -97,6 +97,8 @@ namespace WpfGameLib
 					if( parts.Frames != null )
 						parts.Shape.BeginAnimation( Shape.FillProperty, parts.Frames );
 					}
+				if( mTaggedName == null )
+					mTaggedName = parts.Shape.Name;
 				aCanvas.SetPosition( this, aX, aY, aZIndex );
 				aResult = mTaggedName;
 				return true;
