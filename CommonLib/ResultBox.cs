@@ -73,6 +73,8 @@ namespace CommonLib
 		private static void Display( string aTitle, bool aTopMost, CenterState aPlacement, int aWidth, int aHeight, Font aFont, object aOwner, List<ResultLine> aLines )
 			{
 			Font font = aFont ?? SystemFonts.MessageBoxFont;
+			// A text with line breaks (an exception with its stack) is shown as several rows.
+			List<ResultLine> lines = aLines.SelectMany( x => x.Text.Split( '\n' ).Select( t => new ResultLine( t.TrimEnd( '\r' ), x.LineBrush, x.State ) ) ).ToList();
 			using( Form form = new Form() )
 			using( ListBox list = new ListBox() )
 			using( Button ok = new Button() )
@@ -97,7 +99,7 @@ namespace CommonLib
 				list.DrawMode = DrawMode.OwnerDrawFixed;
 				list.ItemHeight = Math.Max( font.Height + 4, 1 );
 				list.IntegralHeight = false;
-				list.Items.AddRange( aLines.Cast<object>().ToArray() );
+				list.Items.AddRange( lines.Cast<object>().ToArray() );
 				list.DrawItem += ( sender, e ) =>
 					{
 					e.DrawBackground();
@@ -114,7 +116,7 @@ namespace CommonLib
 				form.Controls.Add( list );
 				form.Controls.Add( ok );
 
-				Size content = MeasureLines( aLines, font, list.ItemHeight );
+				Size content = MeasureLines( lines, font, list.ItemHeight );
 				Rectangle screen = Screen.PrimaryScreen.WorkingArea;
 				int width = Math.Min( aWidth > 0 ? aWidth : Math.Max( content.Width + 40, 300 ), screen.Width );
 				int height = Math.Min( aHeight > 0 ? aHeight : content.Height + ok.Height + 60, screen.Height );
