@@ -479,7 +479,7 @@ namespace ColdWarSpy
             {
                 // Dead spies are cleared only after the mission window closes, so that window
                 // still shows every combatant.
-                lLoc.CleanOutDead(map1.gc, lPostMsg);
+                lLoc.CleanOutDead(map1.gc, mEndOfTurnMessages);
             }
             logger.Info("endTurnBtn_Click:7:");
             // RemoveAt on the offmap list always runs here, even when no target was found and
@@ -631,6 +631,7 @@ namespace ColdWarSpy
             MainPanel.Children.Clear();
             MainPanel.Children.Add(MainGrid);
             WindowState = WindowState.Maximized;
+            UpdateLayout();
             GetViewScreen();
             map1.AdjustSize(vWidth, vHeight);
             // The button list is built once and reused across games.
@@ -754,8 +755,8 @@ namespace ColdWarSpy
         private void EvaluateSpy(RectCanvas aCanvas, EventItem ei, List<ResultLine> aSummaryMsgs)
         {
             List<SpyItem> lFriendlyOfType, lEnemyOfType;
-            // Friendly and Enemy1 events promote within that pair, and all other sides promote
-            // within Ally and Enemy2. Only a Friendly event shows the specialty dialog.
+            // US and SOVIET events promote within that pair, and all other sides promote
+            // within NATO and WARSAWPACT. Only a US event shows the specialty dialog.
             if (ei.ESideValue == Side.US || ei.ESideValue == Side.SOVIET)
             {
                 lFriendlyOfType = GetPromotionCandidates(Utility.Work.Locations.GetAllSpiesOfSide(Side.US));
@@ -909,7 +910,7 @@ namespace ColdWarSpy
         {
             // Only the three star columns and rows that map1 spans are summed. The Auto columns
             // and rows around them, holding the buttons and help bar, are excluded. Before the
-            // first layout pass these widths are 0.
+            // first layout pass these widths are 0, so SetupMainPanel calls UpdateLayout first.
             double lW1 = MainGrid.ColumnDefinitions[1].ActualWidth;
             double lW2 = MainGrid.ColumnDefinitions[2].ActualWidth;
             double lW3 = MainGrid.ColumnDefinitions[3].ActualWidth;
