@@ -704,6 +704,7 @@ namespace ColdWarSpy
             switch (aSide)
             {
                 case Utility.Side.SOVIET:
+                case Utility.Side.WARSAWPACT:
                     // Against the Mad Scientist, the usual enemy faction is not hostile. Only
                     // hostile third-party agents count as enemies then.
                     if (!targetIsMadSci)
@@ -714,8 +715,8 @@ namespace ColdWarSpy
                     {
                         enemyL = new SpyList();
                     }
-                    // The Soviets treat third-party agents as enemies only around PM Thatcher or the
-                    // Mad Scientist.
+                    // The Soviets and the Warsaw Pact treat third-party agents as enemies only around
+                    // PM Thatcher or the Mad Scientist.
                     if (targetIsThatcher || targetIsMadSci)
                     {
                         this.AddHostileOther(enemyL, aLoc);

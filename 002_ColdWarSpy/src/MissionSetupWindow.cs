@@ -74,7 +74,7 @@ namespace ColdWarSpy
                     sounds.Add( "shot" );
                 else if ( m0.ToLower().Contains( "seduced" ) || m0.ToLower().Contains( "converted to" ) )
                     sounds.Add( "kiss" );
-                else if ( m0.ToLower().Contains( "kidnapped" ) )
+                else if ( m0.ToLower().Contains( "abducted" ) )
                     sounds.Add( "eek" );
                 else if ( m0.ToLower().Contains( "investigated" ) )
                     sounds.Add( "yeah" );
@@ -98,7 +98,7 @@ namespace ColdWarSpy
                 return "shot";
             if ( m0.ToLower().Contains( "seduced" ) || m0.ToLower().Contains( "converted to" ) )
                 return "kiss";
-            if ( m0.ToLower().Contains( "kidnapped" ) )
+            if ( m0.ToLower().Contains( "abducted" ) )
                 return "eek";
             if ( m0.ToLower().Contains( "investigated" ) )
                 return "yeah";

@@ -124,7 +124,7 @@ namespace ColdWarSpy
         private void selectBtn_Click(object sender, RoutedEventArgs e)
         {
             int idx = TvBox.SelectedIndex;
-            // If the user cleared the selection, SelectedSpecialty becomes Uninitialized rather
+            // If the user cleared the selection, SelectedSpecialty becomes NONE rather
             // than keeping the old value.
             SelectedSpecialty = IndexToSpecialty(idx);
 
