@@ -613,7 +613,7 @@ namespace ColdWarSpyLib
             string hpStr = GetHpString(false);
 			string expStr = GetExperienceString() + " (" + ExpPoints + ")";
             string specStr = GetSpecialtyString();
-            string dtlStr = "Lv: " + expStr + ", Spec: " + specStr + ")";
+            string dtlStr = "Lv: " + expStr + ", Spec: " + specStr;
             string offRjyStr = (IsAttackOrSupportMission()) ? " (" + OffReadiness + "% ready)" : "";
             bool wasRec = IsRecentArrival(Utility.Work.mTurn);
             string nameStr = GetIdentName();
