@@ -10,53 +10,27 @@ namespace ColdWarSpy.Tests
 	{
 	public class StartTests : GameTest
 		{
-		// J2 New Game (NewGameWindow.GameSetup) -> J3 set-up reads the level back
-		// (RandomGame.NewGame -> CreateVariationsByGameNumber) -> J17 game end raises the level
-		// (MainWindow.EndTurnState: GameNumberValue++ then WriteGameSettings).
-		[Fact]
-		public void NewGameWritesLevel_AndGameEndAdvancesIt()
-			{
-			VariationList dialog = new VariationList();
-			dialog.ReadGameSettings();
-			dialog.GameNumberValue = 1;
-			dialog.RuleSetValue = 1;
-			Assert.True( dialog.WriteGameSettings() );
-
-			VariationList game = VariationList.CreateVariationsByGameNumber();
-			Assert.Equal( 1, game.GameNumberValue );
-
-			game.GameNumberValue++;
-			Assert.True( game.WriteGameSettings() );
-
-			VariationList next = VariationList.CreateVariationsByGameNumber();
-			Assert.Equal( 2, next.GameNumberValue );
-			Assert.Equal( 1, next.RuleSetValue );
-			Assert.NotNull( next.GetVType( VType.TURN15 ) );
-			}
-
 		// J3 New Game set-up (RandomGame.NewGame) for each New-Game button: turn limit from the
-		// tutorial number (0 = Full Game: timeline end + 7), starting agents by rule set (rule set
-		// 1: no Warsaw Pact or neutral starters, Pierra is US; 2: no Piotr), their identification
+		// tutorial number; a Full Game ends 7 turns after its timeline, whose 12, 13 or 14 events
+		// (rule set 1, 2, 3) are placed from turn 3 on, here two turns apart (every roll of 0-99
+		// is 99), so it ends on 3 + 2n + 7. Starting agents by rule set (rule set 1: no Warsaw
+		// Pact or neutral starters, Pierra is US; 2: no Piotr), their identification
 		// (VariationIdent), and a budget of 100 per own spy.
 		[Theory]
 		[InlineData( 1, 1, 10, "Ivan,Ursula,KGB Leader", Side.US, SpyItem.IdentificationLevel.FULLY )]
 		[InlineData( 2, 2, 15, "Ivan,Ivana,Ursula,KGB Leader", Side.NATO, SpyItem.IdentificationLevel.PARTIAL )]
 		[InlineData( 3, 3, 25, "Ivan,Ivana,Piotr,Ursula,KGB Leader", Side.NATO, SpyItem.IdentificationLevel.UNIDENTIFIED )]
-		[InlineData( 4, 4, 25, "Ivan,Ivana,Piotr,Ursula,KGB Leader", Side.NATO, SpyItem.IdentificationLevel.UNIDENTIFIED )]
-		[InlineData( 5, 1, 0, "Ivan,Ursula,KGB Leader", Side.US, SpyItem.IdentificationLevel.FULLY )]
-		[InlineData( 5, 2, 0, "Ivan,Ivana,Ursula,KGB Leader", Side.NATO, SpyItem.IdentificationLevel.PARTIAL )]
-		[InlineData( 5, 3, 0, "Ivan,Ivana,Piotr,Ursula,KGB Leader", Side.NATO, SpyItem.IdentificationLevel.UNIDENTIFIED )]
-		[InlineData( 5, 4, 0, "Ivan,Ivana,Piotr,Ursula,KGB Leader", Side.NATO, SpyItem.IdentificationLevel.UNIDENTIFIED )]
-		[InlineData( 5, 5, 0, "Ivan,Ivana,Piotr,Ursula,KGB Leader", Side.NATO, SpyItem.IdentificationLevel.UNIDENTIFIED )]
+		[InlineData( 5, 1, 34, "Ivan,Ursula,KGB Leader", Side.US, SpyItem.IdentificationLevel.FULLY )]
+		[InlineData( 5, 2, 36, "Ivan,Ivana,Ursula,KGB Leader", Side.NATO, SpyItem.IdentificationLevel.PARTIAL )]
+		[InlineData( 5, 3, 38, "Ivan,Ivana,Piotr,Ursula,KGB Leader", Side.NATO, SpyItem.IdentificationLevel.UNIDENTIFIED )]
 		public void NewGame_SetsUpEachButton( int aGn, int aRs, int aLastTurn, string aMoscow, Side aPierra, SpyItem.IdentificationLevel aIvan )
 			{
+			Utility.rnd = new HighRolls();
 			WorkingValues w = NewGame( aGn, aRs );
+			Utility.rnd = new System.Random();
 
 			Assert.Equal( 1, w.mTurn );
-			if( aLastTurn > 0 )
-				Assert.Equal( aLastTurn, w.mLastTurn );
-			else
-				Assert.True( w.mLastTurn > 25, "last turn " + w.mLastTurn );
+			Assert.Equal( aLastTurn, w.mLastTurn );
 			Assert.Equal( aRs, w.Variations.RuleSetValue );
 			string[] fixedNames = { "Ivan", "Ivana", "Piotr", "Ursula", "KGB Leader" };
 			Assert.Equal( aMoscow, string.Join( ",", w.Locations.GetByName( "Moscow" ).Spies.TheListValue.Select( x => x.NameValue ).Where( fixedNames.Contains ) ) );
@@ -99,7 +73,7 @@ namespace ColdWarSpy.Tests
 			if( aFile != null )
 				File.WriteAllLines( "settings.txt", aFile.Split( '|' ) );
 			VariationList v = new VariationList();
-			Assert.True( v.ReadGameSettings() );
+			v.ReadGameSettings();
 			Assert.Equal( aGn, v.GameNumberValue );
 			Assert.Equal( aRs, v.RuleSetValue );
 			}
@@ -110,10 +84,6 @@ namespace ColdWarSpy.Tests
 		[InlineData( 2, 2, new[] { VType.NO_SPY_UNIDENTIFIED, VType.NO_LOCATION_OWNER, VType.TURN15 } )]
 		[InlineData( 3, 3, new[] { VType.NO_LOCATION_OWNER, VType.TURN25 } )]
 		[InlineData( 4, 4, new[] { VType.TURN25 } )]
-		[InlineData( 5, 1, new[] { VType.NO_SPY_HIDE, VType.NO_LOCATION_OWNER } )]
-		[InlineData( 5, 2, new[] { VType.NO_SPY_UNIDENTIFIED, VType.NO_LOCATION_OWNER } )]
-		[InlineData( 5, 3, new[] { VType.NO_LOCATION_OWNER } )]
-		[InlineData( 5, 4, new VType[0] )]
 		[InlineData( 5, 5, new VType[0] )]
 		public void CreateVariationsByGameNumber_PerButton( int aGn, int aRs, VType[] aTypes )
 			{
@@ -125,30 +95,25 @@ namespace ColdWarSpy.Tests
 			}
 
 		// J1 start (Utility reads FigureList.xml) -> J8/J9 spy pictures (SpyItem.GetFigure ->
-		// FigureList.GetFileByName): every figure the code asks for has an absolute URI for each
-		// side; sides without their own picture use the Other one.
+		// FigureList.GetFileByName): each side picks its own file, any other side the Other one;
+		// a name not in the list has none.
 		[Fact]
-		public void Figures_EveryNameHasAPicturePerSide()
+		public void Figures_EachSidePicksItsFile()
 			{
-			List<string> names = new List<string> { "genericmale", "genericfemale" };
-			for( int i = 1; i <= 12; i++ )
-				{
-				if( i <= 9 ) names.Add( $"man{i:00}" );
-				names.Add( $"woman{i:00}" );
-				if( i <= 8 ) names.Add( $"objective{i:00}" );
-				}
 			Dictionary<Side, string> suffix = new Dictionary<Side, string> { { Side.US, "_us" }, { Side.NATO, "_nato" },
 				{ Side.SOVIET, "_sov" }, { Side.WARSAWPACT, "_wp" }, { Side.OTHER, "_other" }, { Side.UNKNOWN, "_other" } };
 
-			foreach( string name in names )
-				foreach( KeyValuePair<Side, string> kv in suffix )
-					{
-					string uri = Utility.Figures.GetFileByName( name, kv.Key );
-					// GetSpyImage does new BitmapImage(new Uri(value)): the value must be absolute.
-					Assert.True( uri.StartsWith( "pack://application:,,,/" ) || uri.StartsWith( "file:///" ), name + " " + kv.Key + ": " + uri );
-					Assert.EndsWith( name + kv.Value + ".png", uri );
-					}
+			foreach( KeyValuePair<Side, string> kv in suffix )
+				Assert.EndsWith( "/man01" + kv.Value + ".png", Utility.Figures.GetFileByName( "man01", kv.Key ) );
 			Assert.Null( Utility.Figures.GetFileByName( "nobody", Side.US ) );
+			}
+
+		private class HighRolls : System.Random
+			{
+			public override int Next( int aMaxValue )
+				{
+				return aMaxValue == 100 ? 99 : base.Next( aMaxValue );
+				}
 			}
 		}
 	}

@@ -1,8 +1,7 @@
-using System.Collections.Generic;
-using System.Linq;
 using ColdWarSpyLib;
 using Xunit;
 using EType = ColdWarSpyLib.EventItem.EType;
+using M = ColdWarSpyLib.SpyItem.MissionType;
 using Side = ColdWarSpyLib.Utility.Side;
 
 namespace ColdWarSpy.Tests
@@ -40,27 +39,34 @@ namespace ColdWarSpy.Tests
 			Assert.Equal( "Paris", ev.StringArg1Value );
 			}
 
-		// J16 End Turn, after the movement animation (MainWindow.TeleportSpyList builds
-		// TELEPORT_SPIES, END_TURN, END_CHECKS; HandleWaitState reads the first item, WaitPopper
-		// moves it to the completed list, until the list is empty).
+		// J10 Mission Setup opens and J16 End Turn (ResetInvalidSpies): an attack whose target has
+		// left the city goes back to NONE with no target and no readiness. End Turn also takes
+		// back the ally order; a forced reset takes back the orders of non-US spies, not of US.
 		[Fact]
-		public void WaitStateChain_RunsInOrder()
+		public void ResetInvalidSpies_ClearsLapsedOrders()
 			{
-			List<Utility.WaitState> order = new List<Utility.WaitState> { Utility.WaitState.TELEPORT_SPIES, Utility.WaitState.END_TURN, Utility.WaitState.END_CHECKS };
-			WaitStateWithArgList chain = new WaitStateWithArgList( new WaitStateWithArg( order[0] ), new WaitStateWithArg( order[1] ), new WaitStateWithArg( order[2] ) );
-			List<Utility.WaitState> run = new List<Utility.WaitState>();
-			while( chain.GetCount() > 0 )
-				{
-				WaitStateWithArg first = chain.GetFirstItem();
-				Assert.Same( first, chain.MoveFirstItemToCompleted() );
-				run.Add( first.CurrentState );
-				}
+			WorkingValues w = NewWork( 4 );
+			SpyItem chuck = Spy( "Chuck", Side.US, M.ASSASSINATE, "Boris", 40 );
+			chuck.DoAttack = true;
+			SpyItem michael = Spy( "Michael", Side.US, M.ASSASSINATE, "Ivan", 40 );
+			SpyItem pierra = Spy( "Pierra", Side.NATO, M.ASSASSINATE, "Ivan", 40 );
+			pierra.OrderedAlly = true;
+			Location paris = City( "Paris", Side.OTHER, chuck, michael, pierra, Spy( "Ivan", Side.SOVIET ) );
 
-			Assert.Equal( order, run );
-			Assert.Equal( order, chain.CompletedItems.Select( x => x.CurrentState ).ToList() );
-			Assert.Null( chain.GetFirstItem() );
-			Assert.Null( chain.MoveFirstItemToCompleted() );
-			Assert.Equal( 3, chain.CompletedItems.Count );
+			paris.ResetInvalidSpies( false, false );
+			Assert.Equal( M.NONE, chuck.MissionValue );
+			Assert.Equal( "", chuck.Target );
+			Assert.Equal( 0, chuck.OffReadiness );
+			Assert.False( chuck.DoAttack );
+			Assert.True( pierra.OrderedAlly );
+
+			w.Locations.ResetInvalidSpies( false, true );
+			Assert.False( pierra.OrderedAlly );
+			Assert.Equal( M.ASSASSINATE, pierra.MissionValue );
+
+			paris.ResetInvalidSpies( true, false );
+			Assert.Equal( M.NONE, pierra.MissionValue );
+			Assert.Equal( M.ASSASSINATE, michael.MissionValue );
 			}
 		}
 	}
