@@ -156,10 +156,9 @@ namespace ColdWarSpy
                     idx++;
                     continue;
                 }
-                ColdWarSpyLib.SpyItem leader = cg.GetLeader();
                 // This is the own/opposing split from CreateDemoObjectiveList, negated. With
                 // aIsMadSci, communist-led groups count as own.
-                if (!leader.IsDemocratic() && !(leader.IsCommunist() && aIsMadSci))
+                if (!IsOwnGroup(cg, aIsMadSci))
                 {
                     // opposing group, show a spy icon
                     string path = GetSpyIconPath(cg);
@@ -179,6 +178,14 @@ namespace ColdWarSpy
             }
         }
 
+        // An own group is led by a democratic spy, or by a communist one when the city has the
+        // Mad Scientist.
+        internal static bool IsOwnGroup(CombatGroup aCg, bool aIsMadSci)
+        {
+            ColdWarSpyLib.SpyItem leader = aCg.GetLeader();
+            return leader.IsDemocratic() || (leader.IsCommunist() && aIsMadSci);
+        }
+
         // create a list of team fields with the own groups on top (6 max)
         // This puts the objective on field 1 (if present), up to four own
         // groups on fields 2..5, and an enemy group as sixth field
@@ -196,14 +203,10 @@ namespace ColdWarSpy
                 // If several groups hold an objective, the last one in aList is kept.
                 if (cg.MembersHasObjective() != null)
                     objCg = cg;
+                else if (IsOwnGroup(cg, aIsMadSci))
+                    alliances.Add(cg);
                 else
-                {
-                    var s = cg.GetLeader();
-                    if (s.IsDemocratic() || (s.IsCommunist() && aIsMadSci))
-                        alliances.Add(cg);
-                    else
-                        newList.Add(cg);
-                }
+                    newList.Add(cg);
             }
             // Keeps the first four own groups in input order, then pads with null to exactly four.
             while (alliances.Count > 4)

@@ -45,19 +45,10 @@ namespace ColdWarSpy
         }
 
         // true when a group that holds no objective counts as own in
-        // HotSpotButton.SetupTeamFields: led by a democratic spy, or by a
-        // communist one when the city has the mad scientist
+        // HotSpotButton.SetupTeamFields
         private static bool HasOwnTeam(List<CombatGroup> aGroups, bool aIsMadSci)
         {
-            foreach (CombatGroup cg in aGroups)
-            {
-                if (cg.MembersHasObjective() != null)
-                    continue;
-                SpyItem leader = cg.GetLeader();
-                if (leader.IsDemocratic() || (leader.IsCommunist() && aIsMadSci))
-                    return true;
-            }
-            return false;
+            return aGroups.Exists(cg => cg.MembersHasObjective() == null && HotSpotButton.IsOwnGroup(cg, aIsMadSci));
         }
     }
 }
