@@ -17,26 +17,12 @@ namespace WpfGameLib
 
 		public static void Arg1ExceptionLogging( Arg1Action aAction, object aArg, string aCallerName, string aDescription )
 			{
-			try
-				{
-				aAction( aArg );
-				}
-			catch( Exception ex )
-				{
-				Report( ex, aCallerName, aDescription );
-				}
+			ButtonActionExceptionLogging( () => aAction( aArg ), aCallerName, aDescription );
 			}
 
 		public static void Arg2ExceptionLogging( Arg2Action aAction, object aArg1, object aArg2, string aCallerName, string aDescription )
 			{
-			try
-				{
-				aAction( aArg1, aArg2 );
-				}
-			catch( Exception ex )
-				{
-				Report( ex, aCallerName, aDescription );
-				}
+			ButtonActionExceptionLogging( () => aAction( aArg1, aArg2 ), aCallerName, aDescription );
 			}
 
 		public static void ButtonActionExceptionLogging( Action aAction, string aCallerName, string aDescription )
