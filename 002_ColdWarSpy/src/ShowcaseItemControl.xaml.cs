@@ -1,6 +1,4 @@
-using System;
 using System.Windows.Controls;
-using System.Windows.Media.Imaging;
 using ColdWarSpyLib;
 
 namespace ColdWarSpy
@@ -13,18 +11,18 @@ namespace ColdWarSpy
         }
 
         /// <summary>
-        /// Shows one figure: its name, its gender and its picture for each side. The file values
-        /// must be absolute URIs, as for SpyItem.GetSpyImage; any other value throws here.
+        /// Shows one figure: its name, its gender and its picture for each side, as the game
+        /// draws them (SpyItem.GetSpyImage).
         /// </summary>
         public void Init(FigureItem aFigure)
         {
             nameLbl.Content = aFigure.NameValue;
             genderLbl.Content = aFigure.GenderValue;
-            usImg.Source = new BitmapImage(new Uri(aFigure.UsFileValue));
-            natoImg.Source = new BitmapImage(new Uri(aFigure.NatoFileValue));
-            sovImg.Source = new BitmapImage(new Uri(aFigure.SovFileValue));
-            wpImg.Source = new BitmapImage(new Uri(aFigure.WpFileValue));
-            otherImg.Source = new BitmapImage(new Uri(aFigure.OtherFileValue));
+            usImg.Source = SpyItem.GetSpyImage(aFigure.NameValue, Utility.Side.US, SpyItem.MissionType.NONE);
+            natoImg.Source = SpyItem.GetSpyImage(aFigure.NameValue, Utility.Side.NATO, SpyItem.MissionType.NONE);
+            sovImg.Source = SpyItem.GetSpyImage(aFigure.NameValue, Utility.Side.SOVIET, SpyItem.MissionType.NONE);
+            wpImg.Source = SpyItem.GetSpyImage(aFigure.NameValue, Utility.Side.WARSAWPACT, SpyItem.MissionType.NONE);
+            otherImg.Source = SpyItem.GetSpyImage(aFigure.NameValue, Utility.Side.OTHER, SpyItem.MissionType.NONE);
         }
     }
 }
