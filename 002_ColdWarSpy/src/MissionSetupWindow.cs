@@ -64,20 +64,9 @@ namespace ColdWarSpy
             {
                 // Only the first message decides the sound, and a group without messages plays
                 // nothing.
-                if ( bg.Messages.Count < 1 )
-                    continue;
-                string m0 = bg.Messages[ 0 ];
-
-                // Matching ignores case, and checks run in order, so a message containing both
-                // "killed" and "seduced" plays "shot".
-                if ( m0.ToLower().Contains( "killed" ) )
-                    sounds.Add( "shot" );
-                else if ( m0.ToLower().Contains( "seduced" ) || m0.ToLower().Contains( "converted to" ) )
-                    sounds.Add( "kiss" );
-                else if ( m0.ToLower().Contains( "abducted" ) )
-                    sounds.Add( "eek" );
-                else if ( m0.ToLower().Contains( "investigated" ) )
-                    sounds.Add( "yeah" );
+                string sound = BuildSoundFromResult( bg );
+                if ( sound != null )
+                    sounds.Add( sound );
             }
 
             return sounds;
@@ -85,8 +74,8 @@ namespace ColdWarSpy
         }
 
         /// <summary>
-        /// This must follow the same matching rules as BuildSoundsFromResults so single and batch
-        /// playback agree.
+        /// Matching ignores case, and checks run in order, so a message containing both "killed"
+        /// and "seduced" plays "shot". Single and batch playback both use it.
         /// </summary>
         private static string BuildSoundFromResult( BattleGroup bg )
         {
