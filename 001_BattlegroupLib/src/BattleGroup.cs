@@ -372,7 +372,7 @@ namespace BattlegroupLib
                 case WreckResults.SUCCESS:
                     Work.Victory.VictoryUpdate(aLeaderSide, si, false, false, false, false, true, aSummaryMsgs);
                     si.RemovedKilledSpy(aCanvas, aLoc);
-                    // Destroying the unit with this name cuts the UK player's budget by 300,
+                    // Destroying the unit with this name cuts the Soviet player's budget by 300,
                     // reported as 3 replacements.
                     if (si.NameValue == "Money Masters")
                     {

@@ -191,14 +191,14 @@ namespace BattlegroupLib
         }
 
         /// <summary>
-        /// Returns the first group in list order that is ready and not entirely busy at level 2.
-        /// The mission is not checked, which AtLeast1AttackMemberLeft does check.
+        /// Returns the first attacking group in list order that is ready and not entirely busy at
+        /// level 2, so a defending group never starts a chain.
         /// </summary>
         private CombatGroup GetAvailableGroup(List<CombatGroup> grps)
         {
             foreach (CombatGroup grp in grps)
             {
-                if (grp.IsAllBusy(2) == false && grp.IsAttackReady())
+                if (grp.IsAttackMission() && grp.IsAllBusy(2) == false && grp.IsAttackReady())
                     return grp;
             }
             return null;

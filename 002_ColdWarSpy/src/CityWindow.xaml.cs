@@ -46,7 +46,7 @@ namespace ColdWarSpy {
 			Point pt = BackgroundHolder.GetPosition();
 			// Only spies whose ident name matches are listed, so the window normally opens with
 			// the one spy it was created for.
-			LoadSpyListBox(aSpy.NameValue);
+			LoadSpyListBox(aSpy.GetIdentName());
 			SpyItem si = GetCurrentSpy();
 			// Missions must be loaded before targets, since the target list depends on the
 			// selected mission.

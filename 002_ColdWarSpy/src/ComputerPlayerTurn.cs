@@ -298,7 +298,12 @@ namespace ColdWarSpy
             vul.Sort(VulCompare);
 
             // A seduction is chosen only if someone here can seduce the target. Otherwise the next
-            // highest vulnerability is used, or a plain attack when there is no other.
+            // highest vulnerability is used, or a plain attack when there is no other, as for a
+            // target with no vulnerability at all.
+            if (vul.Count < 1)
+            {
+                return SpyItem.MissionType.ASSASSINATE;
+            }
             if (vul[0].MType == SpyItem.MissionType.SEDUCE)
             {
                 if (friendlyL.CanSeduce(objective))
@@ -413,7 +418,7 @@ namespace ColdWarSpy
                                 InvestigateAgent(attacker, friendlyL);
                                 break;
                             case SpyItem.MissionType.WRECK:
-                                KidnapAgent(attacker, friendlyL);
+                                WreckAgent(attacker, friendlyL);
                                 break;
                             case SpyItem.MissionType.KIDNAP:
                                 KidnapAgent(attacker, friendlyL);
@@ -450,7 +455,7 @@ namespace ColdWarSpy
                 // armor.
                 if (leader.MissionValue != SpyItem.MissionType.DISTRACT
                     && (leader.MissionValue != SpyItem.MissionType.INVESTIGATE || IsArmorTopic)
-                    && ft.mMembers.Count <= fieldCount)
+                    && ft.mMembers.Count < fieldCount)
                 {
                     // Once no agent is free, the teams left cannot get support either, so the
                     // method stops.

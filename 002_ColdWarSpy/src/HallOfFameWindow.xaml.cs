@@ -188,10 +188,10 @@ namespace ColdWarSpy
 
         private void SetUpDownButtons()
         {
-            // Counts here include unidentified spies, while the grids hold filtered lists, so
-            // buttons can show for pages with nothing left.
+            // Counts the spies the grids show, filtered as FillGrids filters them.
             List<SpyItem> priSpies = Work.Locations.GetAllSpiesOfSide(PriSide);
             List<SpyItem> secSpies = Work.Locations.GetAllSpiesOfSide(SecSide);
+            if (PriSide != Side.UNKNOWN) { RemoveUnidentified(priSpies); RemoveUnidentified(secSpies); }
 
             priDownBtn.Visibility = PriCanGoDown(priSpies.Count) ? Visibility.Visible : Visibility.Hidden;
             secDownBtn.Visibility = SecCanGoDown(secSpies.Count) ? Visibility.Visible : Visibility.Hidden;
@@ -348,9 +348,11 @@ namespace ColdWarSpy
         private void priDownBtn_MouseUp(object sender, MouseButtonEventArgs e)
         {
             mPriStartRow += 2;
-            // Clamp to the last row that could hold a spy, using the unfiltered count; e.g. 23
-            // spies caps the start at row 4.
-            int count = Work.Locations.GetAllSpiesOfSide(PriSide).Count / mMaxCol;
+            // Clamp to the last row that could hold a shown spy; e.g. 23 spies caps the start at
+            // row 4.
+            List<SpyItem> priSpies = Work.Locations.GetAllSpiesOfSide(PriSide);
+            if (PriSide != Side.UNKNOWN) RemoveUnidentified(priSpies);
+            int count = priSpies.Count / mMaxCol;
             if (mPriStartRow >= count)
                 mPriStartRow = count;
             FillGrids();
@@ -360,8 +362,10 @@ namespace ColdWarSpy
         private void secDownBtn_MouseUp(object sender, MouseButtonEventArgs e)
         {
             mSecStartRow += 2;
-            // Same clamp as the primary side, based on the second side's unfiltered count.
-            int count = Work.Locations.GetAllSpiesOfSide(SecSide).Count / mMaxCol;
+            // Same clamp as the primary side, based on the second side's shown spies.
+            List<SpyItem> secSpies = Work.Locations.GetAllSpiesOfSide(SecSide);
+            if (PriSide != Side.UNKNOWN) RemoveUnidentified(secSpies);
+            int count = secSpies.Count / mMaxCol;
             if (mSecStartRow >= count)
                 mSecStartRow = count;
             FillGrids();

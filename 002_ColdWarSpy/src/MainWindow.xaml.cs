@@ -382,7 +382,7 @@ namespace ColdWarSpy
             VariationList lVar = new VariationList();
             lVar.ReadGameSettings();
             lVar.GameNumberValue = 1;
-            lVar.WriteGameSettings();
+            if (!lVar.WriteGameSettings()) { ResultBox.ShowError("Unable to update settings.txt . The tutorial was not reset."); return; }
             ResultBox.Show("Success", "Reset to first Tutorial", null, false, ResultBox.CenterState.CenterScreen);
         }
 
@@ -391,7 +391,7 @@ namespace ColdWarSpy
             VariationList lVar = new VariationList();
             lVar.ReadGameSettings();
             lVar.GameNumberValue = 2;
-            lVar.WriteGameSettings();
+            if (!lVar.WriteGameSettings()) { ResultBox.ShowError("Unable to update settings.txt . The tutorial was not reset."); return; }
             ResultBox.Show("Success", "Reset to second Tutorial", null, false, ResultBox.CenterState.CenterScreen);
         }
 
@@ -400,7 +400,7 @@ namespace ColdWarSpy
             VariationList lVar = new VariationList();
             lVar.ReadGameSettings();
             lVar.GameNumberValue = 3;
-            lVar.WriteGameSettings();
+            if (!lVar.WriteGameSettings()) { ResultBox.ShowError("Unable to update settings.txt . The tutorial was not reset."); return; }
             ResultBox.Show("Success", "Reset to third Tutorial", null, false, ResultBox.CenterState.CenterScreen);
         }
 
@@ -409,7 +409,7 @@ namespace ColdWarSpy
             VariationList lVar = new VariationList();
             lVar.ReadGameSettings();
             lVar.GameNumberValue = 4;
-            lVar.WriteGameSettings();
+            if (!lVar.WriteGameSettings()) { ResultBox.ShowError("Unable to update settings.txt . The tutorial was not reset."); return; }
             ResultBox.Show("Success", "Reset to fourth Tutorial", null, false, ResultBox.CenterState.CenterScreen);
         }
 
@@ -418,7 +418,7 @@ namespace ColdWarSpy
             VariationList lVar = new VariationList();
             lVar.ReadGameSettings();
             lVar.GameNumberValue = 5;
-            lVar.WriteGameSettings();
+            if (!lVar.WriteGameSettings()) { ResultBox.ShowError("Unable to update settings.txt . The tutorial was not reset."); return; }
             ResultBox.Show("Success", "Reset to Standard Game 5", null, false, ResultBox.CenterState.CenterScreen);
         }
 

@@ -153,7 +153,7 @@ namespace ColdWarSpy
             }
 
             this.SetLbLocation();
-            this.SetCommenceButton(si, this.mAttacker.IsAttackReady());
+            this.SetCommenceButton(si, this.mAttacker?.IsAttackReady() == true);
             this.SetMissionLabel(si);
 
             // Draw participants
@@ -493,7 +493,7 @@ namespace ColdWarSpy
             if( aSpy == null)
             {
                 // With no leader the label shows the group's own mission and cannot be used.
-                this.missionBtn.Content = this.mAttacker.Mission;
+                this.missionBtn.Content = this.mAttacker?.Mission;
                 this.missionBtn.IsEnabled = false;
                 return;
             }

@@ -289,7 +289,7 @@ namespace ColdWarSpyLib
         {
             try
             {
-                StreamWriter writer = new StreamWriter(fileName);
+                using StreamWriter writer = new StreamWriter(fileName);
                 writer.Write(ToXML());
                 writer.Close();
             }
@@ -306,7 +306,7 @@ namespace ColdWarSpyLib
         {
             try
             {
-                StreamReader reader = new StreamReader(fileName);
+                using StreamReader reader = new StreamReader(fileName);
                 String xml = reader.ReadToEnd();
                 reader.Close();
 

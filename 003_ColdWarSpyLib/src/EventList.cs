@@ -392,7 +392,7 @@ namespace ColdWarSpyLib
         {
             try
             {
-                System.IO.StreamWriter outFile = new System.IO.StreamWriter(fileName);
+                using System.IO.StreamWriter outFile = new System.IO.StreamWriter(fileName);
                 outFile.Write(ToXML());
                 outFile.Close();
             }
@@ -412,7 +412,7 @@ namespace ColdWarSpyLib
         {
             try
             {
-                System.IO.StreamReader inFile = new System.IO.StreamReader(fileName);
+                using System.IO.StreamReader inFile = new System.IO.StreamReader(fileName);
                 string written = inFile.ReadToEnd();
                 inFile.Close();
                 // FromXML returns null for an empty file. Set then throws, which is caught, so
@@ -1279,8 +1279,8 @@ namespace ColdWarSpyLib
                     PlayerItem aPlyr = Work.Players.GetSide(US);
                     if (aPlyr != null)
                         aPlyr.AdjustBudget(-100);
-                    ei.TextValue = "Protest reduced our funding, so spy "
-                            + aNewSpy.NameValue + " was laid off.";
+                    ei.TextValue = "Protest reduced our funding"
+                            + (aNewSpy == null ? "." : ", so spy " + aNewSpy.NameValue + " was laid off.");
                 }
                 else if (spyName == "Budget Opposition Meeting")
                 {
@@ -1288,8 +1288,8 @@ namespace ColdWarSpyLib
                     PlayerItem aPlyr = Work.Players.GetSide(US);
                     if (aPlyr != null)
                         aPlyr.AdjustBudget(-100);
-                    ei.TextValue = "Opposition reduced our funding, so spy "
-                            + aNewSpy.NameValue + " was laid off.";
+                    ei.TextValue = "Opposition reduced our funding"
+                            + (aNewSpy == null ? "." : ", so spy " + aNewSpy.NameValue + " was laid off.");
                 }
                 else if (spyName == "Soviet Armor"
                     && Work.GetVType(VariationItem.VType.NO_LOCATION_OWNER) == null)

@@ -793,16 +793,16 @@ namespace ColdWarSpyLib
         /// <returns></returns>
         private FieldTeam FindEquivalentTeam(FieldTeamList newTeams)
         {
-            // Matches on mission, readiness and existing background only, so the first new team
-            // with the same mission and readiness takes the sprite. The order of newTeams decides
-            // which one that is.
+            // Matches on mission and readiness, among new teams with no background yet, so the
+            // first new team with the same mission and readiness takes the sprite. The order of
+            // newTeams decides which one that is.
             foreach (FieldTeam eq in newTeams)
             {
                 // Reads the first member, which throws on a new team with no members.
                 SpyItem s0 = eq.mMembers[0];
                 if (eq.mMission == mMission &&
                     eq.mOffReadiness == mOffReadiness &&
-                    eq.FieldImageRect != null)
+                    eq.FieldImageRect == null)
                 {
                     return eq;
                 }

@@ -22,7 +22,7 @@ namespace ColdWarSpyLib
     public class FieldTeamList
     {
         // ------------------------ STATICS ---------------------------
-        public static string CLASS_NAME = typeof(SpyList).ToString();
+        public static string CLASS_NAME = typeof(FieldTeamList).ToString();
         static Logger logger = LogManager.GetCurrentClassLogger();
 
         // ------------------------ FIELDS ---------------------------
@@ -152,6 +152,7 @@ namespace ColdWarSpyLib
                 return false;
             }
             mTheList.RemoveAt(aIdx);
+            if (aIdx < mCurIdx) mCurIdx--;
             return true;
         }
 
@@ -405,7 +406,7 @@ namespace ColdWarSpyLib
             {
                 // StreamWriter overwrites an existing file. Any failure is logged at Info level
                 // and reported only as false.
-                StreamWriter file = new StreamWriter(fileName);
+                using StreamWriter file = new StreamWriter(fileName);
                 file.Write(ToXML());
                 file.Close();
             }
@@ -421,13 +422,13 @@ namespace ColdWarSpyLib
         {
             try
             {
-                StreamReader file = new StreamReader(fileName);
+                using StreamReader file = new StreamReader(fileName);
                 string xml = file.ReadToEnd();
                 file.Close();
                 FieldTeamList fromFile = FromXML(xml);
-                // An empty file makes FromXML return null. Set then throws after it has already
-                // replaced mTheList with an empty list, and ReadFile returns false with mCurIdx
-                // unchanged. A parse failure throws before Set, so the list is left as it was.
+                // An empty file makes FromXML return null, and a parse failure throws; either way
+                // ReadFile returns false before Set, so the list is left as it was.
+                if (fromFile == null) return false;
                 Set(fromFile);
             }
             catch (Exception e)

@@ -355,7 +355,7 @@ namespace ColdWarSpyLib
             {
                 // Overwrites an existing file. Every exception, whether from opening the file or
                 // from ToXML, is logged at Info and reported only through the false return.
-                StreamWriter sw = new StreamWriter(fileName);
+                using StreamWriter sw = new StreamWriter(fileName);
                 sw.Write(ToXML());
                 sw.Close();
             } // end of try
@@ -378,7 +378,7 @@ namespace ColdWarSpyLib
             try
             {
                 //..........................................................
-                StreamReader sr = new StreamReader(fileName);
+                using StreamReader sr = new StreamReader(fileName);
                 // An empty file makes FromXML return null. Set then throws before changing
                 // anything, so the item keeps its old values and ReadFile returns false.
                 string xml = sr.ReadToEnd();

@@ -174,8 +174,8 @@ namespace ColdWarSpyLib
         //--------------------------------------------------------------------
         public void Set(FigureList aFrom)
         {
-            // The list is replaced before aFrom is read. A null aFrom therefore throws after this
-            // object's items are already gone, and only mCurIdx and mHeader survive.
+            // The list is replaced before aFrom is read, so aFrom must not be null; ReadFile
+            // returns before Set when the file holds no list.
             mTheList = new List<FigureItem>();
             foreach(FigureItem dupItem in aFrom.mTheList)
             {
@@ -646,7 +646,7 @@ namespace ColdWarSpyLib
             {
                 // Overwrites the file. Any exception is logged at Info and shown only by the false
                 // return.
-                StreamWriter sw = new StreamWriter(fileName);
+                using StreamWriter sw = new StreamWriter(fileName);
                 sw.Write(ToXML());
                 sw.Close();
             } // end of try
@@ -669,15 +669,15 @@ namespace ColdWarSpyLib
             try
             {
                 //..........................................................
-                StreamReader sr = new StreamReader(fileName);
-                // An empty file makes FromXML return null. Set then clears this list's items
-                // before throwing, so a false return can leave the list empty, with mCurIdx and
-                // mHeader kept.
+                using StreamReader sr = new StreamReader(fileName);
+                // An empty file makes FromXML return null, and ReadFile returns false before Set,
+                // so the list is left as it was.
                 string xml = sr.ReadToEnd();
                 sr.Close();
 
                 //.......................................
                 FigureList tmpClass = FromXML(xml);
+                if (tmpClass == null) return(false);
 
                 // Copy to myself
                 this.Set(tmpClass);

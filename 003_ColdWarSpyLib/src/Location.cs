@@ -144,6 +144,8 @@ namespace ColdWarSpyLib
                     {
                         // kill actual prisoners
                         ExecutePowerCaptives(aCanvas, false);
+                        // Captives removed before her shrink the list; entries above i were visited.
+                        i = Math.Min(i, Spies.TheListValue.Count);
                     }
                 }
             } // check for removed spies
@@ -560,7 +562,7 @@ namespace ColdWarSpyLib
 			// return true if worked
 			try
 			{
-				StreamWriter wrt = new StreamWriter(fileName);
+				using StreamWriter wrt = new StreamWriter(fileName);
 				wrt.Write(ToXML());
 				wrt.Close();
 				return true;
@@ -579,7 +581,7 @@ namespace ColdWarSpyLib
 			// return true if worked
 			try
 			{
-				StreamReader rdr = new StreamReader(fileName);
+				using StreamReader rdr = new StreamReader(fileName);
 				string s = rdr.ReadToEnd();
 				rdr.Close();
 				Location p = FromXML(s);

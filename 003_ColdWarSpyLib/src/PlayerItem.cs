@@ -216,7 +216,7 @@ namespace ColdWarSpyLib
             try
             {
                 // Write to the file name
-                StreamWriter writer = new StreamWriter(fileName);
+                using StreamWriter writer = new StreamWriter(fileName);
                 writer.Write(ToXML());
                 writer.Close();
             }
@@ -234,7 +234,7 @@ namespace ColdWarSpyLib
             try        // Make it loadable from xml
             {
                 // Read from the given location
-                System.IO.StreamReader sr = new System.IO.StreamReader(fileName);
+                using System.IO.StreamReader sr = new System.IO.StreamReader(fileName);
 
                 // Write the entire file to the buffer
                 string x = sr.ReadToEnd();

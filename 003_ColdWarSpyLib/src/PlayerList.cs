@@ -517,7 +517,7 @@ namespace ColdWarSpyLib
             {
                 // StreamWriter(fileName) replaces any existing file. Errors are logged at Info and
                 // reported only through the false return.
-                StreamWriter   streamWriter = new StreamWriter(fileName);
+                using StreamWriter   streamWriter = new StreamWriter(fileName);
                 streamWriter.Write(ToXML());
                 streamWriter.Close();
             }
@@ -540,13 +540,14 @@ namespace ColdWarSpyLib
         {
             try
             {
-                StreamReader    streamReader = new StreamReader(fileName);
+                using StreamReader    streamReader = new StreamReader(fileName);
                 string              xml = streamReader.ReadToEnd();
                 streamReader.Close();
 
-                // An empty file makes FromXML return null, so Set throws and the catch returns
-                // false.
+                // An empty file makes FromXML return null, and ReadFile returns false before Set,
+                // so the list is left as it was.
                 var                 temp = FromXML(xml);
+                if (temp == null) return false;
                 Set(temp);
             }
             catch (Exception aEx)

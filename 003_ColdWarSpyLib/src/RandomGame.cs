@@ -990,7 +990,7 @@ namespace ColdWarSpyLib
             "Zurich", "Communist agents are protecting them.", bankName);
 
          AddSpyEvent(locations, aEvents, aTurn, "Brock", GetRandomMaleName(locations, null),
-            "man02", "genericmale", SpyItem.Gender.FEMALE, Utility.Side.WARSAWPACT, Utility.Side.WARSAWPACT,
+            "man02", "genericmale", SpyItem.Gender.MALE, Utility.Side.WARSAWPACT, Utility.Side.WARSAWPACT,
             1, SpyItem.MissionType.NONE, VariationIdent(SpyItem.IdentificationLevel.UNIDENTIFIED),
             "Zurich", "", bankName);
 
@@ -1059,7 +1059,7 @@ namespace ColdWarSpyLib
       private void AddMastermindEvents(LocationList locations, EventList aEvents, int aTurn)
       {
          bool easyMode = (Utility.Work.Variations.GameNumberValue == 1);
-         bool easierMode = (Utility.Work.Variations.GameNumberValue == 1);
+         bool easierMode = (Utility.Work.Variations.RuleSetValue == 1);
          string mastermind = "Mastermind";
          SpyItem mastermindObj = AddObjectiveEvent(locations, aEvents, mastermind, Utility.Side.WARSAWPACT, "objective01",
              SpyItem.Gender.FEMALE, SpyItem.MissionType.NONE, 1, aTurn, "Paris", "Kill, Seduce, or Kidnap", "Mastermind is hatching her latest evil plot in Paris. Stop her.", SpyItem.IdentificationLevel.PARTIAL);
@@ -1078,8 +1078,7 @@ namespace ColdWarSpyLib
                "woman01", "genericfemale", SpyItem.Gender.FEMALE, Utility.Side.WARSAWPACT, Utility.Side.WARSAWPACT,
                1, SpyItem.MissionType.NONE, VariationIdent(SpyItem.IdentificationLevel.UNIDENTIFIED),
                "Paris", "", mastermind);
-            // The third team is skipped whenever easyMode is also true, because both flags test
-            // game number 1; so it never appears.
+            // The third team is left out at rule set 1.
             if (!easierMode)
             {
                string spyName4, spyName5;
@@ -1519,8 +1518,7 @@ namespace ColdWarSpyLib
             "genericmale", SpyItem.Gender.MALE, Utility.Side.WARSAWPACT, Utility.Side.WARSAWPACT,
             1, SpyItem.MissionType.NONE, VariationIdent(SpyItem.IdentificationLevel.PARTIAL),
             "Berlin", "Warsaw Pact agent is guarding prisoners in Berlin!", powerw);
-         // Null exclusions mean this second name may match the first.
-         var spyName2 = GetRandomMaleName(locations, null);
+         var spyName2 = GetRandomMaleName(locations, usedNames);
          usedNames.Add(spyName2);
          // Spotting report...
          AddSpyEvent(locations, aEvents, aTurn + 1, "Rodrick", spyName2,
@@ -1687,7 +1685,7 @@ namespace ColdWarSpyLib
          // Victory condition...
          AddObjectiveToVictory(victory, "KGB Leader", "objective01", Side.SOVIET, "Kill");
          // American starting agent...
-         spyName1 = GetRandomFemaleName(locations, usedNames);
+         spyName1 = GetRandomMaleName(locations, usedNames);
          usedNames.Add(spyName1);
          AddSpyToLocation(locations, "Washington", "Chuck", spyName1,
             Utility.Side.US, expLevel, SpyItem.MissionType.NONE, SpyItem.Gender.MALE, SpyItem.UnitType.AGENT,
@@ -1742,12 +1740,12 @@ namespace ColdWarSpyLib
 
       public static SpyItem.IdentificationLevel VariationIdent(SpyItem.IdentificationLevel aIdent)
       {
-         // Each variation can only raise visibility. NO_SPY_HIDE is checked second and forces
+         // Each variation can only raise visibility. NO_SPY_HIDE is checked first and forces
          // FULLY, so when both variations are set it overrides the UNIDENTIFIED-to-PARTIAL lift.
-         if (Utility.Work.Variations.GetType(VariationItem.VType.NO_SPY_UNIDENTIFIED) != null && aIdent == SpyItem.IdentificationLevel.UNIDENTIFIED)
-            return SpyItem.IdentificationLevel.PARTIAL;
          if (Utility.Work.Variations.GetType(VariationItem.VType.NO_SPY_HIDE) != null)
             return SpyItem.IdentificationLevel.FULLY;
+         if (Utility.Work.Variations.GetType(VariationItem.VType.NO_SPY_UNIDENTIFIED) != null && aIdent == SpyItem.IdentificationLevel.UNIDENTIFIED)
+            return SpyItem.IdentificationLevel.PARTIAL;
          return aIdent;
       }
       public static void AddRandomSpyEvent(LocationList aLocations, string aLocName, EventList aEvents, Utility.Side aSide, int aExpLevel, int aTurn,
@@ -1988,6 +1986,11 @@ namespace ColdWarSpyLib
                vulL.Add(SpyItem.Vulnerability.ASSASSINATION);
                vulL.Add(SpyItem.Vulnerability.KIDNAPPING);
                break;
+            case "The Cuban" when Utility.Work.Variations.RuleSetValue < 2:
+               // Below rule set 2 The Cuban has to be killed, the "Kill" condition AddCubanEvents
+               // uses for that rule set.
+               vulL.Add(SpyItem.Vulnerability.ASSASSINATION);
+               break;
             case "The Cuban":
             case "UNIX OS Inventor":
                vulL.Add(SpyItem.Vulnerability.SEDUCTION_BY_FEMALE);
@@ -2128,7 +2131,7 @@ namespace ColdWarSpyLib
          List<string> l2 = Utility.RemoveExclusions(l, allExclusions);
          if (l2.Count < 1)
          {
-            l = RandomGame.GetBasicMaleNames("2");
+            l = RandomGame.GetBasicFemaleNames("2");
             foreach (string s in l)
             {
                l2 = Utility.RemoveExclusions(l, allExclusions);

@@ -189,7 +189,7 @@ namespace ColdWarSpyLib
             try
             {
                 // StreamWriter(fileName) overwrites any existing file with the XML from ToXML.
-                StreamWriter wr = new StreamWriter(fileName);
+                using StreamWriter wr = new StreamWriter(fileName);
                 wr.Write(ToXML());
                 wr.Close();
             }
@@ -206,7 +206,7 @@ namespace ColdWarSpyLib
         {
             try
             {
-                StreamReader read = new StreamReader(fileName);
+                using StreamReader read = new StreamReader(fileName);
                 String xml = read.ReadToEnd();
                 read.Close();
                 // An empty file makes FromXML return null, Set(null) then throws, and the catch

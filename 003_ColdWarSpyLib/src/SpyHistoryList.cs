@@ -342,7 +342,7 @@ namespace ColdWarSpyLib
         {
             try
             {
-                StreamWriter wr = new StreamWriter(fileName);
+                using StreamWriter wr = new StreamWriter(fileName);
                 wr.Write(ToXML());
                 wr.Close();
             }
@@ -358,12 +358,13 @@ namespace ColdWarSpyLib
         {
             try
             {
-                StreamReader read = new StreamReader(fileName);
+                using StreamReader read = new StreamReader(fileName);
                 String xml = read.ReadToEnd();
                 read.Close();
-                // An empty file gives null here, Set(null) throws, and ReadFile returns false with
-                // the list unchanged. On success, both the items and CurIdx are replaced.
+                // An empty file gives null here, and ReadFile returns false with the list
+                // unchanged. On success, both the items and CurIdx are replaced.
                 SpyHistoryList fi2 = FromXML(xml);
+                if (fi2 == null) return false;
                 Set(fi2);
             }
             catch (Exception ex)

@@ -567,7 +567,7 @@ namespace ColdWarSpyLib
 		{
             try
             {
-                StreamWriter file = new StreamWriter(fileName);
+                using StreamWriter file = new StreamWriter(fileName);
                 file.Write(ToXML());
                 file.Close();
             }
@@ -583,7 +583,7 @@ namespace ColdWarSpyLib
 		{
             try
             {
-                StreamReader file = new StreamReader(fileName);
+                using StreamReader file = new StreamReader(fileName);
                 string xml = file.ReadToEnd();
                 file.Close();
 

@@ -162,8 +162,7 @@ namespace ColdWarSpyLib
             // Deep-copy each SpyItem from the source list into this instance.
             foreach (SpyItem item in aFrom.mTheList)
             {
-                // aFrom must not be null. ReadFile relies on this throwing when FromXML returns
-                // null.
+                // aFrom must not be null; ReadFile returns before Set when FromXML returns null.
                 mTheList.Add(new SpyItem(item));
             }
 
@@ -511,7 +510,7 @@ namespace ColdWarSpyLib
             {
                 // The StreamWriter creates or truncates the file before ToXML runs, so a
                 // serialization failure leaves the file empty and returns false.
-                StreamWriter sw = new StreamWriter(fileName);
+                using StreamWriter sw = new StreamWriter(fileName);
                 sw.Write(ToXML());
                 sw.Close();
             }
@@ -536,15 +535,16 @@ namespace ColdWarSpyLib
             // Read the file and deserialize its XML into the instance.
             try
             {
-                StreamReader sr = new StreamReader(fileName);
+                using StreamReader sr = new StreamReader(fileName);
                 string s = sr.ReadToEnd();
                 sr.Close();
 
                 SpyList tempStar = FromXML(s);
 
-                // FromXML returns null for an empty file, and Set then throws on the null
-                // argument, so an empty file ends in the catch below and returns false. On success
-                // the list and CurIdx are replaced by copies of the loaded ones.
+                // FromXML returns null for an empty file, and ReadFile then returns false with the
+                // list unchanged. On success the list and CurIdx are replaced by copies of the
+                // loaded ones.
+                if (tempStar == null) return false;
                 Set(tempStar);
             }
             catch (Exception e)

@@ -330,7 +330,7 @@ namespace ColdWarSpyLib
             {
                 // StreamWriter(fileName) creates the file or overwrites an existing one and writes
                 // UTF-8, which matches the encoding the UTF-8 string writer declares in the XML.
-                StreamWriter writer = new StreamWriter( fileName );
+                using StreamWriter writer = new StreamWriter( fileName );
 
                 writer.Write( ToXML() );
                 writer.Close();
@@ -357,7 +357,7 @@ namespace ColdWarSpyLib
         {
             try
             {
-                StreamReader reader = new StreamReader( fileName );
+                using StreamReader reader = new StreamReader( fileName );
                 string str = reader.ReadToEnd();
 
                 reader.Close();

@@ -489,7 +489,7 @@ namespace ColdWarSpyLib
             {
                 // StreamWriter replaces any existing file. Exceptions thrown by ToXML land in the
                 // catch too, so any failure comes back as false.
-                StreamWriter writer = new StreamWriter(fileName);
+                using StreamWriter writer = new StreamWriter(fileName);
                 writer.Write(ToXML());
                 writer.Close();
             }
@@ -510,12 +510,13 @@ namespace ColdWarSpyLib
         {
             try
             {
-                StreamReader reader = new StreamReader(fileName);
+                using StreamReader reader = new StreamReader(fileName);
                 string xmlString = reader.ReadToEnd();
                 reader.Close();
-                // An empty file makes FromXML return null, and Set(null) then throws, so the catch
-                // below returns false.
+                // An empty file makes FromXML return null, and ReadFile returns false before Set,
+                // so the list is left as it was.
                 VariationList newInstance = FromXML(xmlString);
+                if (newInstance == null) return false;
                 this.Set(newInstance);
             }
             catch(Exception ex)

@@ -529,7 +529,7 @@ namespace ColdWarSpyLib
         {
             try
             {
-                StreamWriter file = new StreamWriter(fileName);
+                using StreamWriter file = new StreamWriter(fileName);
                 file.Write(ToXML());
                 file.Close();
             }
@@ -550,11 +550,12 @@ namespace ColdWarSpyLib
         {
             try
             {
-                StreamReader file = new StreamReader(fileName);
+                using StreamReader file = new StreamReader(fileName);
                 string xml = file.ReadToEnd();
                 file.Close();
 
                 VictoryCondition r = FromXML(xml);
+                if (r == null) return false;
                 Set(r);
             }
             catch (System.Exception e)

@@ -133,9 +133,8 @@ namespace ColdWarSpyLib {
 
         public Boolean WriteFile(string fileName) {
             try {
-                // If Write throws, Close is skipped and the file handle stays open until it is
-                // finalized.
-                StreamWriter writer = new StreamWriter(fileName);
+                // The writer is disposed even when Write throws, so the file is not left open.
+                using StreamWriter writer = new StreamWriter(fileName);
                 writer.Write(ToXML());
                 writer.Close();
             } catch (Exception ex) {
@@ -148,7 +147,7 @@ namespace ColdWarSpyLib {
 
         public Boolean ReadFile(string fileName, bool aRandomizeGame) {
             try {
-                StreamReader reader = new StreamReader(fileName);
+                using StreamReader reader = new StreamReader(fileName);
                 string xml = reader.ReadToEnd();
                 reader.Close();
 
