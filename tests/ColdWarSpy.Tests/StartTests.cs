@@ -59,6 +59,17 @@ namespace ColdWarSpy.Tests
 				}
 			}
 
+		// J3 New Game, The Cuban's event (AddCubanEvents): at rule set 1 his goal is "Kill", so he
+		// must be open to assassination; from rule set 2 on he is to be kidnapped or seduced.
+		[Theory]
+		[InlineData( 1, SpyItem.Vulnerability.ASSASSINATION )]
+		[InlineData( 2, SpyItem.Vulnerability.KIDNAPPING )]
+		public void NewGame_CubanOpenToHisGoal( int aRs, SpyItem.Vulnerability aVul )
+			{
+			NewWork( aRs );
+			Assert.Contains( aVul, RandomGame.GetStandardVulnerabilities( SpyItem.UnitType.OBJECTIVE, "The Cuban", SpyItem.Gender.MALE ) );
+			}
+
 		// J2/J3: settings.txt parser fallbacks (VariationList.ReadGameSettings). null = no file.
 		[Theory]
 		[InlineData( null, 1, 1 )]

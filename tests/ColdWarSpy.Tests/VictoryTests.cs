@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using CommonLib;
 using ColdWarSpyLib;
 using Xunit;
@@ -29,6 +30,18 @@ namespace ColdWarSpy.Tests
 				v.Items.ConvertAll( x => x.IsSuccess ) );
 			Assert.True( v.Items.TrueForAll( x => x.IsCompleted ) );
 			Assert.Equal( -22, v.GetObjectiveScore() );
+			}
+
+		// VictoryCondition.ReadFile on an empty file fails and keeps the goals it had.
+		[Fact]
+		public void ReadFile_EmptyFileKeepsGoals()
+			{
+			VictoryCondition v = new VictoryCondition();
+			v.Items.Add( new VictoryConditionItem( "Diplomat", TriState.UNDECIDED, false, "", Side.US, 0, "" ) );
+			File.WriteAllText( "emptyVictory.xml", "" );
+
+			Assert.False( v.ReadFile( "emptyVictory.xml" ) );
+			Assert.Equal( "Diplomat", Assert.Single( v.Items ).Name );
 			}
 
 		// J16 battle outcome -> J22 score (VictoryCondition.VictoryUpdate): agents score 1 for the
