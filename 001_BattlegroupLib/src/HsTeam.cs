@@ -28,19 +28,19 @@ namespace BattlegroupLib
         // called for setup of HsForm
         public static void SetTeamLocations(List<HsTeam> aDemoTeams, List<HsTeam> aCommTeams)
         {
-            // Despite its name, offsetY is passed as X. Boxes run across at 100-pixel steps from
-            // 100, with demo teams at Y 50 and comm teams at Y 200.
-            int offsetY = 100;
+            // Boxes run across at 100-pixel steps from 100, with demo teams at Y 50 and comm teams
+            // at Y 200.
+            int offsetX = 100;
             for (int i = 0; i < aDemoTeams.Count; i++)
             {
-                aDemoTeams[i].SetCoordinates(offsetY, 50);
-                offsetY += 100;
+                aDemoTeams[i].SetCoordinates(offsetX, 50);
+                offsetX += 100;
             }
-            offsetY = 100;
+            offsetX = 100;
             for (int j = 0; j < aCommTeams.Count; j++)
             {
-                aCommTeams[j].SetCoordinates(offsetY, 200);
-                offsetY += 100;
+                aCommTeams[j].SetCoordinates(offsetX, 200);
+                offsetX += 100;
             }
         }
 
@@ -63,12 +63,12 @@ namespace BattlegroupLib
             aCommTeams = new List<HsTeam>();
             // The objective box sits at 420,130, between the demo row and the comm row.
             aObjTeam = new HsTeam(null, 420, 130);
-            int offsetY = 100;
+            int offsetX = 100;
             for (int i = 0; i < 6; i++)
             {
-                aDemoTeams.Add(new HsTeam(null, offsetY, 50));
-                aCommTeams.Add(new HsTeam(null, offsetY, 200));
-                offsetY += 100;
+                aDemoTeams.Add(new HsTeam(null, offsetX, 50));
+                aCommTeams.Add(new HsTeam(null, offsetX, 200));
+                offsetX += 100;
             }
         }
 
