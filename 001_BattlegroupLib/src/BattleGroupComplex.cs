@@ -162,10 +162,10 @@ namespace BattlegroupLib
         {
             BattleGroupComplex complex;
             CombatGroup grp = cgr;
-            foreach (CombatGroup cox in grps)
+            foreach (CombatGroup cg in grps)
             {
-                cox.SetAllSpiesBusy(0);
-                cox.SetAllSpiesTriggered(false);
+                cg.SetAllSpiesBusy(0);
+                cg.SetAllSpiesTriggered(false);
             }
             // Only a ready attacking group can start a complex; any other group yields null and is
             // left out of the choice.
@@ -225,7 +225,7 @@ namespace BattlegroupLib
         /// </summary>
         private BattleGroupList AddBattleGroupAndTriggered(CombatGroup cgr, List<CombatGroup> grps, Location aLoc)
         {
-            BattleGroupList complex = new BattleGroupList();
+            BattleGroupList bgL = new BattleGroupList();
             List<string> sectL = new List<string>();
             // Every member is set to triggered in the end, so this clearing pass changes nothing
             // the next loop does not overwrite.
@@ -240,9 +240,9 @@ namespace BattlegroupLib
             CombatGroup cg = new CombatGroup(cgr.Target, cgr.Target.MissionValue, new List<SpyItem>() { cgr.Target }, aLoc);
             cgr.Target.IsTriggered = true;
             BattleGroup bg1 = new BattleGroup(BattleGroup.MarkType.UNKNOWN, cgr, cg, sectL);
-            complex.mItems.Add(bg1);
-            AddTriggeredGroups(cgr, complex, aLoc, grps);
-            return complex;
+            bgL.mItems.Add(bg1);
+            AddTriggeredGroups(cgr, bgL, aLoc, grps);
+            return bgL;
         }
 
         /// <summary>
@@ -255,9 +255,9 @@ namespace BattlegroupLib
             if (temps.Count > 0)
             {
                 bgL.mItems.AddRange(temps);
-                foreach (BattleGroup cgr in temps)
+                foreach (BattleGroup bg in temps)
                 {
-                    AddTriggeredGroups(cgr.Attacker, bgL, aLoc, grps);
+                    AddTriggeredGroups(bg.Attacker, bgL, aLoc, grps);
                 }
             }
         }
@@ -284,9 +284,9 @@ namespace BattlegroupLib
                                 // All members are marked triggered before the BattleGroup is
                                 // added, so a later member that names the same group cannot add it
                                 // a second time.
-                                foreach (SpyItem fox in grp.Members)
+                                foreach (SpyItem member in grp.Members)
                                 {
-                                    fox.IsTriggered = true;
+                                    member.IsTriggered = true;
                                 }
                                 BattleGroup bg = new BattleGroup(BattleGroup.MarkType.UNKNOWN, grp,
                                     new CombatGroup(si, SpyItem.MissionType.DEFEND, new List<SpyItem>() { grp.Target }, aLoc),
