@@ -100,13 +100,13 @@ namespace BattlegroupLib
             {
                 // Only the starting list begins at the given position; every later list is
                 // searched from position 0.
-                int temp = 0;
+                int firstListIdx = 0;
                 if (i == aStartingComplexIdx)
                 {
-                    temp = aStartingListIdx;
+                    firstListIdx = aStartingListIdx;
                 }
                 BattleGroupList bgLMain = aComplex[i];
-                for (int j = temp; j < bgLMain.GetCount(); j++)
+                for (int j = firstListIdx; j < bgLMain.GetCount(); j++)
                 {
                     BattleGroup bgCmp = bgLMain.GetItem(j);
                     if (bgCmp.Mark == BattleGroup.MarkType.UNKNOWN && bgCmp.Matches(bgMaster))
