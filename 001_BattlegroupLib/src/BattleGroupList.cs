@@ -143,12 +143,10 @@ namespace BattlegroupLib
                 switch (aDepth)
                 {
                     case LogDocDepth.ALL:
-                        string joe = mItems[i].LogitDetailToString(aLevel, aIndent + "    ", "[" + i + "]:", aDepth);
-                        sb.AppendLine(joe);
+                        sb.AppendLine(mItems[i].LogitDetailToString(aLevel, aIndent + "    ", "[" + i + "]:", aDepth));
                         break;
                     case LogDocDepth.AOS:
-                        string mo = mItems[i].LogitDetailToString(aLevel, aIndent + "    ", "[" + i + "]:", LogDocDepth.AOSN);
-                        sb.AppendLine(mo);
+                        sb.AppendLine(mItems[i].LogitDetailToString(aLevel, aIndent + "    ", "[" + i + "]:", LogDocDepth.AOSN));
                         break;
                     case LogDocDepth.AOSN:
                         sb.AppendLine(mItems[i].LogitDetailToString(aLevel, aIndent + "    ", "[" + i + "]:", LogDocDepth.AOSNF));
