@@ -131,20 +131,20 @@ namespace BattlegroupLib
 
         public void DoBattle(Location aLoc, RectCanvas aCanvas, List<ResultLine> aSummaryMsgs)
         {
-            List<string> aMessages = new List<string>();
+            List<string> messages = new List<string>();
 
             if (Attacker.Members.Count < 1)
             {
-                aMessages.Add("Mission to " + Attacker.Mission + " " + Attacker.Target.NameValue);
+                messages.Add("Mission to " + Attacker.Mission + " " + Attacker.Target.NameValue);
             } else
             {
-                aMessages.Add(Attacker.Members[0].NameValue + " " + Attacker.Mission + " " + Attacker.Target.NameValue);
+                messages.Add(Attacker.Members[0].NameValue + " " + Attacker.Mission + " " + Attacker.Target.NameValue);
             }
 
             // Busy-removal and exposure run before the cancellation check. Spies are exposed and
             // gain experience even when the battle is then cancelled.
-            Attacker.RemoveBusy(1, aMessages);
-            Defender.RemoveBusy(2, aMessages);
+            Attacker.RemoveBusy(1, messages);
+            Defender.RemoveBusy(2, messages);
             Attacker.GainExperience(false);
             string sMessage;
             foreach (var spy in Attacker.Members)
@@ -152,18 +152,18 @@ namespace BattlegroupLib
                 spy.ExposeSpy(IdentificationLevel.PARTIAL, aCanvas, out sMessage);
                 if ( sMessage != null)
                 {
-                    aMessages.Add(sMessage);
+                    messages.Add(sMessage);
                     aSummaryMsgs.Add(new ResultLine(sMessage, ResultBox.CenterState.PLAYED));
                 }
             }
 
-            bool doesGainExperience = true;
-            // Under rule set 3, defenders gain no experience from surviving an assassination.
+            bool requireLevel4 = true;
+            // Under rule set 3, defenders gain experience only from surviving an assassination.
             if ( Attacker.Mission == MissionType.ASSASSINATE && Work.Variations.RuleSetValue == 3 )
             {
-                doesGainExperience = false;
+                requireLevel4 = false;
             }
-            Defender.GainExperience(doesGainExperience);
+            Defender.GainExperience(requireLevel4);
             foreach (var spy in Defender.Members)
             {
                 // Each defender has a 20% chance (rolls 80..99) of being exposed by the clash.
@@ -172,7 +172,7 @@ namespace BattlegroupLib
                     spy.ExposeSpy(IdentificationLevel.PARTIAL, aCanvas, out sMessage);
                     if (sMessage != null)
                     {
-                        aMessages.Add(sMessage);
+                        messages.Add(sMessage);
                         aSummaryMsgs.Add(new ResultLine(sMessage, ResultBox.CenterState.PLAYED));
                     }
                 }
@@ -180,7 +180,7 @@ namespace BattlegroupLib
 
             // The cancellation check must come after RemoveBusy, because busy members were just
             // removed and may have emptied the team.
-            if ( isCancellationReason(aMessages) )
+            if ( isCancellationReason(messages) )
             {
                 return;
             }
@@ -188,7 +188,7 @@ namespace BattlegroupLib
             if (Attacker.Mission == MissionType.SEDUCE)
             {
                 SpyItem leader;
-                var seduceResult = DoSeductionAttack(Attacker, Defender, aMessages, out leader);
+                var seduceResult = DoSeductionAttack(Attacker, Defender, messages, out leader);
                 if (seduceResult >= SpyItem.SeductionResults.NEUTRAL )
                 {
                     Attacker.GainExperience(true);
@@ -197,49 +197,49 @@ namespace BattlegroupLib
                 // SeductionChangeSides later reads. A null leader records FAIL.
                 Defender.Members[0].SeductionResultsValue = seduceResult;
                 logger.Info($"DoBattle:2: '{leader?.NameValue}' doing seduce in '{aLoc.Name}', result={seduceResult}");
-                CarryOutSeductionResult(seduceResult, aLoc, leader, Attacker, Defender, aMessages, aSummaryMsgs, aCanvas);
+                CarryOutSeductionResult(seduceResult, aLoc, leader, Attacker, Defender, messages, aSummaryMsgs, aCanvas);
             }
             else if (Attacker.Mission == MissionType.KIDNAP)
             {
                 SpyItem leader;
-                var kidnapResult = DoKidnapAttack(Attacker, Defender, aMessages, out leader);
+                var kidnapResult = DoKidnapAttack(Attacker, Defender, messages, out leader);
                 if (kidnapResult >= KidnapResults.SUCCESS)
                 {
                     Attacker.GainExperience(true);
                 }
                 logger.Info($"DoBattle:3: '{leader?.NameValue}' doing kidnap in '{aLoc.Name}', result={kidnapResult}");
-                CarryOutKidnapResult(kidnapResult, aLoc, leader, Attacker, Defender, aMessages, aSummaryMsgs, aCanvas);
+                CarryOutKidnapResult(kidnapResult, aLoc, leader, Attacker, Defender, messages, aSummaryMsgs, aCanvas);
             }
             else if (Attacker.Mission == MissionType.INVESTIGATE)
             {
                 SpyItem leader;
-                var investResult = DoInvestigationAttack(Attacker, Defender, aMessages, out leader);
+                var investResult = DoInvestigationAttack(Attacker, Defender, messages, out leader);
                 if (investResult >= InvestigateResults.PARTIAL)
                 {
                     Attacker.GainExperience(true);
                 }
                 logger.Info($"DoBattle:3: '{leader?.NameValue}' doing investigate in '{aLoc.Name}', result={investResult}");
-                CarryOutInvestigateResult(investResult, aLoc, leader, Attacker, Defender, aMessages, aSummaryMsgs, aCanvas);
+                CarryOutInvestigateResult(investResult, aLoc, leader, Attacker, Defender, messages, aSummaryMsgs, aCanvas);
             }
             else if (Attacker.Mission == MissionType.WRECK)
             {
                 SpyItem leader;
-                var wreckResult = DoWreckAttack(Attacker, Defender, aMessages, out leader);
+                var wreckResult = DoWreckAttack(Attacker, Defender, messages, out leader);
                 if (wreckResult >= WreckResults.SUCCESS)
                 {
                     Attacker.GainExperience(true);
                 }
                 logger.Info($"DoBattle:3: '{leader?.NameValue}' doing wreck in '{aLoc.Name}', result={wreckResult}");
-                CarryOutWreckResult(wreckResult, aLoc, leader, Attacker, Defender, aMessages, aCanvas);
+                CarryOutWreckResult(wreckResult, aLoc, leader, Attacker, Defender, messages, aCanvas);
             }
             else
             {
-                PlaceShots(Attacker, Defender, aMessages);
+                PlaceShots(Attacker, Defender, messages);
             }
 
             // Messages collected by the mission branches are kept before the groups are replaced
             // below.
-            Messages.AddRange(aMessages);
+            Messages.AddRange(messages);
 
             // move attackers away, but after victory check
             SpyItem savAttackerTarget = new SpyItem(Attacker.Target);
@@ -288,7 +288,7 @@ namespace BattlegroupLib
 
         private void SeductionChangeSides(SpyItem si, Side aLeaderSide, Location aLoc, RectCanvas aCanvas, List<ResultLine> aSummaryMsgs)
         {
-            List<string> aMessages = new List<string>();
+            List<string> messages = new List<string>();
             switch (si.SeductionResultsValue)
             {
                 case SeductionResults.CONVERT:
@@ -302,7 +302,7 @@ namespace BattlegroupLib
                     }
                     else
                     {
-                        ChangeSide(si, aMessages, aLeaderSide, aLoc, aSummaryMsgs, aCanvas);
+                        ChangeSide(si, messages, aLeaderSide, aLoc, aSummaryMsgs, aCanvas);
                     }
                     break;
                 case SeductionResults.NEUTRAL:
@@ -313,7 +313,7 @@ namespace BattlegroupLib
                     }
                     else
                     {
-                        ChangeSide(si, aMessages, Side.OTHER, aLoc, aSummaryMsgs, aCanvas);
+                        ChangeSide(si, messages, Side.OTHER, aLoc, aSummaryMsgs, aCanvas);
                     }
                     break;
             }
@@ -821,30 +821,30 @@ namespace BattlegroupLib
 
         public static List<BattleGroup> GetFriendlyTravellers(Location aLocation)
         {
-            var combatGrps = new List<BattleGroup>();
-            var combatGrps2 = new List<CombatGroup>();
+            var battlegroups = new List<BattleGroup>();
+            var combatGrps = new List<CombatGroup>();
             foreach (SpyItem spy in aLocation.Spies)
             {
                 if (spy.IsDemocratic() && spy.MissionValue == MissionType.TRAVEL)
                 {
-                    var combatGrp = GetExistingTravelDestination(spy, combatGrps2);
+                    var combatGrp = GetExistingTravelDestination(spy, combatGrps);
                     if (combatGrp != null)
                     {
                         combatGrp.Members.Add(spy);
                     } else
                     {
                         var cg = new CombatGroup(null, spy.MissionValue, new List<SpyItem> { spy }, aLocation);
-                        combatGrps2.Add(cg);
+                        combatGrps.Add(cg);
                     }
                 }
             }
 
-            foreach (var cg in combatGrps2)
+            foreach (var cg in combatGrps)
             {
-                combatGrps.Add(new BattleGroup(MarkType.UNKNOWN, cg, null, new List<string>()));
+                battlegroups.Add(new BattleGroup(MarkType.UNKNOWN, cg, null, new List<string>()));
             }
 
-            return combatGrps;
+            return battlegroups;
         }
 
         private static CombatGroup GetExistingTravelDestination(SpyItem aSpy, List<CombatGroup> cgrps)
@@ -864,7 +864,7 @@ namespace BattlegroupLib
 
         public static List<BattleGroup> GetFriendlyUnassigned(Location aLocation)
         {
-            var combatGrps = new List<BattleGroup>();
+            var battlegroups = new List<BattleGroup>();
 
             CombatGroup cg = null;
             foreach (SpyItem spy in aLocation.Spies)
@@ -887,10 +887,10 @@ namespace BattlegroupLib
             }
             if (cg != null)
             {
-                combatGrps.Add(new BattleGroup(MarkType.UNKNOWN, cg, null, new List<string>()));
+                battlegroups.Add(new BattleGroup(MarkType.UNKNOWN, cg, null, new List<string>()));
             }
 
-            return combatGrps;
+            return battlegroups;
         }
 
         public static void AddFriendlyObjectiveUntargeted(Location aLocation, List<BattleGroup> bgrps, bool aIsResult)
@@ -1056,9 +1056,9 @@ namespace BattlegroupLib
             aMessages.Add(aMsg);
         }
 
-        private string WoundToString(int defWound)
+        private string WoundToString(int aWound)
         {
-            switch (defWound)
+            switch (aWound)
             {
                 case 1: return "wounded";
                 case 2: return "KILLED";
