@@ -588,8 +588,7 @@ namespace BattlegroupLib
 
                 case KidnapResults.GOTAWAY:
                     aMessages.Insert(0, "Got away!");
-                    var att = defender.Members[0];
-                    aMessages.Add(att.NameValue + " got away from " + aLeader.NameValue);
+                    aMessages.Add(def.NameValue + " got away from " + aLeader.NameValue);
                     aLeader.History.AddItem(new SpyHistoryItem(SpyHistoryItem.ActionType.CONVERSATION, Work.mTurn,
                         "Kidnap victim " + def.NameValue + " got away"));
                     def.History.AddItem(new SpyHistoryItem(SpyHistoryItem.ActionType.CONVERSATION, Work.mTurn,
@@ -659,8 +658,7 @@ namespace BattlegroupLib
 
                 case WreckResults.GOTAWAY:
                     aMessages.Insert(0, "only damaged!");
-                    var att = defender.Members[0];
-                    aMessages.Add(att.NameValue + " only damaged by " + aLeader.NameValue);
+                    aMessages.Add(def.NameValue + " only damaged by " + aLeader.NameValue);
                     aLeader.History.AddItem(new SpyHistoryItem(SpyHistoryItem.ActionType.CONVERSATION, Work.mTurn,
                         "Wreck victim " + def.NameValue + " only damaged"));
                     def.History.AddItem(new SpyHistoryItem(SpyHistoryItem.ActionType.CONVERSATION, Work.mTurn,
@@ -726,8 +724,7 @@ namespace BattlegroupLib
 
                 case InvestigateResults.NOEFFECT:
                     aMessages.Insert(0, "No effect");
-                    var att = defender.Members[0];
-                    aMessages.Add(aLeader.NameValue + " did not get useful information about " + att.NameValue);
+                    aMessages.Add(aLeader.NameValue + " did not get useful information about " + def.NameValue);
                     aLeader.History.AddItem(new SpyHistoryItem(SpyHistoryItem.ActionType.CONVERSATION, Work.mTurn,
                         "Investigating " + def.NameValue + " did not get useful information"));
                     def.History.AddItem(new SpyHistoryItem(SpyHistoryItem.ActionType.CONVERSATION, Work.mTurn,
