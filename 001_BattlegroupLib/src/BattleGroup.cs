@@ -376,7 +376,7 @@ namespace BattlegroupLib
                     // reported as 3 replacements.
                     if (si.NameValue == "Money Masters")
                     {
-                        Work.Players.GetSide(Side.SOVIET)?.AdjustBudget(-3 * 100);
+                        Work.Players.GetSide(Side.SOVIET)?.AdjustBudget(-3 * PlayerItem.LEVEL1_SPY_COST);
                         aSummaryMsgs.Add(new ResultLine($"Destruction of {si.NameValue} has dropped Soviet funding by 3 replacements.", ResultBox.CenterState.PLAYED));
                     }
                     break;
