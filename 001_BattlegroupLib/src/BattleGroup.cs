@@ -848,8 +848,7 @@ namespace BattlegroupLib
         {
             foreach (CombatGroup cg in cgrps)
             {
-                // Travellers are grouped by shared target, compared by reference, so each
-                // destination gets one group.
+                // Travellers are grouped by shared target, so each destination gets one group.
                 SpyItem si = (cg?.Members.Count > 0) ? cg.Members[0] : null;
                 if (si != null && si.Target == aSpy.Target)
                 {
