@@ -221,8 +221,8 @@ namespace BattlegroupLib
         }
 
         /// <summary>
-        /// Gives every member one experience point. Rule set 3 or lower does nothing, and rule set
-        /// 3 also does nothing when aRequireLevel4 is set. From 4 up, points are always given.
+        /// Gives every member one experience point. Rule sets below 3 do nothing, and rule set 3
+        /// does nothing when aRequireLevel4 is set. From 4 up, points are always given.
         /// </summary>
         internal void GainExperience(bool aRequireLevel4)
         {
