@@ -1,4 +1,4 @@
-namespace Europe25d
+namespace Europe25D
 {
     /// <summary>
     /// Application subclass with no startup logic of its own.
