@@ -7,7 +7,7 @@ namespace ColdWarSpy {
 		/// </summary>
 		public string mCountry;
 		public GameBoard(RectCanvas aCanvas, string aCountry) {
-			FontFamily arial = new FontFamily("Consolas");
+			FontFamily consolas = new FontFamily("Consolas");
 			this.mCountry = aCountry;
 			
 		}
