@@ -37,9 +37,9 @@ namespace ColdWarSpy
             // Objectives have their rectangle built from the figure name and side, with 0 and 1 as
             // the last two arguments.
             System.Windows.Shapes.Rectangle rect = SpyItem.GetSpyRectangle(vci.FigureName, vci.SideValue, 0, 1);
-            Utility.Faction aFaction = Utility.SideToFaction(vci.SideValue);
+            Utility.Faction faction = Utility.SideToFaction(vci.SideValue);
 
-            ObjectiveSummaryUc uc = new ObjectiveSummaryUc(rect, vci.Name, aFaction, vci.Description, vci.IsSuccess.ToString(), vci.Score);
+            ObjectiveSummaryUc uc = new ObjectiveSummaryUc(rect, vci.Name, faction, vci.Description, vci.IsSuccess.ToString(), vci.Score);
 
             // Named special figures count as objectives even when they are not "objective"
             // figures, but "-decoy" explosives do not and fall through to the spy lists.
@@ -60,11 +60,11 @@ namespace ColdWarSpy
                     this.actobjLb.Items.Add(uc);
                 }
             }
-            else if( aFaction == Utility.Faction.COMMUNIST)
+            else if( faction == Utility.Faction.COMMUNIST)
             {
                 this.enemySpyLb.Items.Add(uc);
             }
-            else if(aFaction == Utility.Faction.DEMOCRACY)
+            else if(faction == Utility.Faction.DEMOCRACY)
             {
                 this.friendlySpyLb.Items.Add(uc);
             }
