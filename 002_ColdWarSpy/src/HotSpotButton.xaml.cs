@@ -290,9 +290,9 @@ namespace ColdWarSpy
         {
             foreach (ColdWarSpyLib.SpyItem s1 in aCg.Members)
             {
-                // Only a communist member identified to level 2 or more decides the icon, and the
+                // Only a communist member identified at least partially decides the icon, and the
                 // first such member wins.
-                if (s1.IsCommunist() && (int)s1.IdentLevel >= 2)
+                if (s1.IsCommunist() && s1.IdentLevel >= ColdWarSpyLib.SpyItem.IdentificationLevel.PARTIAL)
                     return GetSpyIconPath(s1.SideValue);
             }
             // Otherwise the group shows with the neutral-side icon.
