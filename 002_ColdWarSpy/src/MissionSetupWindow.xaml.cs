@@ -48,10 +48,10 @@ namespace ColdWarSpy
 
         public static void PlayBattleGroupResult( BattleGroup aGrp )
         {
-            string v = BuildSoundFromResult( aGrp );
-            if ( v != null )
+            string sound = BuildSoundFromResult( aGrp );
+            if ( sound != null )
             {
-                SoundManager.StartSound( v );
+                SoundManager.StartSound( sound );
                 System.Threading.Thread.Sleep( 500 );
             }
         }
