@@ -194,7 +194,7 @@ namespace ColdWarSpy
         {
             // Opposing groups collect here, and only one of them is shown, picked by
             // GetEnemyCombatGroup.
-            List<BattlegroupLib.CombatGroup> newList = new List<BattlegroupLib.CombatGroup>();
+            List<BattlegroupLib.CombatGroup> enemyGroups = new List<BattlegroupLib.CombatGroup>();
             BattlegroupLib.CombatGroup objCg = null;
             List<BattlegroupLib.CombatGroup> alliances = new List<BattlegroupLib.CombatGroup>();
             // split when objective
@@ -206,7 +206,7 @@ namespace ColdWarSpy
                 else if (IsOwnGroup(cg, aIsMadSci))
                     alliances.Add(cg);
                 else
-                    newList.Add(cg);
+                    enemyGroups.Add(cg);
             }
             // Keeps the first four own groups in input order, then pads with null to exactly four.
             while (alliances.Count > 4)
@@ -220,7 +220,7 @@ namespace ColdWarSpy
                 alliances.Insert(0, null); // at first position
 
             // find enemy group as last item
-            CombatGroup enemyCg = GetEnemyCombatGroup(newList);
+            CombatGroup enemyCg = GetEnemyCombatGroup(enemyGroups);
             // The enemy slot always goes last, making six entries in total.
             if (enemyCg != null)
                 alliances.Add(enemyCg); 
