@@ -164,11 +164,11 @@ namespace ColdWarSpy
                 // attacker's location.
                 Location lc = mLocation ?? bgx.Attacker.Loc;
 
-                CombatGroup x = CopyGroup( bgx.Attacker, mdic.gc, lc );
-                CombatGroup y = CopyGroup( bgx.Defender, mdic.gc, lc );
+                CombatGroup attackerCopy = CopyGroup( bgx.Attacker, mdic.gc, lc );
+                CombatGroup defenderCopy = CopyGroup( bgx.Defender, mdic.gc, lc );
                 // mGroups is rebuilt on every page change and holds only the copies shown on the
                 // current page.
-                BattleGroup bg2 = new BattleGroup( BattleGroup.MarkType.UNKNOWN, x, y, bgx.Messages );
+                BattleGroup bg2 = new BattleGroup( BattleGroup.MarkType.UNKNOWN, attackerCopy, defenderCopy, bgx.Messages );
                 mGroups.Add( bg2 );
                 mdic.Visibility = Visibility.Visible;
                 // Messages are passed only for results, so setup panels show none.
@@ -218,9 +218,9 @@ namespace ColdWarSpy
 
                 foreach ( SpyItem mc in aGroup.Members )
                 {
-                    bool b1 = aLoc.Spies.IsTargetByEnemy( mc );
-                    SpyItem x1 = new SpyItem( gc, mc, new Point( -500, -500 ), b1 );
-                    spyX.TheListValue.Add( x1 );
+                    bool isTarget = aLoc.Spies.IsTargetByEnemy( mc );
+                    SpyItem spyCopy = new SpyItem( gc, mc, new Point( -500, -500 ), isTarget );
+                    spyX.TheListValue.Add( spyCopy );
                 }
                 CombatGroup xgX = new CombatGroup( aGroup.Target != null ? new SpyItem( gc, aGroup.Target, new Point( -500, -500 ), false ) : null, aGroup.Mission, spyX.TheListValue, aLoc );
                 return xgX;
@@ -305,11 +305,11 @@ namespace ColdWarSpy
 
         }
 
-        private ListBoxItem CreateSpyLbi( CombatGroup si )
+        private ListBoxItem CreateSpyLbi( CombatGroup aCg )
         {
             ListBoxItem lbi1 = new ListBoxItem();
-            lbi1.Content = si?.ToItemString();
-            lbi1.Tag = si;
+            lbi1.Content = aCg?.ToItemString();
+            lbi1.Tag = aCg;
             return lbi1;
         }
 
