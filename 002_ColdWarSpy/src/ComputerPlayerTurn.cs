@@ -392,11 +392,11 @@ namespace ColdWarSpy
 
         private void AttackUntargetedEnemy(SpyList friendlyL, SpyList alliedL, SpyList enemyL, SpyItem objective)
         {
-            foreach (SpyItem attacker in enemyL)
+            foreach (SpyItem enemy in enemyL)
             {
                 // Enemies already targeted by us or our allies are left alone, so each enemy draws
                 // at most one new mission per round.
-                if (!friendlyL.IsTarget(attacker) && !alliedL.IsTarget(attacker))
+                if (!friendlyL.IsTarget(enemy) && !alliedL.IsTarget(enemy))
                 {
                     // When outnumbered under rule set 2 or higher, a single agent is spent
                     // distracting instead of attacking.
@@ -404,30 +404,30 @@ namespace ColdWarSpy
                     && Work.Variations.RuleSetValue > 1)
                     {
 
-                        logger.Info("AttackUntargetedEnemy: untargeted enemy '" + attacker.NameValue + "' chosen for distract");
+                        logger.Info("AttackUntargetedEnemy: untargeted enemy '" + enemy.NameValue + "' chosen for distract");
 
-                        DistractAgent(attacker, friendlyL);
+                        DistractAgent(enemy, friendlyL);
                     }
                     else
                     {
-                        SpyItem.MissionType mtype = GetMissionByVulnerabilities(friendlyL, attacker);
-                        logger.Info("AttackUntargetedEnemy: untargeted enemy '" + attacker.NameValue + "' chosen for " + mtype);
+                        SpyItem.MissionType mtype = GetMissionByVulnerabilities(friendlyL, enemy);
+                        logger.Info("AttackUntargetedEnemy: untargeted enemy '" + enemy.NameValue + "' chosen for " + mtype);
                         switch (mtype)
                         {
                             case SpyItem.MissionType.INVESTIGATE:
-                                InvestigateAgent(attacker, friendlyL);
+                                InvestigateAgent(enemy, friendlyL);
                                 break;
                             case SpyItem.MissionType.WRECK:
-                                WreckAgent(attacker, friendlyL);
+                                WreckAgent(enemy, friendlyL);
                                 break;
                             case SpyItem.MissionType.KIDNAP:
-                                KidnapAgent(attacker, friendlyL);
+                                KidnapAgent(enemy, friendlyL);
                                 break;
                             case SpyItem.MissionType.SEDUCE:
-                                SeduceAgent(attacker, friendlyL);
+                                SeduceAgent(enemy, friendlyL);
                                 break;
                             default:
-                                AttackAgent(attacker, friendlyL, objective);
+                                AttackAgent(enemy, friendlyL, objective);
                                 break;
                         }
                     }
