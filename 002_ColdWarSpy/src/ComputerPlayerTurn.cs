@@ -72,18 +72,18 @@ namespace ColdWarSpy
             // seen, plus two when an objective is present, plus one more in Moscow when an
             // objective is present. For example, with 3 detected enemies and an objective in
             // Moscow, 8 agents are kept.
-            int mationalCount = enemyCount + (objective != null ? 2 : 0);
+            int keepCount = enemyCount + (objective != null ? 2 : 0);
             if (aLoc.Name == "Moscow"
             && objective != null)
             {
-                mationalCount += 1;
+                keepCount += 1;
             }
             // Friendly and allied agents both count towards holding the city, except those already
             // travelling. Only friendly agents with no mission are sent away, so allies are never
             // moved from here.
             int spareCount = friendlyL.GetCount() - friendlyL.TravelCount()
                 + alliedL.GetCount() - alliedL.TravelCount()
-                - mationalCount;
+                - keepCount;
 
             // Zero or fewer spare agents means the city needs everyone it has.
             if (spareCount <= 0)
