@@ -564,23 +564,23 @@ namespace ColdWarSpy
             // The first free agent leads the attack and every other free agent supports it. So one
             // call uses up all free agents, and later targets this round get nobody. True neutrals
             // are never used.
-            SpyItem temp = null;
+            SpyItem leader = null;
             foreach (SpyItem item in friendlyL)
             {
                 //Assign one agent to do most powerful attack...
                 if (item.MissionValue == SpyItem.MissionType.NONE
                     && !item.TrueNeutral())
                 {
-                    if (temp == null)
+                    if (leader == null)
                     {
-                        temp = item;
+                        leader = item;
                         item.MissionValue = SpyItem.MissionType.ASSASSINATE;
                         item.Target = enemy.NameValue;
                     }
                     else
                     {
                         item.MissionValue = SpyItem.MissionType.SUPPORT;
-                        item.Target = temp.NameValue;
+                        item.Target = leader.NameValue;
                     }
                 }
             }
@@ -588,22 +588,22 @@ namespace ColdWarSpy
 
         private void InvestigateAgent(SpyItem enemy, SpyList friendlyL)
         {
-            SpyItem temp = null;
+            SpyItem leader = null;
             foreach (SpyItem item in friendlyL)
             {
                 //Assign one agent to do most powerful attack...
                 if (item.MissionValue == SpyItem.MissionType.NONE)
                 {
-                    if (temp == null)
+                    if (leader == null)
                     {
-                        temp = item;
+                        leader = item;
                         item.MissionValue = SpyItem.MissionType.INVESTIGATE;
                         item.Target = enemy.NameValue;
                     }
                     else
                     {
                         item.MissionValue = SpyItem.MissionType.SUPPORT;
-                        item.Target = temp.NameValue;
+                        item.Target = leader.NameValue;
                     }
                 }
             }
@@ -611,22 +611,22 @@ namespace ColdWarSpy
 
         private void KidnapAgent(SpyItem enemy, SpyList friendlyL)
         {
-            SpyItem temp = null;
+            SpyItem leader = null;
             foreach (SpyItem item in friendlyL)
             {
                 //Assign one agent to do most powerful attack...
                 if (item.MissionValue == SpyItem.MissionType.NONE)
                 {
-                    if (temp == null)
+                    if (leader == null)
                     {
-                        temp = item;
+                        leader = item;
                         item.MissionValue = SpyItem.MissionType.KIDNAP;
                         item.Target = enemy.NameValue;
                     }
                     else
                     {
                         item.MissionValue = SpyItem.MissionType.SUPPORT;
-                        item.Target = temp.NameValue;
+                        item.Target = leader.NameValue;
                     }
                 }
             }
@@ -634,22 +634,22 @@ namespace ColdWarSpy
 
         private void WreckAgent(SpyItem enemy, SpyList friendlyL)
         {
-            SpyItem temp = null;
+            SpyItem leader = null;
             foreach (SpyItem item in friendlyL)
             {
                 //Assign one agent to do most powerful attack...
                 if (item.MissionValue == SpyItem.MissionType.NONE)
                 {
-                    if (temp == null)
+                    if (leader == null)
                     {
-                        temp = item;
+                        leader = item;
                         item.MissionValue = SpyItem.MissionType.WRECK;
                         item.Target = enemy.NameValue;
                     }
                     else
                     {
                         item.MissionValue = SpyItem.MissionType.SUPPORT;
-                        item.Target = temp.NameValue;
+                        item.Target = leader.NameValue;
                     }
                 }
             }
@@ -657,23 +657,23 @@ namespace ColdWarSpy
 
         private void SeduceAgent(SpyItem enemy, SpyList friendlyL)
         {
-            SpyItem temp = null;
+            SpyItem leader = null;
             foreach (SpyItem item in friendlyL)
             {
                 //Assign one agent to do attack...
                 if (item.TargetIsSeducableByUs(enemy)
                     && item.MissionValue == SpyItem.MissionType.NONE)
                 {
-                    if (temp == null)
+                    if (leader == null)
                     {
-                        temp = item;
+                        leader = item;
                         item.MissionValue = SpyItem.MissionType.SEDUCE;
                         item.Target = enemy.NameValue;
                     }
                     else
                     {
                         item.MissionValue = SpyItem.MissionType.SUPPORT;
-                        item.Target = temp.NameValue;
+                        item.Target = leader.NameValue;
                     }
                 }
             }
