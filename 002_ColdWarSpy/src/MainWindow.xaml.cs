@@ -440,8 +440,8 @@ namespace ColdWarSpy
                 foreach (Side lSide in lSides)
                 {
                     logger.Info("endTurnBtn_Click:2: side=" + lSide);
-                    ComputerPlayerTurn b = new ComputerPlayerTurn(map1, HandleWaitState);
-                    b.DoRound(lSide);
+                    ComputerPlayerTurn lComputerTurn = new ComputerPlayerTurn(map1, HandleWaitState);
+                    lComputerTurn.DoRound(lSide);
                 }
             }
             // Diamond lives off the map. She is placed at a target's location only for this turn's
