@@ -884,16 +884,16 @@ namespace ColdWarSpy
             // The loop walks backward because RemoveAt shifts the later indices down.
             for (int i = map1.gc.Children.Count - 1; i >= 0; i--)
             {
-                Rectangle cv = map1.gc.Children[i] as Rectangle;
+                Rectangle lRect = map1.gc.Children[i] as Rectangle;
                 // The rectangle named "background" is the only rectangle kept. All other
                 // rectangles, and all lines and images, are removed.
-                if (cv != null && cv.Name != "background")
+                if (lRect != null && lRect.Name != "background")
                 {
                     map1.gc.Children.RemoveAt(i);
                     continue;
                 }
-                Line lvv = map1.gc.Children[i] as Line;
-                if (lvv != null)
+                Line lLine = map1.gc.Children[i] as Line;
+                if (lLine != null)
                 {
                     map1.gc.Children.RemoveAt(i);
                     continue;
