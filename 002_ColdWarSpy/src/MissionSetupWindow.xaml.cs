@@ -222,8 +222,7 @@ namespace ColdWarSpy
                     SpyItem spyCopy = new SpyItem( gc, mc, new Point( -500, -500 ), isTarget );
                     spyX.TheListValue.Add( spyCopy );
                 }
-                CombatGroup xgX = new CombatGroup( aGroup.Target != null ? new SpyItem( gc, aGroup.Target, new Point( -500, -500 ), false ) : null, aGroup.Mission, spyX.TheListValue, aLoc );
-                return xgX;
+                return new CombatGroup( aGroup.Target != null ? new SpyItem( gc, aGroup.Target, new Point( -500, -500 ), false ) : null, aGroup.Mission, spyX.TheListValue, aLoc );
             }
             else
                 return null;
@@ -275,10 +274,8 @@ namespace ColdWarSpy
         {
             // Column 1 and row 2 are the cells holding the panel grid in the XAML; the indexes
             // must change with that layout.
-            double vNewWidth = MainGrid.ColumnDefinitions[ 1 ].ActualWidth;
-            vWidth = (int)vNewWidth;
-            double vNewHeight = MainGrid.RowDefinitions[ 2 ].ActualHeight;
-            vHeight = (int)vNewHeight;
+            vWidth = (int)MainGrid.ColumnDefinitions[ 1 ].ActualWidth;
+            vHeight = (int)MainGrid.RowDefinitions[ 2 ].ActualHeight;
         }
 
         private void SetCommenceLbl()
