@@ -119,10 +119,8 @@ namespace ColdWarSpy
         {
             // Actual sizes are zero before layout, so they are read on Loaded and again on each
             // resize. The casts drop fractions.
-            double vW = MainGrid.ColumnDefinitions[1].ActualWidth;
-            vWidth = (int)vW;
-            double vH = MainGrid.RowDefinitions[2].ActualHeight;
-            vHeight = (int)vH;
+            vWidth = (int)MainGrid.ColumnDefinitions[1].ActualWidth;
+            vHeight = (int)MainGrid.RowDefinitions[2].ActualHeight;
         }
 
     }
