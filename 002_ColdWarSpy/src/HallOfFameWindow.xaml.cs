@@ -64,8 +64,8 @@ namespace ColdWarSpy
             sortCb.Items.Add(LEVEL_DESCENDING);
             sortCb.Items.Add(SPECIALITY_ASCENDING);
             sortCb.Items.Add(HITPOINTS_ASCENDING);
-            // Setting the index raises sortCb_SelectionChanged, which fills the grids before
-            // PriSide is assigned below.
+            // Setting the index raises sortCb_SelectionChanged, which fills the grids once before
+            // the labels are set and the grids are filled again below.
             sortCb.SelectedIndex = 0;
 
             if (PriSide == Side.US)
