@@ -43,12 +43,12 @@ namespace ColdWarSpyLib
             get
             {
                 if (index < 0 || index >= mTheList.Count) return null;
-                return (SpyHistoryItem)mTheList[index];
+                return mTheList[index];
             }
             set
             {
                 if (index < 0 || index >= mTheList.Count) return;
-                mTheList[index] = (SpyHistoryItem)value;
+                mTheList[index] = value;
             }
         }
 
