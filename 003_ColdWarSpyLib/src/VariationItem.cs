@@ -64,8 +64,8 @@ namespace ColdWarSpyLib
 
         /// <summary>
         /// XmlSerializer stores these members by name, so renaming one breaks saved files.
-        /// Reordering them changes their numbers, which BuildSample and the UpdateSample log depend
-        /// on: NO_SPY_HIDE is 0, NO_LOCATION_OWNER is 2 and NONE is 7.
+        /// Reordering them changes their numbers, which the UpdateSample log depends on:
+        /// NO_LOCATION_OWNER is 2.
         /// </summary>
         public enum VType
         {
@@ -477,26 +477,24 @@ namespace ColdWarSpyLib
             // tell if they were loaded correctly.
             if ( aValue == 1 )
             {
-                // (int) NO_LOCATION_OWNER is 2, and casting 2 back gives the same member. A change
-                // to the enum order changes this number.
-                int varType = (int) VType.NO_LOCATION_OWNER;
+                VType varType = VType.NO_LOCATION_OWNER;
                 string tbd = "aaa";
 
-                info = new VariationItem( (VType) varType, tbd );
+                info = new VariationItem( varType, tbd );
             }
             else if ( aValue == 2 )
             {
-                int varType = (int) VType.NO_SPY_HIDE;
+                VType varType = VType.NO_SPY_HIDE;
                 string tbd = "bbb";
 
-                info = new VariationItem( (VType) varType, tbd );
+                info = new VariationItem( varType, tbd );
             }
             else if ( aValue == 3 )
             {
-                int varType = (int) VType.NONE;
+                VType varType = VType.NONE;
                 string tbd = "ccc";
 
-                info = new VariationItem( (VType) varType, tbd );
+                info = new VariationItem( varType, tbd );
             }
             else
             {
