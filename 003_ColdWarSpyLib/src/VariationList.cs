@@ -672,23 +672,22 @@ namespace ColdWarSpyLib
         /// <returns></returns>
         public List<string> GameIntroScreen()
         {
-            List<string> msgList;
+            List<string> retList;
             // The header and the body branch on different tests. Values of 5 and above give "Full
             // Game" and any smaller value gives "Tutorial #n". Only 1 to 4 have tutorial text;
             // every other value falls to the rule-set branch below.
             if (mGameNumber >= 5)
             {
-                msgList = new List<string>();
-                msgList.Add("Full Game");
-                msgList.Add("");
+                retList = new List<string>();
+                retList.Add("Full Game");
+                retList.Add("");
             }
             else
             {
-                msgList = new List<string>();
-                msgList.Add("Tutorial #" + mGameNumber);
-                msgList.Add("");
+                retList = new List<string>();
+                retList.Add("Tutorial #" + mGameNumber);
+                retList.Add("");
             }
-            List<string> retList = msgList;
 
             // The turn counts in these texts (10, 15, 25, 25) match the TURN items
             // CreateVariationsByGameNumber adds for games 1 to 4, so change them together.
