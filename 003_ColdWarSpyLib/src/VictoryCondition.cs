@@ -258,18 +258,18 @@ namespace ColdWarSpyLib
             if (Utility.rnd.Next(100) > 50) { return; }
             // This key ties the new objective, its bodyguard and its removal event together. It
             // must match the "Greek Collaborator" case above, or the objective cannot be scored.
-            string mColKey = "Greek Collaborator";
+            string colKey = "Greek Collaborator";
             // Timing: the objective appears next turn and the bodyguard the turn after. The
             // objective is removed at turn + 7, which leaves roughly six turns to act.
-            SpyItem colObj = RandomGame.AddObjectiveEvent(locations, aEvents, mColKey, Side.SOVIET, "objective04", Gender.FEMALE,
+            SpyItem colObj = RandomGame.AddObjectiveEvent(locations, aEvents, colKey, Side.SOVIET, "objective04", Gender.FEMALE,
                                 MissionType.NONE, 1, aTurn + 1, "Athens",
                                 "Kidnap", "Our Greek Actress is confirmed to be a KGB Collaborator. Bring her in!", IdentificationLevel.PARTIAL);
             RandomGame.AddSpyEvent(locations, aEvents, aTurn + 2, "Bellomir", RandomGame.GetRandomMaleName(locations, null), "man02", "genericmale", Gender.MALE,
                                     Side.SOVIET, Side.SOVIET, 1, MissionType.NONE, RandomGame.VariationIdent(IdentificationLevel.PARTIAL), "Athens",
-                                    "Our collaborator now has a bodyguard.", mColKey);
+                                    "Our collaborator now has a bodyguard.", colKey);
             EventItem ev = new EventItem(EventItem.EType.REMOVE_OBJECTIVE,
-                                    Side.SOVIET, false, aTurn + 7, mColKey, "", 0,
-                                    colObj, "Our collaborator has vanished.", mColKey);
+                                    Side.SOVIET, false, aTurn + 7, colKey, "", 0,
+                                    colObj, "Our collaborator has vanished.", colKey);
             aEvents.AddItem(ev);
         }
         private void DecideVolcano(LocationList locations, EventList aEvents, int aTurn, List<ResultLine> aMessages)
@@ -283,23 +283,23 @@ namespace ColdWarSpyLib
             }
             // This key must match the "Arctic Base" case above so the spawned objective can be
             // scored.
-            string mArcKey = "Arctic Base";
-            SpyItem arcObj = RandomGame.AddObjectiveEvent(locations, aEvents, mArcKey, Side.SOVIET, "objective06", Gender.MALE,
+            string arcKey = "Arctic Base";
+            SpyItem arcObj = RandomGame.AddObjectiveEvent(locations, aEvents, arcKey, Side.SOVIET, "objective06", Gender.MALE,
                                 MissionType.NONE, 1, aTurn + 1, "Iceland",
                                 "Wreck", "The volcano conceals a secret Communist Base. Wreck it!", IdentificationLevel.PARTIAL);
             // Rule sets of 3 and above send two Soviet spies instead of one.
             int numSp = (Work.Variations.RuleSetValue>=3)? 2:1;
             RandomGame.AddRandomSpyEvent(locations, "Iceland", aEvents, Side.SOVIET, numSp, aTurn + 1,
-            null, IdentificationLevel.PARTIAL, "", mArcKey);
+            null, IdentificationLevel.PARTIAL, "", arcKey);
             // The Soviet spies arrive at turn + 1, the Warsaw Pact and NATO spies at turn + 2, and
             // the base is evacuated at turn + 7.
             RandomGame.AddRandomSpyEvent(locations, "Iceland", aEvents, Side.WARSAWPACT, 1, aTurn + 2, null,
-                                    IdentificationLevel.UNIDENTIFIED, "", mArcKey);
+                                    IdentificationLevel.UNIDENTIFIED, "", arcKey);
             RandomGame.AddRandomSpyEvent(locations, "Iceland", aEvents, Side.NATO, 1, aTurn + 2, null, IdentificationLevel.MOSTLY,
-                                    "Our allies send help to Iceland.", mArcKey);
+                                    "Our allies send help to Iceland.", arcKey);
             EventItem ev = new EventItem(EventItem.EType.REMOVE_OBJECTIVE,
-                                    Side.SOVIET, false, aTurn + 7, mArcKey, "", 0,
-                                    arcObj, mArcKey + " has been evacuated, along with it's secrets.", mArcKey);
+                                    Side.SOVIET, false, aTurn + 7, arcKey, "", 0,
+                                    arcObj, arcKey + " has been evacuated, along with it's secrets.", arcKey);
             aEvents.AddItem(ev);
         }
         private void DecideOpposition(LocationList locations, EventList aEvents, int aTurn, List<ResultLine> aMessages)
