@@ -469,9 +469,7 @@ namespace ColdWarSpyLib
         /// </summary>
         public VictoryConditionItem GetVciFromItems(string aName)
         {
-            VictoryConditionItem ret = Items.Find(x => x.Name == aName);
-
-            return ret;
+            return Items.Find(x => x.Name == aName);
         }
         #region Serialization methods
         //--------
@@ -485,8 +483,7 @@ namespace ColdWarSpyLib
                 using (var textWriter = new WpfGameLib.IdLibrary.Utf8StringWriter())
                 {
                     xs.Serialize(textWriter, this);
-                    string xml = textWriter.ToString();
-                    return xml;
+                    return textWriter.ToString();
                 }
             }
             catch (Exception e)
