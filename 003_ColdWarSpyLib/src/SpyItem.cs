@@ -210,9 +210,7 @@ namespace ColdWarSpyLib
 		// create a clone of item in the Battle Station (at this Location)
 		public SpyItem(RectCanvas aCanvas, SpyItem aItem, Point aPt, bool aIsTargeted)
 		{
-            int setId = aItem.IdValue;
-
-            SetCommon(setId, aItem.NameValue, aItem.PublicNameValue, aItem.History, aItem.Vulnerables, aItem.GenderValue, aItem.Specialty, aItem.ExpLevel, aItem.ExpPoints, aItem.UnType, aItem.FigureName, aItem.PublicFigureName,
+            SetCommon(aItem.IdValue, aItem.NameValue, aItem.PublicNameValue, aItem.History, aItem.Vulnerables, aItem.GenderValue, aItem.Specialty, aItem.ExpLevel, aItem.ExpPoints, aItem.UnType, aItem.FigureName, aItem.PublicFigureName,
                 aItem.SideValue, aItem.OrigSideValue, aItem.MissionValue, aItem.Target, aPt, aItem.HitPoints, aItem.Resistance, aItem.IdentLevel, aItem.OffReadiness, aItem.DefReadiness, 
                 aItem.SeductionResultsValue, aItem.KidnapResultsValue, aItem.WreckResultsValue, aItem.InvestigateResultsValue);
             MaxHitPoints = aItem.MaxHitPoints; MaxResistance = aItem.MaxResistance;
@@ -482,11 +480,10 @@ namespace ColdWarSpyLib
 		
 		public override string ToString()
 		{
-			string s =  "mId=" + mId + " (" + ExpLevel + "-" + Specialty + "), Busy=" + IsBusy + ", Off=" + OffReadiness +
+			return "mId=" + mId + " (" + ExpLevel + "-" + Specialty + "), Busy=" + IsBusy + ", Off=" + OffReadiness +
 				", mName ='" + mName +
 				"',Type=" + UnType + ", mLocation=" + mLocation + ", mSide=" + mSide +
 				", OrSide=" + OrigSideValue + ", mMission=" + ToMissionString() + ", ExpPoints=" + ExpPoints;
-			return s;
 		}
 		
 		public void Logit(LogLevel aLevel, string aIndent, string aHeader, IdLibrary.LogDocDepth aDepth)
@@ -1687,8 +1684,7 @@ namespace ColdWarSpyLib
 
         public static Rectangle GetSpyRectangle(string aFigureName, Utility.Side aSide, int aId, int aExpLevel)
         {
-            Rectangle rect = RectCanvas.CreateImageRectangle(GetSpyImage(aFigureName, aSide, SpyItem.MissionType.NONE), aFigureName, "spy", aId);
-            return rect;
+            return RectCanvas.CreateImageRectangle(GetSpyImage(aFigureName, aSide, SpyItem.MissionType.NONE), aFigureName, "spy", aId);
         }
 
         public static SpyItem  GetSpyFromSprite(Rectangle sprite, Location aLoc)
@@ -1793,8 +1789,7 @@ namespace ColdWarSpyLib
         //
         public string ToItemString()
         {
-            string resultStr = mName + " (" + this.GetGenderAbbrev() + ": " + HitPoints + " HP, " + Resistance + " Res)  - " + mSide + " --- " + ToMissionString();
-            return resultStr;
+            return mName + " (" + this.GetGenderAbbrev() + ": " + HitPoints + " HP, " + Resistance + " Res)  - " + mSide + " --- " + ToMissionString();
         }
 		
         // Generate a one-line string for this mission
