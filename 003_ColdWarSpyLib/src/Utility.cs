@@ -318,10 +318,10 @@ namespace ColdWarSpyLib
 				for(int i = 0; i < rects.Count; i++)
 					{
 					var r = rects[i];
-					double tsm = r.Width * r.Height;
-					if( tsm < smallest )
+					double area = r.Width * r.Height;
+					if( area < smallest )
 						{
-						smallest = (int)tsm;
+						smallest = (int)area;
 						retVal = rectagons[i];
 						}
 					}
