@@ -291,8 +291,7 @@ namespace ColdWarSpyLib
 						// the hit test; a hit is still ranked by its full box area.
 						if(FieldTeam.IsPointInSlantBox( aCanvas, rect, aPt))
 							{
-							var rr1 = new Rect( x, y, rect.Width, rect.Height );
-							rects.Add( rr1 );
+							rects.Add( new Rect( x, y, rect.Width, rect.Height ) );
 							rectagons.Add( rect );
 							}
 						continue;
