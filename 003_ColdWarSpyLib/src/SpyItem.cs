@@ -234,9 +234,9 @@ namespace ColdWarSpyLib
 		public string GetIdentTarget(SpyList aList)
 		{
 			// Returns null when no spy in aList has the target name.
-			SpyItem aSpy = aList.GetSpyByName(Target);
-			if (aSpy == null) return null;
-		    return aSpy.GetIdentName();
+			SpyItem targetSpy = aList.GetSpyByName(Target);
+			if (targetSpy == null) return null;
+		    return targetSpy.GetIdentName();
 		}
 
         public string GetIdentName()
@@ -295,10 +295,10 @@ namespace ColdWarSpyLib
 			// Uses the highest id plus one rather than a count, so gaps left by removed spies do
 			// not cause reuse of a live id. With no spies at all, the result is 0.
 			int maxId = -1, n;
-			List<SpyItem> aLocalSpies = aLocations.GetAllSpies();
-			foreach (SpyItem aSpy in aLocalSpies)
+			List<SpyItem> allSpies = aLocations.GetAllSpies();
+			foreach (SpyItem spy in allSpies)
 			{
-				n = aSpy.IdValue;
+				n = spy.IdValue;
 				if (n > maxId) maxId = n;
 			}
 			return maxId + 1;
