@@ -1448,7 +1448,7 @@ namespace ColdWarSpyLib
 	        int specWidth = 10;
 	        cd0.Width = new GridLength(specWidth);
 	        ColumnDefinition cd1 = new ColumnDefinition();
-	        cd1.Width = new GridLength(100);
+	        cd1.Width = new GridLength(SpyImageWidth);
 	        ColumnDefinition cd2 = new ColumnDefinition();
 	        cd2.Width = new GridLength(specWidth);
 
