@@ -539,13 +539,13 @@ namespace ColdWarSpyLib
                 string s = sr.ReadToEnd();
                 sr.Close();
 
-                SpyList tempStar = FromXML(s);
+                SpyList loadedList = FromXML(s);
 
                 // FromXML returns null for an empty file, and ReadFile then returns false with the
                 // list unchanged. On success the list and CurIdx are replaced by copies of the
                 // loaded ones.
-                if (tempStar == null) return false;
-                Set(tempStar);
+                if (loadedList == null) return false;
+                Set(loadedList);
             }
             catch (Exception e)
             {
