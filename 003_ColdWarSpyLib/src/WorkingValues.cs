@@ -117,18 +117,18 @@ namespace ColdWarSpyLib {
         /// rather than an exception.
         /// </summary>
         public WorkingValues FromXML(string xml) {
-            WorkingValues dummyobject = null;
+            WorkingValues result = null;
     
             if(xml != null && xml.Length > 0) {
                 try {
                     XmlSerializer s = new XmlSerializer(typeof(WorkingValues));
-                    dummyobject = (WorkingValues) s.Deserialize(new StringReader(xml));
+                    result = (WorkingValues) s.Deserialize(new StringReader(xml));
                 } catch(Exception e) {
                     logger.Error("FromXML: Got exception '" + e + "'");
                     throw new Exception("FromXML", e);
                 }
             }
-            return dummyobject;
+            return result;
         }
 
         public Boolean WriteFile(string fileName) {
