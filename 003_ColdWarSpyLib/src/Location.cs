@@ -442,9 +442,7 @@ namespace ColdWarSpyLib
                     case Utility.Side.US: pt = new Point((int)cent.X - (aMissionType != SpyItem.MissionType.NONE ? 120 : 145), (int)cent.Y + plus); break;
                     case Utility.Side.NATO: pt = new Point((int)cent.X - 95, (int)cent.Y + plus); break;
                     case Utility.Side.WARSAWPACT: pt = new Point((int)cent.X - 25, (int)cent.Y + plus); break;
-                    // Soviet agents stand StartCommId (10) pixels right of centre, so changing
-                    // that constant also moves them.
-                    case Utility.Side.SOVIET: pt = new Point((int)cent.X + StartCommId, (int)cent.Y + plus); break;
+                    case Utility.Side.SOVIET: pt = new Point((int)cent.X + 10, (int)cent.Y + plus); break;
                 }
             }
             return pt;
