@@ -364,8 +364,8 @@ namespace ColdWarSpyLib
 			var shape = aCanvas.FindShape( aSpy.ImageRect.TaggedName, true);
 			if (shape != null)
 			{
-				ImageBrush img2 = new ImageBrush() { ImageSource = img };
-				shape.Fill = img2;
+				ImageBrush brush = new ImageBrush() { ImageSource = img };
+				shape.Fill = brush;
 			}
 			SetSpyLocationInCity(aSpy, aCanvas);
 		}
