@@ -81,16 +81,14 @@ namespace ColdWarSpyLib
 			int iw = ImageRect != null ? (int)ImageRect.GetWidth() : 0;
 			int ih = ImageRect != null ? (int)ImageRect.GetHeight() : 0;
 			string iname = ImageRect != null ? "Name=" + ImageRect.Name + " [W" + iw + ", H" + ih + "]" : "null";
-			string s = "Name='" + Name + "', Owner='" + Owner + "', ImageRect=" + iname;
-			return s;
+			return "Name='" + Name + "', Owner='" + Owner + "', ImageRect=" + iname;
 		}
 
         // return summary of this
         public string GetSummary(bool aIncludeSpies)
         {
             // The owner is left out in the no-owner variation.
-            string s = Name + (Utility.Work.GetVType(VariationItem.VType.NO_LOCATION_OWNER) != null ? "" : " (owned by " + Owner + ")") + (aIncludeSpies ? "   " + Spies.GetSummary() : "");
-            return s;
+            return Name + (Utility.Work.GetVType(VariationItem.VType.NO_LOCATION_OWNER) != null ? "" : " (owned by " + Owner + ")") + (aIncludeSpies ? "   " + Spies.GetSummary() : "");
         }
 
         // go through the rectangles, and update locations on the canvas based on current scale
@@ -816,8 +814,7 @@ namespace ColdWarSpyLib
 				case "Stockholm": aTag = "stockholmIkea.png"; break;
 				default: throw new ApplicationException("GetLocationImage: unknown name '" + name + "'");
 			}
-			var bimg = new BitmapImage(new Uri(iurl + aTag));
-			return bimg;
+			return new BitmapImage(new Uri(iurl + aTag));
 		}
 
 		static private BitmapImage GetLocationFlagImage(Utility.Side aSide, out string aTag)
@@ -833,8 +830,7 @@ namespace ColdWarSpyLib
 				// Warsaw Pact and any other unlisted side use the Warsaw Pact flag.
 				default: aTag = "wpflag.png"; break;
 			}
-			var bimg = new BitmapImage(new Uri(iurl + aTag));
-			return bimg;
+			return new BitmapImage(new Uri(iurl + aTag));
 		}
 
 		static private BitmapImage GetLocationCountdownImage(int aTurnsLeft, out string aTag)
@@ -854,8 +850,7 @@ namespace ColdWarSpyLib
 				case 1: aTag = "count1.png"; break;
 				default: aTag = "count0.png"; break;
 			}
-			var bimg = new BitmapImage(new Uri(iurl + aTag));
-			return bimg;
+			return new BitmapImage(new Uri(iurl + aTag));
 		}
 
 		public void SetScore()
