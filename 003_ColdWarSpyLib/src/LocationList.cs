@@ -190,8 +190,7 @@ namespace ColdWarSpyLib
      XmlSerializer ser = new XmlSerializer(typeof(LocationList));
      using (StringReader sr = new StringReader(xml))
      {
-      object obj = ser.Deserialize(sr);
-      fi = (LocationList)obj;
+      fi = (LocationList)ser.Deserialize(sr);
      }
     }
     catch (Exception ex)
