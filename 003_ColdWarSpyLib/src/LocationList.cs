@@ -474,18 +474,18 @@ namespace ColdWarSpyLib
   public Location GetAvailableEventLocation(EventItem aEi, EventList aEvents)
   {
    if (!aEi.StringArg1Value.EndsWith("city")) { return null; }   //   Not a city to adjust;
-   int lT1, lT2, lT;
+   int lTEnd, lTStart, lT;
    if (aEi.ETypeValue == EventItem.EType.ADDOBJECTIVE) {
     // For an add event the span runs from its own turn to the matching remove, or to the last turn
-    // if there is none. Here lT2 is the earlier bound and lT1 the later one.
-    lT2 = aEi.TurnValue;
+    // if there is none.
+    lTStart = aEi.TurnValue;
     EventItem lEi = aEvents.GetObjectiveAtLocation(EventItem.EType.REMOVE_OBJECTIVE, aEi.SpyValue.NameValue);
-    if (lEi == null) { lT1 = Utility.Work.mLastTurn; } else { lT1 = lEi.TurnValue; }
+    if (lEi == null) { lTEnd = Utility.Work.mLastTurn; } else { lTEnd = lEi.TurnValue; }
    } else if (aEi.ETypeValue == EventItem.EType.REMOVE_OBJECTIVE) {
     // For a remove event the span runs back to the matching add, or to turn 1 if there is none.
-    lT1 = aEi.TurnValue;
+    lTEnd = aEi.TurnValue;
     EventItem lEi = aEvents.GetObjectiveAtLocation(EventItem.EType.ADDOBJECTIVE, aEi.StringArg1Value);
-    if (lEi == null) { lT2 = 1; } else { lT2 = lEi.TurnValue; }
+    if (lEi == null) { lTStart = 1; } else { lTStart = lEi.TurnValue; }
    } else {
     return null;
    }
@@ -503,13 +503,13 @@ namespace ColdWarSpyLib
     //  Remove any locations with objectives setup during this timeframe.
     EventItem lEi = aEvents.GetObjectiveAtLocation(EventItem.EType.ADDOBJECTIVE, lc.Name);
     if (lEi == null) { continue; }  //  No objective;
-    int lTof1 = lEi.TurnValue; //  Objective time.
+    int lTofStart = lEi.TurnValue; //  Objective time.
     EventItem lEiof = aEvents.GetObjectiveAtLocation(EventItem.EType.REMOVE_OBJECTIVE, lc.Name);
-    int lTof2;
-    if (lEiof == null) { lTof2 = Utility.Work.mLastTurn; } else { lTof2 = lEiof.TurnValue; }
+    int lTofEnd;
+    if (lEiof == null) { lTofEnd = Utility.Work.mLastTurn; } else { lTofEnd = lEiof.TurnValue; }
     //  Now test if there are overlaps.
-    if (lT2 < lTof1 && lT1 < lTof1) { continue; }
-    if (lT2 > lTof2 && lT1 > lTof2) { continue; }
+    if (lTStart < lTofStart && lTEnd < lTofStart) { continue; }
+    if (lTStart > lTofEnd && lTEnd > lTofEnd) { continue; }
     ll.RemoveAt(i);
     //  This city is unusable.
    }
