@@ -474,7 +474,7 @@ namespace ColdWarSpyLib
   public Location GetAvailableEventLocation(EventItem aEi, EventList aEvents)
   {
    if (!aEi.StringArg1Value.EndsWith("city")) { return null; }   //   Not a city to adjust;
-   int lTEnd, lTStart, lT;
+   int lTEnd, lTStart;
    if (aEi.ETypeValue == EventItem.EType.ADDOBJECTIVE) {
     // For an add event the span runs from its own turn to the matching remove, or to the last turn
     // if there is none.
