@@ -659,9 +659,9 @@ namespace ColdWarSpyLib
       }
       private void AddDiamondEvent(LocationList locations, EventList aEvents, int aTurn, Utility.Side aSide, string aDesc)
       {
-         List<SpyItem.Vulnerability> turls = GetStandardVulnerabilities(SpyItem.UnitType.AGENT, null, SpyItem.Gender.FEMALE);
+         List<SpyItem.Vulnerability> vl = GetStandardVulnerabilities(SpyItem.UnitType.AGENT, null, SpyItem.Gender.FEMALE);
          SpyItem spy = new SpyItem();
-         spy.SetCommon(SpyItem.GetNextSpyId(locations), "Diamond", "Diamond", SpyHistoryList.CreateNew(aTurn), turls, SpyItem.Gender.FEMALE,
+         spy.SetCommon(SpyItem.GetNextSpyId(locations), "Diamond", "Diamond", SpyHistoryList.CreateNew(aTurn), vl, SpyItem.Gender.FEMALE,
                   SpyItem.MissionType.SEDUCE, 2, 0, SpyItem.UnitType.AGENT,
                   "woman06", "woman06", aSide, aSide, SpyItem.MissionType.NONE, "", new Point(0, 0),
                   100, 150, VariationIdent(SpyItem.IdentificationLevel.MOSTLY),
@@ -1540,9 +1540,9 @@ namespace ColdWarSpyLib
          // because their ADDOBJECTIVE event is filed under Side.OTHER while the unit keeps its own
          // side.
          SpyItem delicateObj = new SpyItem();
-         List<SpyItem.Vulnerability> turls = new List<SpyItem.Vulnerability>();
-         turls = GetStandardVulnerabilities(SpyItem.UnitType.OBJECTIVE, udelicate, SpyItem.Gender.MALE);
-         delicateObj.SetCommon(SpyItem.GetNextSpyId(locations), udelicate, udelicate, SpyHistoryList.CreateNew(aTurn), turls,
+         List<SpyItem.Vulnerability> vl = new List<SpyItem.Vulnerability>();
+         vl = GetStandardVulnerabilities(SpyItem.UnitType.OBJECTIVE, udelicate, SpyItem.Gender.MALE);
+         delicateObj.SetCommon(SpyItem.GetNextSpyId(locations), udelicate, udelicate, SpyHistoryList.CreateNew(aTurn), vl,
             SpyItem.Gender.MALE, SpyItem.MissionType.NONE, 1, 0, SpyItem.UnitType.OBJECTIVE,
             "objective01", "objective01", Side.OTHER, Side.OTHER, SpyItem.MissionType.NONE, "", new Point(0, 0),
             100, 150, VariationIdent(SpyItem.IdentificationLevel.PARTIAL),
@@ -1610,9 +1610,9 @@ namespace ColdWarSpyLib
       private void AddArmorEvent(LocationList locations, EventList aEvents, int aTurn, string aLocName, string aUnitName, Side aSide)
       {
          SpyItem delicateObj = new SpyItem();
-         List<SpyItem.Vulnerability> turls = new List<SpyItem.Vulnerability>();
-         turls = GetStandardVulnerabilities(SpyItem.UnitType.OBJECTIVE, aUnitName, SpyItem.Gender.MALE);
-         delicateObj.SetCommon(SpyItem.GetNextSpyId(locations), aUnitName, aUnitName, SpyHistoryList.CreateNew(aTurn), turls, SpyItem.Gender.MALE,
+         List<SpyItem.Vulnerability> vl = new List<SpyItem.Vulnerability>();
+         vl = GetStandardVulnerabilities(SpyItem.UnitType.OBJECTIVE, aUnitName, SpyItem.Gender.MALE);
+         delicateObj.SetCommon(SpyItem.GetNextSpyId(locations), aUnitName, aUnitName, SpyHistoryList.CreateNew(aTurn), vl, SpyItem.Gender.MALE,
             SpyItem.MissionType.NONE, 1, 0, SpyItem.UnitType.OBJECTIVE,
             "objective02", "objective02", aSide, aSide, SpyItem.MissionType.NONE, "", new Point(0, 0),
             100, 150, VariationIdent(SpyItem.IdentificationLevel.PARTIAL),
