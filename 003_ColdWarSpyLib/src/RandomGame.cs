@@ -374,8 +374,7 @@ namespace ColdWarSpyLib
          }
          // The turn counter advances even when a rule-set check above skipped the event, so a
          // skipped event still uses up its slot in the timeline.
-         int diff = NextTurnIncrement(evType);
-         turn += diff;
+         turn += NextTurnIncrement(evType);
       }
 
       private int NextTurnIncrement(EventType et)
@@ -1540,8 +1539,7 @@ namespace ColdWarSpyLib
          // because their ADDOBJECTIVE event is filed under Side.OTHER while the unit keeps its own
          // side.
          SpyItem delicateObj = new SpyItem();
-         List<SpyItem.Vulnerability> vl = new List<SpyItem.Vulnerability>();
-         vl = GetStandardVulnerabilities(SpyItem.UnitType.OBJECTIVE, udelicate, SpyItem.Gender.MALE);
+         List<SpyItem.Vulnerability> vl = GetStandardVulnerabilities(SpyItem.UnitType.OBJECTIVE, udelicate, SpyItem.Gender.MALE);
          delicateObj.SetCommon(SpyItem.GetNextSpyId(locations), udelicate, udelicate, SpyHistoryList.CreateNew(aTurn), vl,
             SpyItem.Gender.MALE, SpyItem.MissionType.NONE, 1, 0, SpyItem.UnitType.OBJECTIVE,
             "objective01", "objective01", Side.OTHER, Side.OTHER, SpyItem.MissionType.NONE, "", new Point(0, 0),
@@ -1610,8 +1608,7 @@ namespace ColdWarSpyLib
       private void AddArmorEvent(LocationList locations, EventList aEvents, int aTurn, string aLocName, string aUnitName, Side aSide)
       {
          SpyItem delicateObj = new SpyItem();
-         List<SpyItem.Vulnerability> vl = new List<SpyItem.Vulnerability>();
-         vl = GetStandardVulnerabilities(SpyItem.UnitType.OBJECTIVE, aUnitName, SpyItem.Gender.MALE);
+         List<SpyItem.Vulnerability> vl = GetStandardVulnerabilities(SpyItem.UnitType.OBJECTIVE, aUnitName, SpyItem.Gender.MALE);
          delicateObj.SetCommon(SpyItem.GetNextSpyId(locations), aUnitName, aUnitName, SpyHistoryList.CreateNew(aTurn), vl, SpyItem.Gender.MALE,
             SpyItem.MissionType.NONE, 1, 0, SpyItem.UnitType.OBJECTIVE,
             "objective02", "objective02", aSide, aSide, SpyItem.MissionType.NONE, "", new Point(0, 0),
