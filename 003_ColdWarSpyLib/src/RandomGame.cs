@@ -2096,8 +2096,8 @@ namespace ColdWarSpyLib
             if (l2.Count < 1)
                return "All Names Taken";
          }
-         int locNum = Utility.rnd.Next(l2.Count);
-         return l2[locNum];
+         int nameIdx = Utility.rnd.Next(l2.Count);
+         return l2[nameIdx];
       }
       private static List<string> GetBasicMaleNames(string aSuffix)
       {
@@ -2136,8 +2136,8 @@ namespace ColdWarSpyLib
             if (l2.Count < 1)
                return "All Names Taken";
          }
-         int locNum = Utility.rnd.Next(l2.Count);
-         return l2[locNum];
+         int nameIdx = Utility.rnd.Next(l2.Count);
+         return l2[nameIdx];
       }
       private static List<string> GetBasicFemaleNames(string aSuffix)
       {
