@@ -1387,13 +1387,13 @@ namespace ColdWarSpyLib
          int expLevel = Utility.Work.Variations.RuleSetValue >= 3 ? 2 : 1;
          // From rule set 4 the bodyguard is one level above the threat: 3 against 2. Below that he
          // matches expLevel.
-         int ms = Utility.Work.Variations.RuleSetValue >= 4 ? expLevel + 1 : expLevel;
+         int guardLevel = Utility.Work.Variations.RuleSetValue >= 4 ? expLevel + 1 : expLevel;
          SpyItem reaganObj = AddObjectiveEvent(locations, aEvents, mreagan, Utility.Side.US, "objective03",
               SpyItem.Gender.MALE, SpyItem.MissionType.NONE, 1, aTurn, "London", "Avoid Kill or Kidnap", "The President is visiting London and needs your protection.", VariationIdent(SpyItem.IdentificationLevel.FULLY));
          // Steele -- body guard
          AddSpyEvent(locations, aEvents, aTurn, "Steele", "Steele",
             "man06", "genericmale", SpyItem.Gender.MALE, Side.US, Side.US,
-             ms, ms >= 2 ? SpyItem.MissionType.NONE : SpyItem.MissionType.ASSASSINATE, VariationIdent(SpyItem.IdentificationLevel.FULLY),
+             guardLevel, guardLevel >= 2 ? SpyItem.MissionType.NONE : SpyItem.MissionType.ASSASSINATE, VariationIdent(SpyItem.IdentificationLevel.FULLY),
              "London", "The President's bodyguard has arrived with him.", mreagan);
          // Rondo -- Soviet assassin
          AddSpyEvent(locations, aEvents, aTurn + 1, "Rondo", GetRandomMaleName(locations, null),
