@@ -1585,7 +1585,7 @@ namespace ColdWarSpyLib
       }
       private void AddRetributionEvents(LocationList locations, EventList aEvents, int aTurn)
       {
-         string udelicate = "Retribution";
+         string retribution = "Retribution";
          string spyName1 = GetRandomMaleName(locations, null);
          List<string> usedNames = new List<string>() { spyName1 };
          string spyName12 = GetRandomFemaleName(locations, usedNames);
@@ -1593,34 +1593,34 @@ namespace ColdWarSpyLib
          AddSpyEvent(locations, aEvents, aTurn, "Ric", spyName1,
              "man03", "genericmale", SpyItem.Gender.MALE, Side.NATO, Side.NATO,
              1, SpyItem.MissionType.NONE, VariationIdent(SpyItem.IdentificationLevel.MOSTLY),
-             "Moscow", "NATO wants serious retribution for Power Woman.", "" + udelicate);
+             "Moscow", "NATO wants serious retribution for Power Woman.", "" + retribution);
          AddSpyEvent(locations, aEvents, aTurn + 1, "Roe", spyName12,
             "woman02", "genericfemale", SpyItem.Gender.FEMALE, Side.NATO, Side.NATO,
             (Utility.Work.Variations.RuleSetValue >= 3 ? 2 : 1), SpyItem.MissionType.NONE, VariationIdent(SpyItem.IdentificationLevel.MOSTLY),
-            "Moscow", "NATO wants KGB Leader dead or dead.", "" + udelicate);
+            "Moscow", "NATO wants KGB Leader dead or dead.", "" + retribution);
          spyName1 = GetRandomMaleName(locations, usedNames);
          usedNames.Add(spyName1);
          AddSpyEvent(locations, aEvents, aTurn + 1, "Rac", spyName1,
             "man04", "genericmale", SpyItem.Gender.MALE, Side.NATO, Side.NATO,
             1, SpyItem.MissionType.NONE, VariationIdent(SpyItem.IdentificationLevel.MOSTLY),
-            "Moscow", "", "" + udelicate);
+            "Moscow", "", "" + retribution);
       }
       private void AddArmorEvent(LocationList locations, EventList aEvents, int aTurn, string aLocName, string aUnitName, Side aSide)
       {
-         SpyItem delicateObj = new SpyItem();
+         SpyItem armorObj = new SpyItem();
          List<SpyItem.Vulnerability> vl = GetStandardVulnerabilities(SpyItem.UnitType.OBJECTIVE, aUnitName, SpyItem.Gender.MALE);
-         delicateObj.SetCommon(SpyItem.GetNextSpyId(locations), aUnitName, aUnitName, SpyHistoryList.CreateNew(aTurn), vl, SpyItem.Gender.MALE,
+         armorObj.SetCommon(SpyItem.GetNextSpyId(locations), aUnitName, aUnitName, SpyHistoryList.CreateNew(aTurn), vl, SpyItem.Gender.MALE,
             SpyItem.MissionType.NONE, 1, 0, SpyItem.UnitType.OBJECTIVE,
             "objective02", "objective02", aSide, aSide, SpyItem.MissionType.NONE, "", new Point(0, 0),
             100, 150, VariationIdent(SpyItem.IdentificationLevel.PARTIAL),
             0, 20, SpyItem.SeductionResults.FAIL, SpyItem.KidnapResults.FAIL, SpyItem.WreckResults.FAIL, SpyItem.InvestigateResults.FAIL);
          // Add Objective unit...
          EventItem ev = new EventItem(EventItem.EType.ADDOBJECTIVE, Side.OTHER, false, aTurn, aLocName,
-             "Investigate", 0, delicateObj,
+             "Investigate", 0, armorObj,
              "A new " + aUnitName + "  formation has appeared in " + aLocName + ".", "");
          aEvents.AddItem(ev);
          EventItem ev2 = new EventItem(EventItem.EType.REMOVE_OBJECTIVE, Utility.Side.OTHER, false, aTurn + 9, aUnitName, "",
-              0, delicateObj, "The " + aUnitName + "  formation moves on.", aUnitName);
+              0, armorObj, "The " + aUnitName + "  formation moves on.", aUnitName);
          aEvents.AddItem(ev2);
       }
 
