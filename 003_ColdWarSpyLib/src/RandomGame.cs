@@ -2041,7 +2041,7 @@ namespace ColdWarSpyLib
       }
       public static string GetRandomFemaleFigureName()
       {
-         // Figures 6 and 11 are left out, as the existing note says, so that a random female spy
+         // Figures 6 and 11 are left out so that a random female spy
          // never takes a figure used by Diamond; the ten remaining numbers are formatted with two
          // digits, for example 7 becomes "woman07".
          List<int> l = new List<int>() { 1, 2, 3, 4, 5, 7, 8, 9, 10, 12 };       // Don't do 6 or 11(causes Diamond)
