@@ -381,8 +381,8 @@ namespace ColdWarSpyLib
         public void
         Logit(NLog.LogLevel aLevel, string aIndent, string aHeader, LogDocDepth aDepth)
         {
-            String  reason = LogitDetailToString(aLevel, aIndent, aHeader, aDepth);
-            logger.Log(aLevel, reason);
+            String  msg = LogitDetailToString(aLevel, aIndent, aHeader, aDepth);
+            logger.Log(aLevel, msg);
         }
 
         /// <summary>
