@@ -157,9 +157,9 @@ namespace ColdWarSpyLib
             // A new list is built rather than cleared, so a list handed out earlier through
             // TheListValue keeps its old entries.
             mTheList = new List<PlayerItem>();
-            foreach(PlayerItem aItem in aTheList)
+            foreach(PlayerItem item in aTheList)
             {
-                mTheList.Add(new PlayerItem(aItem));
+                mTheList.Add(new PlayerItem(item));
             }
 
             // The index is kept even when it is outside the list. GetCurrentItem then returns null
@@ -178,9 +178,9 @@ namespace ColdWarSpyLib
             // aFrom must not be null. Its items are rebuilt one by one, so later changes to either
             // list do not add or remove entries in the other.
             mTheList =  new List<PlayerItem>();
-            foreach(PlayerItem aItem in aFrom.mTheList)
+            foreach(PlayerItem item in aFrom.mTheList)
             {
-                mTheList.Add(new PlayerItem(aItem));
+                mTheList.Add(new PlayerItem(item));
             }
 
             mCurIdx   = aFrom.mCurIdx;
@@ -459,21 +459,21 @@ namespace ColdWarSpyLib
         {
             try
             {
-                var aSerializer 
+                var serializer 
                         = new System.Xml.Serialization.XmlSerializer(typeof(PlayerList));
 
-                using (StringWriter aTextWriter = new Utf8StringWriter())
+                using (StringWriter writer = new Utf8StringWriter())
                 {
-                    aSerializer.Serialize(aTextWriter, this);
-                    return aTextWriter.ToString();
+                    serializer.Serialize(writer, this);
+                    return writer.ToString();
                 }
             }
-            catch (Exception aEx)
+            catch (Exception ex)
             {
-                logger.Error("ToXML: Exception '" + aEx + "'");
+                logger.Error("ToXML: Exception '" + ex + "'");
                 // The original exception is kept as InnerException so callers can see why
                 // serialization failed.
-                throw new Exception("ToXML", aEx);
+                throw new Exception("ToXML", ex);
             }
         }
 
@@ -495,10 +495,10 @@ namespace ColdWarSpyLib
                 var serializer = new XmlSerializer(typeof(PlayerList));
                 item = (PlayerList)serializer.Deserialize(new StringReader(xml));
             }
-            catch (Exception aEx)
+            catch (Exception ex)
             {
-                logger.Error("FromXML: Got exception '" + aEx + "'");
-                throw new Exception("FromXML", aEx);
+                logger.Error("FromXML: Got exception '" + ex + "'");
+                throw new Exception("FromXML", ex);
             }
           }
 
@@ -521,9 +521,9 @@ namespace ColdWarSpyLib
                 streamWriter.Write(ToXML());
                 streamWriter.Close();
             }
-            catch (Exception aEx)
+            catch (Exception ex)
             {
-                logger.Info("WriteFile: Got exception '" + aEx + "'");
+                logger.Info("WriteFile: Got exception '" + ex + "'");
                 return false;
             }
 
@@ -550,9 +550,9 @@ namespace ColdWarSpyLib
                 if (temp == null) return false;
                 Set(temp);
             }
-            catch (Exception aEx)
+            catch (Exception ex)
             {
-                logger.Info("ReadFile: Got exception '" + aEx + "'");
+                logger.Info("ReadFile: Got exception '" + ex + "'");
                 return false;
             }
 
@@ -590,9 +590,9 @@ namespace ColdWarSpyLib
                 list2.AddItem(item3);
                 list2.Logit(NLog.LogLevel.Info, "", "Tester:3: List2:", LogDocDepth.VERBOSE);
             }
-            catch (Exception aEx)
+            catch (Exception ex)
             {
-                logger.Error("Tester: Build list section got ex: " + aEx);
+                logger.Error("Tester: Build list section got ex: " + ex);
                 return false;
             }
 
@@ -626,9 +626,9 @@ namespace ColdWarSpyLib
 
                 list2.Logit(NLog.LogLevel.Info, "", "Tester: After remove, list2:", LogDocDepth.ONELINE);
             }
-            catch (Exception aEx)
+            catch (Exception ex)
             {
-                logger.Error("Tester: Build list section got ex: " + aEx);
+                logger.Error("Tester: Build list section got ex: " + ex);
                 return false;
             }
 
@@ -650,9 +650,9 @@ namespace ColdWarSpyLib
 
                 list1.Logit(NLog.LogLevel.Info, "", "Tester:9: Read " + fileName + ":", LogDocDepth.VERBOSE);
             }
-            catch (Exception aEx)
+            catch (Exception ex)
             {
-                logger.Error("Tester: Read/Write list section got ex: " + aEx);
+                logger.Error("Tester: Read/Write list section got ex: " + ex);
                 return false;
             }
 
@@ -667,7 +667,7 @@ namespace ColdWarSpyLib
         public static PlayerList
         BuildSample(int aValue)
         {
-          PlayerItem      aItem;
+          PlayerItem      player;
           // CurIdx 1 makes the second of the three sample items the current one.
           PlayerList    item = new PlayerList(new List<PlayerItem>(), 1, "aaa");
 
@@ -675,26 +675,26 @@ namespace ColdWarSpyLib
           // sample -1.
           if (aValue == 1 || aValue == 2 || aValue == 3)
           {
-            aItem = PlayerItem.BuildSample(aValue);
-            item.AddItem(aItem);
+            player = PlayerItem.BuildSample(aValue);
+            item.AddItem(player);
 
-            aItem = PlayerItem.BuildSample(aValue);
-            item.AddItem(aItem);
+            player = PlayerItem.BuildSample(aValue);
+            item.AddItem(player);
 
-            aItem = PlayerItem.BuildSample(aValue);
-            item.AddItem(aItem);
+            player = PlayerItem.BuildSample(aValue);
+            item.AddItem(player);
           }
           else
           {
             // build DEFAULT
-            aItem = PlayerItem.BuildSample(-1);
-            item.AddItem(aItem);
+            player = PlayerItem.BuildSample(-1);
+            item.AddItem(player);
 
-            aItem = PlayerItem.BuildSample(-1);
-            item.AddItem(aItem);
+            player = PlayerItem.BuildSample(-1);
+            item.AddItem(player);
 
-            aItem = PlayerItem.BuildSample(-1);
-            item.AddItem(aItem);
+            player = PlayerItem.BuildSample(-1);
+            item.AddItem(player);
           }
 
           return item;
@@ -709,11 +709,11 @@ namespace ColdWarSpyLib
         UpdateSample()
         {
             logger.Trace("UpdateSample:1:");
-            foreach (var aItem in mTheList)
+            foreach (var item in mTheList)
             {
                 // This stops at the first item that fails. Items before it have already been
                 // updated, and items after it have not.
-                if (!aItem.UpdateSample()) return false;
+                if (!item.UpdateSample()) return false;
             }
             return true;
         }
@@ -725,9 +725,9 @@ namespace ColdWarSpyLib
         CreateBudget(LocationList aList)
         {
            // Each player is processed once, in list order.
-           foreach(PlayerItem aItem in mTheList)
+           foreach(PlayerItem item in mTheList)
            {
-               aItem.CreateBudget(aList);
+               item.CreateBudget(aList);
            }
         }
 
@@ -740,14 +740,14 @@ namespace ColdWarSpyLib
         {
             // Each side gets one entry, in this order, with both numeric arguments 0. No current
             // item is set.
-            PlayerList  aList = new PlayerList();
-            aList.AddItem(new PlayerItem(Utility.Side.US, 0, 0));
-            aList.AddItem(new PlayerItem(Utility.Side.NATO, 0, 0));
-            aList.AddItem(new PlayerItem(Utility.Side.WARSAWPACT, 0, 0));
-            aList.AddItem(new PlayerItem(Utility.Side.SOVIET, 0, 0));
-            aList.AddItem(new PlayerItem(Utility.Side.OTHER, 0, 0));
+            PlayerList  list = new PlayerList();
+            list.AddItem(new PlayerItem(Utility.Side.US, 0, 0));
+            list.AddItem(new PlayerItem(Utility.Side.NATO, 0, 0));
+            list.AddItem(new PlayerItem(Utility.Side.WARSAWPACT, 0, 0));
+            list.AddItem(new PlayerItem(Utility.Side.SOVIET, 0, 0));
+            list.AddItem(new PlayerItem(Utility.Side.OTHER, 0, 0));
 
-            return aList;
+            return list;
         }
 
     /// <summary>
@@ -759,9 +759,9 @@ namespace ColdWarSpyLib
     {
       // Each player acts once, in list order, and all of them share the same location and event
       // lists.
-      foreach(PlayerItem aItem in mTheList)
+      foreach(PlayerItem item in mTheList)
       {
-        aItem.UpkeepBuySpy(aList, aEvents);
+        item.UpkeepBuySpy(aList, aEvents);
       }
     }
     }
