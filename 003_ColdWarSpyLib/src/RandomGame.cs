@@ -41,8 +41,8 @@ namespace ColdWarSpyLib
       /// </summary>
       public static WorkingValues CreateRandomGame(WorkingValues aFromScen)
       {
-         RandomGame aRandom = new RandomGame();
-         return aRandom.NewGame(aFromScen);
+         RandomGame randomGame = new RandomGame();
+         return randomGame.NewGame(aFromScen);
       }
 
       //*************************************
