@@ -1395,7 +1395,6 @@ namespace ColdWarSpyLib
         //--------------------------------------------------------------------------------
         private SpyItem GetUnidentifiedSpy(string aName)
         {
-            string name = aName;
             // "random" picks from the unidentified spies. Any other value is looked up by name,
             // whatever that spy's identification level.
             if (aName == "random")
@@ -1406,7 +1405,7 @@ namespace ColdWarSpyLib
                 int idx = Utility.RollExpanded(uspies.GetCount());
                 return uspies.TheListValue[idx];
             }
-            return Work.Locations.GetSpyByName(name, out Location where);
+            return Work.Locations.GetSpyByName(aName, out Location where);
         }   // end of GetUnidentifiedSpy
         //--------------------------------------------------------------------------------
         private Location GetLocationWithKeyword(string aValue, int aCurTurn)
