@@ -1006,15 +1006,15 @@ namespace ColdWarSpyLib
         //--------------------------------------------------------------------------------
         private bool HandleRandomSpyEvent(EventItem ei, RectCanvas aCanvas, List<ResultLine> aSummaryMsgs)
         {
-            SpyItem where = Work.Locations.GetSpyByName("Explosive Annie");
-            bool unknown1 = where == null
-                ? false : where.IdentLevel == SpyItem.IdentificationLevel.UNIDENTIFIED;
-            SpyItem where2 = Work.Locations.GetSpyByName("Explosive Al");
-            bool unknown2 = (where2 != null) &&
-                (where2.IdentLevel == SpyItem.IdentificationLevel.UNIDENTIFIED);
+            SpyItem annie = Work.Locations.GetSpyByName("Explosive Annie");
+            bool annieUnidentified = annie == null
+                ? false : annie.IdentLevel == SpyItem.IdentificationLevel.UNIDENTIFIED;
+            SpyItem al = Work.Locations.GetSpyByName("Explosive Al");
+            bool alUnidentified = (al != null) &&
+                (al.IdentLevel == SpyItem.IdentificationLevel.UNIDENTIFIED);
             // Luden arrives only while Explosive Annie or Explosive Al is on the map and
             // unidentified. Returning true still marks this event completed.
-            if (!unknown1 && !unknown2 && ei.SpyValue.NameValue == "Luden")
+            if (!annieUnidentified && !alUnidentified && ei.SpyValue.NameValue == "Luden")
                 return true;  // Try someone else next time
             Location location = Work.Locations.GetByName(ei.StringArg1Value);
             if (location == null)
