@@ -1364,16 +1364,16 @@ namespace ColdWarSpyLib
             List<SpyItem> spyItems = new List<SpyItem>();
             List<SpyItem> natoItems = allSpies
                 .Where(x => x.SideValue == Side.NATO && !x.IsObjective()).ToList();
-            int rnd = Utility.Clamp(1, 0, usItems.Count - 2);
-            for (int y = 0; y < rnd; y++)
+            int captiveCount = Utility.Clamp(1, 0, usItems.Count - 2);
+            for (int y = 0; y < captiveCount; y++)
             {
                 // Each pick is removed from its source list, so no spy is captured twice.
                 int x = Utility.rnd.Next(usItems.Count);
                 spyItems.Add(usItems[x]);
                 usItems.RemoveAt(x);
             }
-            rnd = Utility.Clamp(1, 0, natoItems.Count - 2);
-            for (int y = 0; y < rnd; y++)
+            captiveCount = Utility.Clamp(1, 0, natoItems.Count - 2);
+            for (int y = 0; y < captiveCount; y++)
             {
                 int x = Utility.rnd.Next(natoItems.Count);
                 spyItems.Add(natoItems[x]);
