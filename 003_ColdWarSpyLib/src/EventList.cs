@@ -619,25 +619,24 @@ namespace ColdWarSpyLib
             string headerStr = "";
             // Next(100) yields 0..99. 49 of the 100 values give gender 1 and 51 give gender 0.
             SpyItem.Gender gend = (SpyItem.Gender)((Utility.rnd.Next(100) > 50) ? 1 : 0);
-            string name1, name2, vlow, ImgName;
+            string publicName, spyName, publicFigureName, figureName;
             SpyItem.IdentificationLevel ilev;
             if (gend == SpyItem.Gender.MALE)
             {
-                name1 = RandomGame.GetRandomMaleName(aList, null);
-                // The second name is drawn with the first excluded, so the two names differ. The
-                // second name is passed first to AddSpyEvent.
-                name2 = RandomGame.GetRandomMaleName(aList,
-                    new List<string>() { name1 });
-                vlow = "genericmale";
-                ImgName = RandomGame.GetRandomMaleFigureName();
+                publicName = RandomGame.GetRandomMaleName(aList, null);
+                // The spy name is drawn with the public name excluded, so the two names differ.
+                spyName = RandomGame.GetRandomMaleName(aList,
+                    new List<string>() { publicName });
+                publicFigureName = "genericmale";
+                figureName = RandomGame.GetRandomMaleFigureName();
             }
             else
             {
-                name1 = RandomGame.GetRandomFemaleName(aList, null);
-                name2 = RandomGame.GetRandomFemaleName(aList,
-                    new List<string>() { name1 });
-                vlow = "genericfemale";
-                ImgName = RandomGame.GetRandomFemaleFigureName();
+                publicName = RandomGame.GetRandomFemaleName(aList, null);
+                spyName = RandomGame.GetRandomFemaleName(aList,
+                    new List<string>() { publicName });
+                publicFigureName = "genericfemale";
+                figureName = RandomGame.GetRandomFemaleFigureName();
             }
             int ruleSetValue = Work.Variations.RuleSetValue;
             switch (aSide)
@@ -679,7 +678,7 @@ namespace ColdWarSpyLib
                         ? "A " + aSide + " " + aHeader + " has arrived in " + loc.Name + "." : "";
                     break;
             }
-            RandomGame.AddSpyEvent(aList, this, turn, name2, name1, ImgName, vlow, gend,
+            RandomGame.AddSpyEvent(aList, this, turn, spyName, publicName, figureName, publicFigureName, gend,
                 aSide, aSide, 1, SpyItem.MissionType.NONE, ilev, loc.Name, headerStr, "");
         }   // end of AddRandomSpyEvent
         //--------------------------------------------------------------------------------
