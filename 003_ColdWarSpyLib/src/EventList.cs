@@ -617,8 +617,8 @@ namespace ColdWarSpyLib
         {
             Location loc = aList.GetRandomCity(null);
             string headerStr = "";
-            // Next(100) yields 0..99. 49 of the 100 values give gender 1 and 51 give gender 0.
-            SpyItem.Gender gend = (SpyItem.Gender)((Utility.rnd.Next(100) > 50) ? 1 : 0);
+            // Next(100) yields 0..99. 49 of the 100 values give FEMALE and 51 give MALE.
+            SpyItem.Gender gend = (Utility.rnd.Next(100) > 50) ? SpyItem.Gender.FEMALE : SpyItem.Gender.MALE;
             string publicName, spyName, publicFigureName, figureName;
             SpyItem.IdentificationLevel ilev;
             if (gend == SpyItem.Gender.MALE)
