@@ -843,11 +843,11 @@ namespace ColdWarSpyLib
                     break;
 
                 case EventItem.EType.EXPOSE_SPY:
-                    SpyItem aRandomSpy = GetUnidentifiedSpy(ei.StringArg1Value);
-                    if (aRandomSpy == null)
+                    SpyItem exposedSpy = GetUnidentifiedSpy(ei.StringArg1Value);
+                    if (exposedSpy == null)
                         return true;
-                    aRandomSpy.ExposeSpy(SpyItem.IdentificationLevel.PARTIAL, aCanvas, out msg);
-                    Location where = Work.Locations.GetSpyLocation(aRandomSpy.NameValue);
+                    exposedSpy.ExposeSpy(SpyItem.IdentificationLevel.PARTIAL, aCanvas, out msg);
+                    Location where = Work.Locations.GetSpyLocation(exposedSpy.NameValue);
                     if (msg == null || where == null)
                         return true;
                     // The event text is replaced so the summary line below names the city where
@@ -945,37 +945,37 @@ namespace ColdWarSpyLib
             if (items.Count < 1 && items2.Count < 1)
                 return;
 
-            SpyItem aSpy;
+            SpyItem spy;
             // The first side list (US or SOVIET) is preferred. The second list is used only when
             // the first has no wounded spy.
             if (items.Count > 0)
             {
-                aSpy = items[0];
+                spy = items[0];
                 if (items.Count > 1)
-                    aSpy = items[Utility.rnd.Next(items.Count)];
+                    spy = items[Utility.rnd.Next(items.Count)];
             }
             else
             {
-                aSpy = items2[0];
+                spy = items2[0];
                 if (items2.Count > 1)
-                    aSpy = items2[Utility.rnd.Next(items2.Count)];
+                    spy = items2[Utility.rnd.Next(items2.Count)];
             }
-            Location pLoc = Work.Locations.GetSpyLocation(aSpy.NameValue);
-            aSpy.RemovedKilledSpy(aCanvas, pLoc);
+            Location pLoc = Work.Locations.GetSpyLocation(spy.NameValue);
+            spy.RemovedKilledSpy(aCanvas, pLoc);
             // Surgery restores half the maximum, capped at the maximum. For example, 30 of 100
             // becomes 80.
-            aSpy.HitPoints += aSpy.MaxHitPoints / 2;
-            if (aSpy.HitPoints > aSpy.MaxHitPoints)
-                aSpy.HitPoints = aSpy.MaxHitPoints;
+            spy.HitPoints += spy.MaxHitPoints / 2;
+            if (spy.HitPoints > spy.MaxHitPoints)
+                spy.HitPoints = spy.MaxHitPoints;
 
             string location = "Paris";
             string msg = "Rumor has it an enemy spy has been released from the hospital.";  // Sov or WP
             // Only democratic spies are named in the summary. Other sides get the anonymous rumor
             // text as the event message.
-            if (aSpy.IsDemocratic())
-                aSummaryMsgs.Add(new ResultLine(aSpy.SideValue + " spy " + aSpy.NameValue
+            if (spy.IsDemocratic())
+                aSummaryMsgs.Add(new ResultLine(spy.SideValue + " spy " + spy.NameValue
                     + " had to go in for surgery.", ResultBox.CenterState.NONE));
-            switch (aSpy.SideValue)
+            switch (spy.SideValue)
             {
                 case US:
                     location = "Washington";
@@ -990,16 +990,16 @@ namespace ColdWarSpyLib
                     location = "Warsaw";
                     break;
             }
-            if (aSpy.IsDemocratic())
-                msg = aSpy.SideValue + " spy " + aSpy.NameValue + " is released from hospital.";
+            if (spy.IsDemocratic())
+                msg = spy.SideValue + " spy " + spy.NameValue + " is released from hospital.";
             // The spy returns through an ADDSPY event 5 turns after this event's turn, in the
             // capital of its current side. Paris is used for any other side.
             EventItem eqSpy = new EventItem(EventItem.EType.ADDSPY, aEi.ESideValue, false,
                 aEi.TurnValue + 5, location, "", aEi.TurnValue + 5,
-                aSpy, msg, aEi.ParentEventValue);
+                spy, msg, aEi.ParentEventValue);
             // The returning spy carries the removed spy's original side, which faction checks such
             // as DoubleAgentBack compare against.
-            eqSpy.SpyValue.OrigSideValue = aSpy.OrigSideValue;
+            eqSpy.SpyValue.OrigSideValue = spy.OrigSideValue;
             AddItem(eqSpy);
         }   // end of RemoveForSurgery
         //--------------------------------------------------------------------------------
@@ -1025,9 +1025,9 @@ namespace ColdWarSpyLib
             int ruleSetValue = Work.Variations.RuleSetValue;
             // The budget goes to the player of the spy's side as stored in the event, before rule
             // set 1 folds NATO into US and Warsaw Pact into SOVIET below.
-            PlayerItem aPlyr = Work.Players.GetSide(ei.SpyValue.SideValue);
-            if (aPlyr != null)
-                aPlyr.AdjustBudget(100);
+            PlayerItem player = Work.Players.GetSide(ei.SpyValue.SideValue);
+            if (player != null)
+                player.AdjustBudget(100);
             aSummaryMsgs.Add(new ResultLine(ei.TextValue, ResultBox.CenterState.NONE));
             if (ruleSetValue == 1) // OrigGame
             {
@@ -1067,30 +1067,30 @@ namespace ColdWarSpyLib
             // 3 = 11, which adds a US spy. 10 US and 6 NATO give 13, which adds a NATO spy. A
             // total of 20 or more adds nobody, but the event is still completed.
             int totalSpies = US_Items.Count + NATO_Items.Count / 2;
-            Utility.Side aSide = Utility.Side.UNKNOWN;
+            Utility.Side side = Utility.Side.UNKNOWN;
             if (totalSpies < 12)
-                aSide = Utility.Side.US;
+                side = Utility.Side.US;
             else if (totalSpies < 20)
-                aSide = Utility.Side.NATO;
+                side = Utility.Side.NATO;
             else
                 return true;
 
-            Location aLoc = Work.Locations.GetByName("Moscow");
-            Location randomLocation = Work.Locations.GetRandomCity(aLoc);
+            Location moscow = Work.Locations.GetByName("Moscow");
+            Location randomLocation = Work.Locations.GetRandomCity(moscow);
             if (randomLocation == null)
             {
                 ResultBox.ShowError("HandleConditionalSpyEvent: Can't find random city", null,
                     ResultBox.CenterState.SCREEN);
                 return true;  // Mark it as having been completed
             }
-            if (aSide == Side.US)
+            if (side == Side.US)
                 aSummaryMsgs.Add(new ResultLine("A new US spy has arrived in "
                     + randomLocation.Name + ".", ResultBox.CenterState.NONE));
             else
                 aSummaryMsgs.Add(new ResultLine("A new NATO spy has arrived in "
                     + randomLocation.Name + ".", ResultBox.CenterState.NONE));
 
-            RandomGame.CreateRandomSpy(Work.Locations, aSide, 1, null, randomLocation.Name,
+            RandomGame.CreateRandomSpy(Work.Locations, side, 1, null, randomLocation.Name,
                 Work.mTurn, RandomGame.VariationIdent(SpyItem.IdentificationLevel.FULLY), true);
             randomLocation.ClearRefillTeamSprites(aCanvas);
             randomLocation.AdjustPositionFromMap(aCanvas);
@@ -1153,22 +1153,22 @@ namespace ColdWarSpyLib
             List<SpyItem> otherItems = Work.Locations.GetAllSpies()
                 .FindAll(x => x.SideValue == Side.OTHER);
             List<SpyItem> spyItems = new List<SpyItem>();
-            foreach (SpyItem aSpy in otherItems)
+            foreach (SpyItem spy in otherItems)
             {
                 // Eligible neutrals exclude the two Explosive spies, captives and objectives.
-                if (aSpy.NameValue != "Explosive Annie"
-                    && !aSpy.NameValue.StartsWith("Captured ")
-                    && aSpy.NameValue != "Explosive Al"
-                    && aSpy.TrueNeutral()
-                    && !aSpy.IsObjective())
-                        spyItems.Add(aSpy);
+                if (spy.NameValue != "Explosive Annie"
+                    && !spy.NameValue.StartsWith("Captured ")
+                    && spy.NameValue != "Explosive Al"
+                    && spy.TrueNeutral()
+                    && !spy.IsObjective())
+                        spyItems.Add(spy);
             }
 
             if (spyItems.Count > 0)
             {
-                SpyItem aSpy = spyItems[Utility.rnd.Next(spyItems.Count)];
-                Location pLoc = Work.Locations.GetSpyLocation(aSpy.NameValue);
-                aSpy.RemovedKilledSpy(aCanvas, pLoc);
+                SpyItem spy = spyItems[Utility.rnd.Next(spyItems.Count)];
+                Location pLoc = Work.Locations.GetSpyLocation(spy.NameValue);
+                spy.RemovedKilledSpy(aCanvas, pLoc);
 
                 // The removed neutral is replaced by a new OTHER spy scheduled for next turn, with
                 // an empty header.
@@ -1182,7 +1182,7 @@ namespace ColdWarSpyLib
         {
             // Explosive Annie or Explosive Al still on the map when the removal falls due ends the
             // game. The event then counts as completed without a victory update.
-            SpyItem spy = Work.Locations.GetSpyByName(ei.StringArg1Value, out Location aLocation);
+            SpyItem spy = Work.Locations.GetSpyByName(ei.StringArg1Value, out Location location);
             if (ei.StringArg1Value == "Explosive Annie" || ei.StringArg1Value == "Explosive Al")
             {
                 if (spy != null)
@@ -1204,7 +1204,7 @@ namespace ColdWarSpyLib
             string spyName;
             if (spy != null)
             {
-                mRemoveRtn(aLocation, spy);
+                mRemoveRtn(location, spy);
                 spyName = spy.NameValue;
             }
             else
@@ -1274,21 +1274,21 @@ namespace ColdWarSpyLib
                                 + ei.StringArg1Value + "'", null, ResultBox.CenterState.SCREEN);
                         return false;
                     }
-                    SpyItem aNewSpy = EliminateRandomSpy(US, aCanvas);
-                    PlayerItem aPlyr = Work.Players.GetSide(US);
-                    if (aPlyr != null)
-                        aPlyr.AdjustBudget(-100);
+                    SpyItem laidOffSpy = EliminateRandomSpy(US, aCanvas);
+                    PlayerItem player = Work.Players.GetSide(US);
+                    if (player != null)
+                        player.AdjustBudget(-100);
                     ei.TextValue = "Protest reduced our funding"
-                            + (aNewSpy == null ? "." : ", so spy " + aNewSpy.NameValue + " was laid off.");
+                            + (laidOffSpy == null ? "." : ", so spy " + laidOffSpy.NameValue + " was laid off.");
                 }
                 else if (spyName == "Budget Opposition Meeting")
                 {
-                    SpyItem aNewSpy = EliminateRandomSpy(US, aCanvas);
-                    PlayerItem aPlyr = Work.Players.GetSide(US);
-                    if (aPlyr != null)
-                        aPlyr.AdjustBudget(-100);
+                    SpyItem laidOffSpy = EliminateRandomSpy(US, aCanvas);
+                    PlayerItem player = Work.Players.GetSide(US);
+                    if (player != null)
+                        player.AdjustBudget(-100);
                     ei.TextValue = "Opposition reduced our funding"
-                            + (aNewSpy == null ? "." : ", so spy " + aNewSpy.NameValue + " was laid off.");
+                            + (laidOffSpy == null ? "." : ", so spy " + laidOffSpy.NameValue + " was laid off.");
                 }
                 else if (spyName == "Soviet Armor"
                     && Work.GetVType(VariationItem.VType.NO_LOCATION_OWNER) == null)
@@ -1345,14 +1345,14 @@ namespace ColdWarSpyLib
             // laid off.
             if (items.Count < 1)
                 return null;
-            SpyItem aSpy;
+            SpyItem spy;
             if (items.Count == 1)
-                aSpy = items[0];
+                spy = items[0];
             else
-                aSpy = items[Utility.rnd.Next(items.Count)];
-            Location pLoc = Work.Locations.GetSpyLocation(aSpy.NameValue);
-            aSpy.RemovedKilledSpy(aCanvas, pLoc);
-            return aSpy;
+                spy = items[Utility.rnd.Next(items.Count)];
+            Location pLoc = Work.Locations.GetSpyLocation(spy.NameValue);
+            spy.RemovedKilledSpy(aCanvas, pLoc);
+            return spy;
         }   // end of EliminateRandomSpy
         //--------------------------------------------------------------------------------
         private void TransferCapturedSpies(SpyItem spy, RectCanvas aCanvas, Location aLoc)
