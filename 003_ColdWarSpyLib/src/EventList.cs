@@ -994,13 +994,13 @@ namespace ColdWarSpyLib
                 msg = spy.SideValue + " spy " + spy.NameValue + " is released from hospital.";
             // The spy returns through an ADDSPY event 5 turns after this event's turn, in the
             // capital of its current side. Paris is used for any other side.
-            EventItem eqSpy = new EventItem(EventItem.EType.ADDSPY, aEi.ESideValue, false,
+            EventItem returnEvent = new EventItem(EventItem.EType.ADDSPY, aEi.ESideValue, false,
                 aEi.TurnValue + 5, location, "", aEi.TurnValue + 5,
                 spy, msg, aEi.ParentEventValue);
             // The returning spy carries the removed spy's original side, which faction checks such
             // as DoubleAgentBack compare against.
-            eqSpy.SpyValue.OrigSideValue = spy.OrigSideValue;
-            AddItem(eqSpy);
+            returnEvent.SpyValue.OrigSideValue = spy.OrigSideValue;
+            AddItem(returnEvent);
         }   // end of RemoveForSurgery
         //--------------------------------------------------------------------------------
         private bool HandleRandomSpyEvent(EventItem ei, RectCanvas aCanvas, List<ResultLine> aSummaryMsgs)
