@@ -1438,8 +1438,6 @@ namespace ColdWarSpyLib
             // scheduled for it.
             if (aObjective == null || !aObjective.IsObjective())
                 return 99;
-            Work.Events.GetObjectiveEvent(
-                EventItem.EType.ADDOBJECTIVE, aObjective.NameValue);
             EventItem remEvent = Work.Events.GetObjectiveEvent(
                 EventItem.EType.REMOVE_OBJECTIVE, aObjective.NameValue);
             if (remEvent == null)
