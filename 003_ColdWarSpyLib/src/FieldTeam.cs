@@ -118,16 +118,16 @@ namespace ColdWarSpyLib
             List<SpyItem> otherSpies = aLoc.Spies.GetFactionSpies(Faction.OTHER, false);
 
             if (objective != null)
-            {   // 20, Objective.
-                rslt.AddItem(new FieldTeam(aLoc, 20, SpyItem.MissionType.NONE, 0, null, new List<SpyItem>() { objective }));
+            {   // Objective.
+                rslt.AddItem(new FieldTeam(aLoc, Location.StartObjId, SpyItem.MissionType.NONE, 0, null, new List<SpyItem>() { objective }));
             }
 
             // Team ids are positional slots passed to GetTeamAbsoluteLocationByCity, so the
             // numbering fixes where each team is drawn: democratic teams start at 2, communist and
             // other teams continue from 10, and 20 is kept for the objective.
-            int curId = 2;
+            int curId = Location.StartDemoId;
             BuildDeleteTeams(Faction.DEMOCRACY, ref curId, rslt, demSpies, comSpies, otherSpies, objective, aLoc);
-            curId = 10;
+            curId = Location.StartCommId;
             BuildDeleteTeams(Faction.COMMUNIST, ref curId, rslt, comSpies, demSpies, otherSpies, objective, aLoc);
             // Other-faction teams reuse the running id left by the communist pass, so they follow
             // directly after the communist slots.
