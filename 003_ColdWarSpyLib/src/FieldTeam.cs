@@ -1053,19 +1053,19 @@ namespace ColdWarSpyLib
                 // All team overlays share z-index 1; bullseyes are set to 2 so they draw above
                 // them.
                 aCanvas.AdjustPositionFromMap(MissionLine, GetLineAbsoluteLocation());
-                aCanvas.SetZIndex(MissionLine, 1);
+                aCanvas.SetZIndex(MissionLine, Utility.TeamBackZLevel);
             }
 
             if (CommenceRect != null)
             {
                 aCanvas.AdjustPositionFromMap(CommenceRect, GetCommenceAbsoluteLocation());
-                aCanvas.SetZIndex(CommenceRect, 1);
+                aCanvas.SetZIndex(CommenceRect, Utility.TeamBackZLevel);
             }
 
             if (FieldImageRect != null)
             {
                 aCanvas.AdjustPositionFromMap(FieldImageRect, AbsoluteLocation);
-                aCanvas.SetZIndex(FieldImageRect, 1);
+                aCanvas.SetZIndex(FieldImageRect, Utility.TeamBackZLevel);
             }
 
 
@@ -1092,7 +1092,7 @@ namespace ColdWarSpyLib
 
         private void SetBullPosition(RectCanvas aCanvas, SpriteAnimatedSequenceImage bull, Point aBullLocation)
         {
-            aCanvas.SetZIndex(bull, 2);
+            aCanvas.SetZIndex(bull, Utility.BullZLevel);
 
             // NOTE: For reasons unknown, these don't go where they were asked to go-initially.
             // They need to be reloaded upon resize, even if the canvas is garbage.
