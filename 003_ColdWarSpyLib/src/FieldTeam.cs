@@ -1197,12 +1197,12 @@ namespace ColdWarSpyLib
         /// </summary>
         public bool IsPointInSlantBox(RectCanvas aCanvas, Point aPt)
         {
-            Rectangle fitEven = FieldImageRect.ToRectangle();
-            if (fitEven == null)
+            Rectangle fieldRect = FieldImageRect.ToRectangle();
+            if (fieldRect == null)
             {
                 return false;
             }
-            return IsPointInSlantBox(aCanvas, fitEven, aPt);
+            return IsPointInSlantBox(aCanvas, fieldRect, aPt);
         }
 
         /// <summary>
