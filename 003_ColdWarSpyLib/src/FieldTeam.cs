@@ -503,9 +503,9 @@ namespace ColdWarSpyLib
             // The line name combines location and team id, so DrawLineToTarget can find a line
             // that already exists and return it instead of making a duplicate.
             string name = "teamline_" + aLoc.Name + "_" + mId;
-            Line mLine = DrawLineToTarget(aCanvas, name, tgtTeam, tgtIdx, tgtTeam.IsObjective());
+            Line line = DrawLineToTarget(aCanvas, name, tgtTeam, tgtIdx, tgtTeam.IsObjective());
 
-            MissionLine = new SpriteAnimatedSequenceImage(mLine);
+            MissionLine = new SpriteAnimatedSequenceImage(line);
 
             MissionLine.AddAnimationToCanvas(aCanvas, MissionLine.Name, 0, 0, null, out string animName);
         }
