@@ -752,11 +752,11 @@ namespace ColdWarSpyLib
                 return rslt;
             }
 
-            Point tgtTeamLoc = aTgtTeam.GetBullPositionFromSpy(aTgtTeam.mMembers[aTeamIdx]);
+            Point tgtBullLoc = aTgtTeam.GetBullPositionFromSpy(aTgtTeam.mMembers[aTeamIdx]);
             // Offsets the line end from the bullseye position by (+25, +5); for a bullseye at
             // (300, 200) the line ends at (325, 205).
-            Point adjBullLoc = new Point(tgtTeamLoc.X + 25, tgtTeamLoc.Y + 5);
-            logger.Debug("Ft.DrawLineToTarget:2: tgtBullLoc=" + tgtTeamLoc + ", adjBullLoc=" + adjBullLoc + "', aTeamIdx=" + aTeamIdx);
+            Point adjBullLoc = new Point(tgtBullLoc.X + 25, tgtBullLoc.Y + 5);
+            logger.Debug("Ft.DrawLineToTarget:2: tgtBullLoc=" + tgtBullLoc + ", adjBullLoc=" + adjBullLoc + "', aTeamIdx=" + aTeamIdx);
             Point lineLoc = GetLineAbsoluteLocation();
             rslt = RectCanvas.CreateLine(aName, lineLoc, adjBullLoc, Brushes.Brown, 3);
             return rslt;
