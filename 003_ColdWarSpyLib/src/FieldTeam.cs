@@ -673,10 +673,7 @@ namespace ColdWarSpyLib
                 return null;
             }
 
-            FieldTeam tgtTeam = null;
-            tgtTeam = aAllTeams.GetTeamWithMember(name); // Which is the target in.
-
-            return tgtTeam;
+            return aAllTeams.GetTeamWithMember(name); // Which is the target in.
         }
 
         public void AddBullseye(RectCanvas aCanvas, FieldTeam aTgtTeam, string aTgtName, out int aTgtIdx)
@@ -929,28 +926,24 @@ namespace ColdWarSpyLib
         /// <returns></returns>
         private static BitmapImage GetFieldBackgroundImage(SpyItem.MissionType aMissionType, int aOffReadiness, out string aTag)
         {
-            BitmapImage biBkg = null;
             string imgLoc = GetFieldUri(aMissionType, aOffReadiness);
             aTag = (imgLoc != null) ? System.IO.Path.GetFileName(imgLoc) : "null";
             if (imgLoc == null)
             {
                 return null;
             }
-            biBkg = new BitmapImage(new Uri(imgLoc));
-            return biBkg;
+            return new BitmapImage(new Uri(imgLoc));
         }
 
         public static BitmapImage GetHotMiniImage(SpyItem.MissionType aMissionType, int aOffReadiness, out string aTag)
         {
-            BitmapImage biBkg = null;
             string imgLoc = GetHotMiniUri(aMissionType, aOffReadiness);
             aTag = (imgLoc != null) ? System.IO.Path.GetFileName(imgLoc) : "null";
             if (imgLoc == null)
             {
                 return null;
             }
-            biBkg = new BitmapImage(new Uri(imgLoc));
-            return biBkg;
+            return new BitmapImage(new Uri(imgLoc));
         }
 
         public static string GetFieldUri(SpyItem.MissionType aMission, int aOffReadiness)
