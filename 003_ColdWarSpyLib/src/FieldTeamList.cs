@@ -363,7 +363,7 @@ namespace ColdWarSpyLib
                 {
                     // XmlSerializer writes the public read/write properties TheListValue and
                     // CurIdxValue; the indexer is excluded by XmlIgnore.
-                    serializer.Serialize((TextWriter)textWriter, this);
+                    serializer.Serialize(textWriter, this);
                     return textWriter.ToString();
                 }
             }
