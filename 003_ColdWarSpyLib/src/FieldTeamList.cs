@@ -228,8 +228,7 @@ namespace ColdWarSpyLib
         {
             // Counts are never negative, so the subtraction cannot overflow. For example, 2
             // members against 5 gives -3, and the smaller team sorts first.
-            int diff = x1.mMembers.Count - y1.mMembers.Count;
-            return diff;
+            return x1.mMembers.Count - y1.mMembers.Count;
         }
         public FieldTeam GetId(int aValue)
         {
