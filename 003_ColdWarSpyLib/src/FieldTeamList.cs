@@ -100,9 +100,9 @@ namespace ColdWarSpyLib
             // Each team goes through the FieldTeam copy constructor, so this list never holds the
             // caller's FieldTeam objects.
             mTheList = new List<FieldTeam>();
-            foreach (FieldTeam var in aTheList)
+            foreach (FieldTeam team in aTheList)
             {
-                mTheList.Add(new FieldTeam(var));
+                mTheList.Add(new FieldTeam(team));
             }
             // aCurIdx is not checked against the list size; readers such as GetCurrentItem check
             // the range on use.
@@ -111,9 +111,9 @@ namespace ColdWarSpyLib
         public void Set(FieldTeamList aFrom)
         {
             mTheList = new List<FieldTeam>();
-            foreach (FieldTeam var in aFrom.mTheList)
+            foreach (FieldTeam team in aFrom.mTheList)
             {
-                mTheList.Add(new FieldTeam(var));
+                mTheList.Add(new FieldTeam(team));
             }
             mCurIdx = aFrom.mCurIdx;
         }
@@ -215,12 +215,12 @@ namespace ColdWarSpyLib
         }
         public void SortByAscendingCount()
         {
-            foreach (FieldTeam var in mTheList)
+            foreach (FieldTeam team in mTheList)
             {
                 // Score is set to the member count for later use; the sort itself compares
                 // mMembers.Count directly. List.Sort is not stable, so teams with equal counts may
                 // change order.
-                var.Score = var.mMembers.Count;
+                team.Score = team.mMembers.Count;
             }
             mTheList.Sort(CompareAscendingCount);
         }
@@ -258,11 +258,11 @@ namespace ColdWarSpyLib
         }
         public FieldTeam GetName(string aValue)
         {
-            foreach (FieldTeam var in mTheList)
+            foreach (FieldTeam team in mTheList)
             {
-                if (var.FieldImageRect?.Name == aValue)
+                if (team.FieldImageRect?.Name == aValue)
                 {
-                    return var;
+                    return team;
                 }
             }
 
