@@ -195,18 +195,18 @@ namespace ColdWarSpyLib
             // A forward loop would skip the entry right after each removed one.
             for (int i = mTheList.Count - 1; i >= 0; i--)
             {
-                SpyItem val = mTheList[i].GetLeader();
-                bool notFaction = val.ToFaction() != aFaction;
+                SpyItem leader = mTheList[i].GetLeader();
+                bool notFaction = leader.ToFaction() != aFaction;
                 if (aIsMadSci)
                 {
                     // With aIsMadSci the faction test is replaced, not combined: only leaders of
                     // Faction.OTHER are kept and aFaction is ignored.
-                    notFaction = val.ToFaction() != Faction.OTHER;
+                    notFaction = leader.ToFaction() != Faction.OTHER;
                 }
                 // A team survives only if its leader is on the wanted side, is on an attack
                 // mission other than DISTRACT, and the team has 1 to 3 members. For example, a
                 // 4-member attack team is dropped.
-                if (notFaction || !val.IsAttackMission() || val.MissionValue == SpyItem.MissionType.DISTRACT
+                if (notFaction || !leader.IsAttackMission() || leader.MissionValue == SpyItem.MissionType.DISTRACT
                     || mTheList[i].mMembers.Count >= 4)
                 {
                     mTheList.RemoveAt(i);
