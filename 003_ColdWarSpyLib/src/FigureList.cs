@@ -248,9 +248,9 @@ namespace ColdWarSpyLib
         {
             // FigureList does not implement IEnumerable, but foreach finds this public method by
             // pattern. Items come out as object, so foreach(FigureItem f in list) casts each one.
-            foreach(var act in mTheList)
+            foreach(var figure in mTheList)
             {
-                yield return act;
+                yield return figure;
             }
 
         } // end of GetEnumerator
@@ -280,11 +280,11 @@ namespace ColdWarSpyLib
         {
             // Returns the stored item, not a copy, or null when no name matches. With duplicate
             // names only the first is reachable.
-            foreach(FigureItem logItem in mTheList)
+            foreach(FigureItem figure in mTheList)
             {
-                if(logItem.NameValue == aValue)
+                if(figure.NameValue == aValue)
                 {
-                    return(logItem);
+                    return(figure);
                 }
             }
 
@@ -314,11 +314,11 @@ namespace ColdWarSpyLib
         //------------------------------------------------------
         public FigureItem GetGender(string aValue)
         {
-            foreach(FigureItem logItem in mTheList)
+            foreach(FigureItem figure in mTheList)
             {
-                if(logItem.GenderValue == aValue)
+                if(figure.GenderValue == aValue)
                 {
-                    return(logItem);
+                    return(figure);
                 }
             }
 
@@ -348,11 +348,11 @@ namespace ColdWarSpyLib
         //------------------------------------------------------
         public FigureItem GetUsFile(string aValue)
         {
-            foreach(FigureItem logItem in mTheList)
+            foreach(FigureItem figure in mTheList)
             {
-                if(logItem.UsFileValue == aValue)
+                if(figure.UsFileValue == aValue)
                 {
-                    return(logItem);
+                    return(figure);
                 }
             }
 
@@ -382,11 +382,11 @@ namespace ColdWarSpyLib
         //------------------------------------------------------
         public FigureItem GetNatoFile(string aValue)
         {
-            foreach(FigureItem logItem in mTheList)
+            foreach(FigureItem figure in mTheList)
             {
-                if(logItem.NatoFileValue == aValue)
+                if(figure.NatoFileValue == aValue)
                 {
-                    return(logItem);
+                    return(figure);
                 }
             }
 
@@ -416,11 +416,11 @@ namespace ColdWarSpyLib
         //------------------------------------------------------
         public FigureItem GetSovFile(string aValue)
         {
-            foreach(FigureItem logItem in mTheList)
+            foreach(FigureItem figure in mTheList)
             {
-                if(logItem.SovFileValue == aValue)
+                if(figure.SovFileValue == aValue)
                 {
-                    return(logItem);
+                    return(figure);
                 }
             }
 
@@ -450,11 +450,11 @@ namespace ColdWarSpyLib
         //------------------------------------------------------
         public FigureItem GetWpFile(string aValue)
         {
-            foreach(FigureItem logItem in mTheList)
+            foreach(FigureItem figure in mTheList)
             {
-                if(logItem.WpFileValue == aValue)
+                if(figure.WpFileValue == aValue)
                 {
-                    return(logItem);
+                    return(figure);
                 }
             }
 
